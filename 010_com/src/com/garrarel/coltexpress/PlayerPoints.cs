@@ -1,0 +1,35 @@
+using System;
+using BelmeZa;
+using UnityEngine;
+
+namespace com.garrarel.coltexpress
+{
+	public class PlayerPoints : MonoBehaviour
+	{
+		public Action OnAnimationCompleted;
+
+		/// <summary>
+		/// Called by an animation event; it hides the points and then notifies the listener.
+		/// </summary>
+		protected void OnAnimationCompletedHandler()
+		{
+			base.gameObject.SetActive(false);
+			if (OnAnimationCompleted != null)
+			{
+				OnAnimationCompleted();
+			}
+		}
+
+		public void PlayAnim()
+		{
+			if (!MonoSingleton<Game>.Instance.Setup.IsOnline)
+			{
+				// Offline, completion is reported at once, but the object is still reactivated and
+				// its animation is started just after.
+				OnAnimationCompletedHandler();
+			}
+			base.gameObject.SetActive(true);
+			base.GetComponent<Animator>().SetTrigger("Show");
+		}
+	}
+}
