@@ -88,7 +88,7 @@ namespace BelmeZa
             }
             else
             {
-                Debug.LogWarning("Invalid input");
+                global::Debug.LogWarning("Invalid input");
             }
         }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BelmeZa;
 using BelmeZa.Console;
-using BelmeZa.ScreenManager;
 using com.garrarel.coltexpress;
 
 /// <summary>

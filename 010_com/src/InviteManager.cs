@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using BelmeZa;
-using com.daysofwonder;
+using com.zenmerix;
 using com.garrarel.coltexpress;
 
 /// <summary>

@@ -96,7 +96,7 @@ public class LeaderboardScrollListElement : SnapingScrollListItem, ICDReportList
         switch (aDispatch.m_DispatchID)
         {
             case CDDispatchId.PLAYER_INFO_UPDATE:
-                Player _player = (Player)aDispatch.m_Params[0];
+                com.zenmerix.Player _player = (com.zenmerix.Player)aDispatch.m_Params[0];
                 // Ask for the avatar only for this row's player, and only when a cached profile
                 // exists without an icon, so the image is not fetched again.
                 if (m_WwwID == _player.w_w_w_id && DoWOnlineManager.Instance.Lobby.Profiles.ContainsKey(m_WwwID)

@@ -73,7 +73,7 @@ public class LeaderboardUserProfile : MonoBehaviour
             m_NextMedal.Init( aInfos.Medal + 1 );
             // Points still needed are one more than the gap to NextMedalScore. For example,
             // NextMedalScore 500 and score 420 display 81.
-            m_NextMedalScore.SetNewKey( "LABEL_LEADER_SCORE_SELF_TARGET2", aInfos.NextMedalScore - aInfos.UserData.m_Score + 1, ELocalizationSection.Leaderboard );
+            m_NextMedalScore.SetNewKey( "LABEL_LEADER_SCORE_SELF_TARGET2", new object[] { aInfos.NextMedalScore - aInfos.UserData.m_Score + 1 }, ELocalizationSection.Leaderboard );
         }
 
         // update last medal score
@@ -83,12 +83,12 @@ public class LeaderboardUserProfile : MonoBehaviour
             // 0 with no medal.
             if ( aInfos.LastWeekScore <= 0 )
             {
-                m_LastWeekScore.SetNewKey( "LABEL_LEADER_SCORE_SELF_LAST_WEEK", 0, ELocalizationSection.Leaderboard );
+                m_LastWeekScore.SetNewKey( "LABEL_LEADER_SCORE_SELF_LAST_WEEK", new object[] { 0 }, ELocalizationSection.Leaderboard );
                 m_LastMedal.Init( ELeaderboardMedal.None );
             }
             else
             {
-                m_LastWeekScore.SetNewKey( "LABEL_LEADER_SCORE_SELF_LAST_WEEK", aInfos.LastWeekScore, ELocalizationSection.Leaderboard );
+                m_LastWeekScore.SetNewKey( "LABEL_LEADER_SCORE_SELF_LAST_WEEK", new object[] { aInfos.LastWeekScore }, ELocalizationSection.Leaderboard );
                 m_LastMedal.Init( aInfos.LastMedal );
             }
         }

@@ -777,7 +777,7 @@ public class MatchMakingManager : MonoBehaviour {
 
             SetupGameOptions(aDetails);
 
-            List<Player> playerList = aDetails.players;
+            List<com.zenmerix.Player> playerList = aDetails.players;
             if (playerList.Count == 0)
             {
                 Debug.LogError("No player in invitation game. Cannot retrieve password");
@@ -919,7 +919,7 @@ public class MatchMakingManager : MonoBehaviour {
 
     private void DoWOnlineManager_Lobby_OnJoinGameDenied(LobbyJoinDeniedRequest obj)
     {
-        string StateErrorStr = BelmeZa.LocalizationUtil.LocalizeString(BelmeZa.ELocalizationSection.Online, "LABEL_MATCH_" + obj.cause);
+        string StateErrorStr = LocalizationUtil.LocalizeString(ELocalizationSection.Online, "LABEL_MATCH_" + obj.cause);
 
         MonoSingleton<Game>.Instance.ShowScreen(EScreen.ErrorPopupScreen, delegate(BelmeZa.UIScreen screen)
         {

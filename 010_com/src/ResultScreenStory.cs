@@ -70,7 +70,7 @@ public class ResultScreenStory : UIScreen
         }
 
         // Tutorial stories hide the chapter label altogether.
-        if (MonoSingleton<Game>.Instance.Setup.StoryTemplate.storyType == EStoryType.Tuto)
+        if (MonoSingleton<Game>.Instance.Setup.StoryTemplate.storyType == (int)EStoryType.Tutorial)
             LocTool.gameObject.SetActive(false);
     }
 

@@ -9,7 +9,6 @@ using BelmeZa;
 using BelmeZa.Extension.Unity;
 using com.zenmerix;
 using com.garrarel.coltexpress;
-using Debug = UnityEngine.Debug;
 
 public class ServerBrowserElement : MonoBehaviour 
 {

@@ -23,7 +23,7 @@ public class WagonDoorAction : CharacterAction
 
 	public float m_WaitTime;
 
-	public WagonDoorAction(Wagon aWagon, ESide aDoorSide, ESide aOpenSide, float aWaitTime, float aOpenTime) : base()
+	public WagonDoorAction(Wagon aWagon, ESide aDoorSide, ESide aOpenSide, float aWaitTime = 0f, float aOpenTime = 1f) : base()
 	{
 		this.m_Wagon = aWagon;
 		this.m_DoorSide = aDoorSide;

@@ -5,7 +5,6 @@ using System.Linq;
 using com.garrarel.coltexpress;
 using BelmeZa;
 using JsonFx.Json;
-using BelmeZa.ScreenManager;
 
 namespace allalor.coltexpress.Tutorial
 {

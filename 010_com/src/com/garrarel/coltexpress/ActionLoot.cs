@@ -198,7 +198,7 @@ namespace com.garrarel.coltexpress
 				// ends.
 				if (m_controller.Position.Floor == EWagonHeightLayer.Under)
 				{
-					actionSequence.Append(new WaitCharacterAction(0, delegate
+					actionSequence.Append(new WaitCharacterAction(0f, delegate
 					{
 						Sequence sequence = DOTween.Sequence();
 						sequence.AppendInterval(MonoSingleton<AnimationTimeBank>.Instance.LootPauseAfterLootStart);

@@ -171,7 +171,7 @@ namespace com.garrarel.coltexpress
 		CharacterActionSequence GetSuccessSequence (List<ECharacter> targets, int knockbackDir, ref List<int> wagonsToShow)
 		{
 			var sequence = new CharacterActionSequence ();
-			sequence.Append (new WaitCharacterAction (0, StartGunAnim));
+			sequence.Append (new WaitCharacterAction (0f, StartGunAnim));
 			// Waits one second after the gun starts before the hits play, so the firing shows
 			// first.
 			sequence.Append (new WaitCharacterAction (1, null, false));

@@ -364,7 +364,7 @@ namespace com.garrarel.coltexpress
                     sequence.Join(baseTarget.GetAnimationAction(EAnimation.Hit));
                     sequence.Join(m_controller.GetAnimationAction(EAnimation.CoverWiggle));
                     sequence.Join(new PlaySoundCharacterAction(sounds));
-                    sequence.Append(new WaitCharacterAction(0, () =>
+                    sequence.Append(new WaitCharacterAction(0f, () =>
                     {
                         if (targetIsDeputy)
                         {
@@ -457,9 +457,9 @@ namespace com.garrarel.coltexpress
                         : EAnimation.StandingToLaying;
 
                     sequence.Append(m_controller.GetAnimationAction(animation))
-                            .Append(new WaitCharacterAction(0))
+                            .Append(new WaitCharacterAction(0f))
                             .Append(hitSequence)
-                            .Append(new WaitCharacterAction(0));
+                            .Append(new WaitCharacterAction(0f));
 
                     animation = m_controller.AttributeSystem.HasAttribute(ECharacterAttribute.ShootUpDown) && m_controller.Position.WagonIndex == baseTarget.Position.WagonIndex
                         ? (m_controller.Position.IsOnTop ? EAnimation.UncoverLayingSameWagonOnTop : EAnimation.UncoverLayingSameWagon)
@@ -483,7 +483,7 @@ namespace com.garrarel.coltexpress
                         sequence.Join(m_controller.GetRotationCharacterAction(ECharacterTransformationType.RotateRight));
                     }
 
-                    sequence.Append(new WaitCharacterAction(0, () =>
+                    sequence.Append(new WaitCharacterAction(0f, () =>
                     {
                         if (targetIsDeputy)
                         {

@@ -324,7 +324,7 @@ namespace com.garrarel.coltexpress
                     {
                         offset = -1;
                     }
-                    aSequence.Join(DesperadoController.KnockBack(target, target.Position.WagonIndex, target.Position.WagonIndex + offset, m_controller.Position.Floor, ref aWagonToShow, EAnimation.Hit, aOverridePerformer: m_controller));
+                    aSequence.Join(DesperadoController.KnockBack(target, target.Position.WagonIndex, target.Position.WagonIndex + offset, m_controller.Position.Floor, ref aWagonToShow, EAnimation.Hit, aKnockbacker: m_controller));
                     aSequence.Append(new WaitCharacterAction(1.2f, null, true));
                 }
                 else

@@ -81,7 +81,7 @@ namespace com.garrarel.coltexpress
         {
             // Skips the attempt when the connection is already logging in or further along, so no
             // second set of handlers is attached.
-            if (MonoSingleton<DoWOnlineManager>.Instance.ServerConnection.ConnectionState < ServerConnection.EState.kLoggingIn)
+            if (MonoSingleton<DoWOnlineManager>.Instance.ServerConnection.ConnectionState < ConnectionState.LoggingIn)
             {
                 // Create a session with login and password in guest account
                 MonoSingleton<DoWOnlineManager>.Instance.Menu.AuthenticatedEvent += OnUserAuthenticationSuccess;

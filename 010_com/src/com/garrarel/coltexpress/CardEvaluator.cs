@@ -31,7 +31,7 @@ namespace com.garrarel.coltexpress
 			for (int i = 0; i < _list.Count; i++)
 			{
 				EActionType _actionType = (EActionType) _list[i].actionType;
-				List<AICondition> _conditions = _list[i].conditions;
+				var _conditions = _list[i].conditions;
 				AICardCondition[] _templateConditions = new AICardCondition[_conditions.Count];
 				for (int j = 0; j < _conditions.Count; j++)
 				{

@@ -560,7 +560,7 @@ namespace com.garrarel.coltexpress
                     if( MonoSingleton<Game>.Instance.Setup.IsOnline )
                     {
                         // First throws if the game details lack a player with this id.
-                        Player lPlayer =  MonoSingleton<DoWOnlineManager>.Instance.Lobby.Game.Persistence.CurrentGameDetails.players.First( p => p.id == lPortraitCnt );
+                        com.zenmerix.Player lPlayer =  MonoSingleton<DoWOnlineManager>.Instance.Lobby.Game.Persistence.CurrentGameDetails.players.First( p => p.id == lPortraitCnt );
 
                         string lPlayerName = lPlayer.name;
                         m_Portraits[ CharacterPortraitMapping( lPortraitCnt ) ].SetName( MonoSingleton<DoWOnlineManager>.Instance.Lobby.Game.Persistence.CurrentGameDetails.players.First( p => p.id == lPortraitCnt ).name );

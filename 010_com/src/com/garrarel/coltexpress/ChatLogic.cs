@@ -5,8 +5,8 @@ using RentaBex.PlayReal.Plugin.Logic;
 using RentaBex.PlayReal.Plugin.Manager.Event;
 using RentaBex.PlayReal.Plugin.Manager.Persistence;
 using RentaBex.PlayReal.Plugin.Network;
-using com.daysofwonder;
-using com.daysofwonder.async;
+using com.zenmerix;
+using com.zenmerix.async;
 using BelmeZa;
 using System;
 using System.Collections;
@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using FrimaGameType = RentaBex.PlayReal.Plugin.Domain.GameConfiguration.GameType;
 
 namespace com.garrarel.coltexpress
 {

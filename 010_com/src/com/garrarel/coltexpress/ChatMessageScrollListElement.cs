@@ -56,7 +56,7 @@ namespace com.garrarel.coltexpress
             {
                 case CDDispatchId.PLAYER_INFO_UPDATE:
                 {
-                    var player = (Player) aDispatch.m_Params[0];
+                    var player = (com.zenmerix.Player) aDispatch.m_Params[0];
                     // The avatar is requested only for this row's player, only if the lobby
                     // already holds their profile, and only if that profile has no icon yet. This
                     // stops repeat downloads on every info update.

@@ -19,7 +19,7 @@ namespace com.garrarel.coltexpress
             // In per-opponent mode the sum grows by Weight per opponent, e.g. 3 opponents with
             // Weight 5 give 15.
             var count = 0;
-            foreach (KeyValuePair<ECharacter, com.garrarel.coltexpress.CharacterPosition> character in state.CharacterPositions)
+            foreach (KeyValuePair<ECharacter, CharacterPosition> character in state.CharacterPositions)
             {
                 if (character.Key == executor) continue;
                 // Null positions are characters off the board and never count.

@@ -22,7 +22,7 @@ namespace com.garrarel.coltexpress
             EWagonHeightLayer layer = targetPosition.Floor;
             // The count includes the target itself and the executor if it shares the wagon and
             // floor.
-            foreach (KeyValuePair<ECharacter, com.garrarel.coltexpress.CharacterPosition> character in state.CharacterPositions)
+            foreach (KeyValuePair<ECharacter, CharacterPosition> character in state.CharacterPositions)
             {
                 if (character.Value == null) continue;
                 if (character.Value.Floor != layer) continue;

@@ -235,7 +235,7 @@ namespace com.garrarel.coltexpress
 
                                  if ( aController.AttributeSystem.HasAttribute( ECharacterAttribute.DontComeBackFromKickOff ) )
                                  {
-                                     MonoSingleton<Game>.Instance.Logic.Players.Remove( aController.Player );
+                                     MonoSingleton<Game>.Instance.Logic.Players.Remove( (PlayerEntity)aController.Player );
                                      MonoSingleton<Game>.Instance.Logic.CurrentRound.ActionPhase.ReplaceAllNextCharActionWithNone( aController.Character );
                                      MonoSingleton<Game>.Instance.Logic.HUDManager.Pile.RemoveAllCardsOfType( aController.Character );
                                  }
@@ -250,8 +250,8 @@ namespace com.garrarel.coltexpress
                                          aController.Player.Setup.roundStepIndex = 0;
                                          aController.Player.Setup.startingPosition.wagonIndex = MonoSingleton<Game>.Instance.Logic.Train.LastWagonIndex;
 
-                                         MonoSingleton<Game>.Instance.Logic.StandbyPlayers.Add( aController.Player );
-                                         MonoSingleton<Game>.Instance.Logic.Players.Remove( aController.Player );
+                                         MonoSingleton<Game>.Instance.Logic.StandbyPlayers.Add( (PlayerEntity)aController.Player );
+                                         MonoSingleton<Game>.Instance.Logic.Players.Remove( (PlayerEntity)aController.Player );
                                      }
                                  }
                              }, 1f ), "" );
@@ -395,7 +395,7 @@ namespace com.garrarel.coltexpress
         /// calls itself, and KnockBack, until a floor with no officer is reached. Only at that
         /// point does aCallback run and the final position get committed.
         /// </summary>
-        static public CharacterActionSequence GetOfficerSeq( DesperadoController aController, int aWagonIndex, EWagonHeightLayer aFloor, ref List<int> aWagonToShow, bool aIsOnLeft, Action aCallback = null )
+        static public CharacterActionSequence GetOfficerSeq( DesperadoController aController, int aWagonIndex, EWagonHeightLayer aFloor, ref List<int> aWagonToShow, bool aIsOnLeft = false, Action aCallback = null )
         {
             GameLogic lLogic = MonoSingleton<Game>.Instance.Logic;
 
@@ -409,7 +409,7 @@ namespace com.garrarel.coltexpress
                 // attached only at the end of the recursion.
                 lSequence = new CharacterActionSequence( aCallback );    
 
-                lSequence.Append( new WaitCharacterAction( 0, () =>
+                lSequence.Append( new WaitCharacterAction(0f, () =>
                 {
                     // We don't pass wagon models to the DesperadoController when they are initialized at the beginning of the game. 
                     // If we do - that officer is stuck in place for the next seqve pass, because wagon is not assigned.
@@ -695,7 +695,7 @@ namespace com.garrarel.coltexpress
                 lSequence.Append( aController.GetMovementCharacterAction( aWagon.WagonIndex ) );
                 lSequence.Join( aController.GetAnimationAction( EAnimation.Move ), "" );
                 lSequence.Append( new WaitCharacterAction( AnimationTimeBank.Instance.MarshalMovePauseTimeAfterMarshalSecondMove ) )
-                        .Append( new WaitCharacterAction( 0, () =>
+                        .Append( new WaitCharacterAction(0f, () =>
                         {
                             ESide wagonSide = moveLeft ? ESide.Left : ESide.Right;
                             MonoSingleton<Game>.Instance.Logic.Train.Wagons[aWagon.WagonIndex].CloseDoor( wagonSide );
@@ -715,7 +715,7 @@ namespace com.garrarel.coltexpress
             // only the floor and depth is changing, and it does not matter for the start position.
             if ( !lIsOnMostRightWagon )
             {
-                lSequence.Append( new WaitCharacterAction( 0, () =>
+                lSequence.Append( new WaitCharacterAction(0f, () =>
                 {
                     // Floor and depth are taken from the controller at run time. The wagon index
                     // was already set above.

@@ -16,8 +16,8 @@ using RentaBex.PlayReal.Plugin.Network;
 using com.zenmerix.async;
 using BelmeZa;
 using UnityEngine;
-using Debug = BelmeZa.Debug;
 using CharacterSelectionEvent = RentaBex.PlayReal.ColtExpress.Domain.GameState.Events.CharacterSelection;
+using Message = RentaBex.PlayReal.ColtExpress.Domain.Message.Message;
 
 namespace com.garrarel.coltexpress
 {
@@ -367,7 +367,7 @@ namespace com.garrarel.coltexpress
 			Debug.Log("DistantGameplayLogic.StartGame DoWOnlineManager.Instance.Persistence.CurrentGameDetails.configuration.data " + DoWOnlineManager.Instance.Persistence.CurrentGameDetails.configuration.data);
 			GameInitialized gameInitialized = new GameInitialized(DoWOnlineManager.Instance.Persistence.ConnectedPlayer.id, DoWOnlineManager.Instance.Persistence.CurrentGameDetails.configuration.data, nbPlayers);
 			GameState.Events.Add((IEvent)(object)gameInitialized);
-			Message msgToSend = new Message(GameState, MessageType.GameStarted);
+			Message msgToSend = new Message(GameState, MessageType.GameInitialized);
 			Debug.Log("Sending start games to following player ids:" + GetPlayersIds);
 			// Sent to every player including the host, so the host also initialises through
 			// MessageReceived.
@@ -400,7 +400,7 @@ namespace com.garrarel.coltexpress
 
 			CharacterSelectionEvent charSelect = new CharacterSelectionEvent(characterId, (int)aECharacter, skin, GameState.NextPlayers);
 			GameState.Events.Add((IEvent)(object)charSelect);
-			Message msgToSend = new Message(GameState, MessageType.CharacterSelection);
+			Message msgToSend = new Message(GameState, MessageType.SelectCharacter);
 			// Sent to every player including this one, so the local pick comes back through the
 			// event queue and sets SelectedCharacter there.
 			ServerConnection.MultiCastDataRequest(Persistence.CurrentGameDetails.game_id, GetPlayersIds, msgToSend);
@@ -536,7 +536,7 @@ namespace com.garrarel.coltexpress
 			}
 			Debug.Log(lNextPlayersField);
 
-			if (message.MessageType == MessageType.GameStarted)
+			if (message.MessageType == MessageType.GameInitialized)
 			{
 				// Online: Dirty hack to try and make the game more robust against players dropping during Char selection
 				if(GameIsInitialized)       { return; }

@@ -177,7 +177,7 @@ namespace com.garrarel.coltexpress
                 PrepareNextPlayer();
             }
         }
-        private void  ServerConnection_GameStatusReportEvent (com.daysofwonder.async.StatusReport statusReport)
+        private void  ServerConnection_GameStatusReportEvent (com.zenmerix.async.StatusReport statusReport)
         {
             Debug.Log("Step::ServerConnection_GameStatusReportEvent() GameID:" + statusReport.game_id);
             string debugString = "Step::ServerConnection_GameStatusReportEvent() statusReport.next_player_ids = ";

@@ -497,13 +497,13 @@ namespace com.garrarel.coltexpress
 			return ScreenManager.Instance.ChangeScreen(EScreenMap.Value[aScreen].m_Screen, aScreenInfos, aCallback);
 		}
 
-		public Coroutine<UIScreen> ShowAndGetScreen(EScreen aScreen)
+		public BelmeZa.Coroutine<UIScreen> ShowAndGetScreen(EScreen aScreen)
 		{
 			AddScreen(aScreen);
 			return ScreenManager.Instance.ShowAndGetScreen(EScreenMap.Value[aScreen].m_Screen);
 		}
 
-		public Coroutine<UIScreen> ShowAndGetScreen(EScreen aScreen, object aInitInfos)
+		public BelmeZa.Coroutine<UIScreen> ShowAndGetScreen(EScreen aScreen, object aInitInfos)
 		{
 			AddScreen(aScreen);
 			return ScreenManager.Instance.ShowAndGetScreen(EScreenMap.Value[aScreen].m_Screen, aInitInfos);
@@ -1125,7 +1125,7 @@ namespace com.garrarel.coltexpress
 		/// Waits two frames around each step so that destroyed objects are actually released before
 		/// unloading and before the GC runs. The callback runs last.
 		/// </summary>
-		public IEnumerator WaitForUnloadAsset(Action aCallback)
+		public IEnumerator WaitForUnloadAsset(Action aCallback = null)
 		{
             WaitForEndOfFrame vEndOfFrame = new WaitForEndOfFrame();
 

@@ -107,8 +107,8 @@ namespace com.garrarel.coltexpress
 			Variant = new List<EGameVariantType>();
 			Options = new List<EGameOption>();
 			UnlockWagonInGame = new List<EUnlockableWagonType>();
-			DowPlayers = new Dictionary<ECharacter, Player>(Enum.GetValues(typeof(ECharacter)).Length);
-			DowPlayersById = new Dictionary<int, Player>();
+			DowPlayers = new Dictionary<ECharacter, com.zenmerix.Player>(Enum.GetValues(typeof(ECharacter)).Length);
+			DowPlayersById = new Dictionary<int, com.zenmerix.Player>();
 			GameMode = EGameMode.None;
 			IsOnline = false;
 			StoryTemplate = null;
@@ -119,7 +119,7 @@ namespace com.garrarel.coltexpress
 			RankCategory = 0;
 		}
 
-		public Player GetPlayerByWWWID(int wwwId)
+		public com.zenmerix.Player GetPlayerByWWWID(int wwwId)
 		{
 			foreach (var player in DowPlayers.Values)
 			{
@@ -396,7 +396,7 @@ namespace com.garrarel.coltexpress
 			Variant.Clear();
 			Options.Clear();
 			UnlockWagonInGame.Clear();
-			DowPlayers = new Dictionary<ECharacter, Player>(Enum.GetValues(typeof(ECharacter)).Length);
+			DowPlayers = new Dictionary<ECharacter, com.zenmerix.Player>(Enum.GetValues(typeof(ECharacter)).Length);
 			DowPlayersById.Clear();
 			GameMode = EGameMode.None;
 			StoryTemplate = null;

@@ -1,4 +1,4 @@
-using com.daysofwonder.@async;
+using com.zenmerix.@async;
 
 using System;
 using System.Collections.Generic;

@@ -94,7 +94,7 @@ namespace com.garrarel.coltexpress
 
             aCharacterToSpawn.AnimationSystem.PlayAnimation(EAnimation.HorseIdle);
 
-            MonoSingleton<SoundManager>.Instance.PlaySound("AMB_Environment_Horse", aContext: horse.gameObject);
+            MonoSingleton<SoundManager>.Instance.PlaySound("AMB_Environment_Horse", aGameObjectToAttachSound: horse.gameObject);
 
             int zAxisSpotIndex = GetAvailableZAxisSpot();
             HorseZAxisSpots[zAxisSpotIndex] = horse;
@@ -118,7 +118,7 @@ namespace com.garrarel.coltexpress
                 aCharacterToSpawn.transform.SetParent(targetWagon.transform, true);
                 aCharacterToSpawn.transform.localScale = Vector3.one;
 
-                aCharacterToSpawn.AnimationSystem.PlayAnimation(EAnimation.HorseEnd, callback: delegate
+                aCharacterToSpawn.AnimationSystem.PlayAnimation(EAnimation.HorseEnd, aCallback: delegate
                     {
                         aCharacterToSpawn.AnimationSystem.PlayAnimation(EAnimation.Idle);
                     });

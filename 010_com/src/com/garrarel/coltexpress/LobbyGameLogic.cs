@@ -1,7 +1,7 @@
 using System;
 using RentaBex.PlayReal.Plugin.Network;
-using com.daysofwonder;
-using com.daysofwonder.@async;
+using com.zenmerix;
+using com.zenmerix.@async;
 using System.Collections.Generic;
 using RentaBex.PlayReal.Plugin.Manager.Persistence;
 using RentaBex.Common.Plugin.Utils.Extensions;
@@ -21,15 +21,15 @@ namespace com.garrarel.coltexpress
 
         public event System.Action<System.Collections.Generic.List<StatusReport>> LobbyResumeGameListEvent;
 
-        public event System.Action<Player, IGameDetails> InvitationArrivedEvent;
+        public event System.Action<com.zenmerix.Player, IGameDetails> InvitationArrivedEvent;
 
-        public event System.Action<Player> InvitationAcceptedEvent;
+        public event System.Action<com.zenmerix.Player> InvitationAcceptedEvent;
 
-        public event System.Action<Player> InvitationRejectedEvent;
+        public event System.Action<com.zenmerix.Player> InvitationRejectedEvent;
 
         public event System.Action<LobbyNewPlayerRequest> LobbyNewPlayerEvent;
 
-        public event System.Action<Player> LobbyPlayerLeftGameEvent;
+        public event System.Action<com.zenmerix.Player> LobbyPlayerLeftGameEvent;
 
         public event System.Action<LobbyJoinDeniedRequest> LobbyJoinDeniedEvent;
 
@@ -227,7 +227,7 @@ namespace com.garrarel.coltexpress
             Persistence.InvitationAcceptedByPlayers = new System.Collections.Generic.List<int>();
             Persistence.GameType = RentaBex.PlayReal.Plugin.Domain.GameConfiguration.GameType.Distant;
 
-            Player invitedPlayer = gameCreatedRequest.details.players.Find(p => p.id == gameCreatedRequest.invited_by);
+            com.zenmerix.Player invitedPlayer = gameCreatedRequest.details.players.Find(p => p.id == gameCreatedRequest.invited_by);
             if (invitedPlayer != null)
             {
                 Persistence.InvitationAcceptedByPlayers.Add(invitedPlayer.w_w_w_id);
@@ -236,7 +236,7 @@ namespace com.garrarel.coltexpress
                 if (invitedPlayer.w_w_w_id != Persistence.ConnectedPlayer.w_w_w_id && InvitationArrivedEvent != null)
                 {
                     // Handed to EventManager's queue instead of being invoked here.
-                    RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<Player, IGameDetails>(InvitationArrivedEvent, invitedPlayer, gameCreatedRequest.details);
+                    RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<com.zenmerix.Player, IGameDetails>(InvitationArrivedEvent, invitedPlayer, gameCreatedRequest.details);
                 }
             }
         }
@@ -275,14 +275,14 @@ namespace com.garrarel.coltexpress
                 // Only the last pending invitation is raised. Earlier ones stay only in
                 // m_AllGameStatusReport.
                 StatusReport lastWaitingInvitation = multiplayerGamesInvited.Last();
-                Player invitedPlayer = lastWaitingInvitation.players.Find(p => p.id == lastWaitingInvitation.invitation.invited_by);
+                com.zenmerix.Player invitedPlayer = lastWaitingInvitation.players.Find(p => p.id == lastWaitingInvitation.invitation.invited_by);
                 Persistence.CurrentGameDetails = lastWaitingInvitation;
                 // Rebuilds the accepted list from the server's confirmations, mapping in-game ids
                 // to w_w_w_id. Confirmations [1, 3], with id 1 → 500 and id 3 → 777, give [500,
                 // 777].
                 Persistence.InvitationAcceptedByPlayers = lastWaitingInvitation.players.FindAll(p => lastWaitingInvitation.invitation.confirmation.Exists(c => c.player_id == p.id)).ConvertAll(p => p.w_w_w_id);
                 Persistence.GameType = RentaBex.PlayReal.Plugin.Domain.GameConfiguration.GameType.Distant;
-                RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<Player, IGameDetails>(InvitationArrivedEvent, invitedPlayer, Persistence.CurrentGameDetails);
+                RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<com.zenmerix.Player, IGameDetails>(InvitationArrivedEvent, invitedPlayer, Persistence.CurrentGameDetails);
             }
         }
 
@@ -321,14 +321,14 @@ namespace com.garrarel.coltexpress
                     Persistence.InvitationAcceptedByPlayers.Add(invitationAnsweredRequest.invitee.w_w_w_id);
                     if (InvitationAcceptedEvent != null)
                     {
-                        RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<Player>(InvitationAcceptedEvent, invitationAnsweredRequest.invitee);
+                        RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<com.zenmerix.Player>(InvitationAcceptedEvent, invitationAnsweredRequest.invitee);
                     }
                 }
                 else
                 {
                     if (InvitationRejectedEvent != null)
                     {
-                        RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<Player>(InvitationRejectedEvent, invitationAnsweredRequest.invitee);
+                        RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<com.zenmerix.Player>(InvitationRejectedEvent, invitationAnsweredRequest.invitee);
                     }
                 }
             }
@@ -351,7 +351,7 @@ namespace com.garrarel.coltexpress
             // Departures are forwarded only for the current game.
             if (LobbyPlayerLeftGameEvent != null && Persistence.CurrentGameDetails != null && lobbyPlayerLeftGameRequest.game.game_id == Persistence.CurrentGameDetails.game_id)
             {
-                RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<Player>(LobbyPlayerLeftGameEvent, lobbyPlayerLeftGameRequest.leaving_player);
+                RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<com.zenmerix.Player>(LobbyPlayerLeftGameEvent, lobbyPlayerLeftGameRequest.leaving_player);
             }
         }
 

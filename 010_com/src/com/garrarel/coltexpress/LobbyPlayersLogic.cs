@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using com.daysofwonder.async;
+using com.zenmerix.async;
 using BelmeZa;
-using com.daysofwonder;
+using com.zenmerix;
 using UnityEngine;
 using RentaBex.PlayReal.Plugin.Logic;
 using RentaBex.PlayReal.Plugin.Network;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using com.daysofwonder;
+using com.zenmerix;
 using BelmeZa;
 using TMPro;
 using UnityEngine;
@@ -54,7 +54,7 @@ namespace com.garrarel.coltexpress
 			}
 		}
 		
-		public LobbyProfileData(Player aPlayerInfo)
+		public LobbyProfileData(com.zenmerix.Player aPlayerInfo)
 		{
 			Player_WWW_ID = aPlayerInfo.w_w_w_id;
 			PlayerName = aPlayerInfo.name;
@@ -117,10 +117,10 @@ namespace com.garrarel.coltexpress
 	/// </summary>
 	public class LobbyProfile : MonoBehaviour, ICDReportListener
 	{
-		public event System.Action< com.daysofwonder.IPlayer > AddToFavoriteListEvent;
-		public event System.Action< com.daysofwonder.IPlayer > AddToIgnoreListEvent;
-		public event System.Action< com.daysofwonder.IPlayer > RemoveFromFavoriteListEvent;
-		public event System.Action< com.daysofwonder.IPlayer > RemoveFromIgnoreListEvent;
+		public event System.Action< com.zenmerix.IPlayer > AddToFavoriteListEvent;
+		public event System.Action< com.zenmerix.IPlayer > AddToIgnoreListEvent;
+		public event System.Action< com.zenmerix.IPlayer > RemoveFromFavoriteListEvent;
+		public event System.Action< com.zenmerix.IPlayer > RemoveFromIgnoreListEvent;
 
 		#region Variables
 		
@@ -187,7 +187,7 @@ namespace com.garrarel.coltexpress
 					}
 					break;
 				case CDDispatchId.PLAYER_INFO_UPDATE:
-					IPlayer tDoWPlayer = (Player)aDispatch.m_Params[0];
+					IPlayer tDoWPlayer = (com.zenmerix.Player)aDispatch.m_Params[0];
 					if( m_PlayerID == tDoWPlayer.w_w_w_id )
 					{
 						SetPlayerInfo( MonoSingleton<DoWOnlineManager>.Instance.Lobby.Profiles[ m_PlayerID ] );
@@ -348,7 +348,7 @@ namespace com.garrarel.coltexpress
 		
 		private void AddToFavorite(bool aAddToList)
 		{
-			IPlayer tTempPlayer = new Player();
+			IPlayer tTempPlayer = new com.zenmerix.Player();
 			tTempPlayer.w_w_w_id = m_PlayerID;
 			tTempPlayer.name = m_PlayerName.text;
 
@@ -374,7 +374,7 @@ namespace com.garrarel.coltexpress
 		
 		private void AddToIgnoreList(bool aAddToList)
 		{
-			IPlayer tTempPlayer = new Player();
+			IPlayer tTempPlayer = new com.zenmerix.Player();
 			tTempPlayer.w_w_w_id = m_PlayerID;
 			tTempPlayer.name = m_PlayerName.text;
 

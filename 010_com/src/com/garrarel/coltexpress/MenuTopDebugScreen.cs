@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using com.zenmerix;
+using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Utilities;
 using RentaBex.PlayReal.Plugin.Network;
 using BelmeZa;
@@ -80,7 +81,7 @@ namespace com.garrarel.coltexpress
                                                   ,gameDetail.configuration.min_players
                                                   ,gameDetail.configuration.max_players);
                 
-                foreach(Player player in gameDetail.players)
+                foreach(com.zenmerix.Player player in gameDetail.players)
                 {
                     this.m_Games.text += string.Format("\t\t{0} ({1}): {2}\n"
                                                       ,player.name

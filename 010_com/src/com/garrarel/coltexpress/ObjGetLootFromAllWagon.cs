@@ -26,7 +26,7 @@ namespace com.garrarel.coltexpress
 
         protected override EObjectiveStatus EvaluateForCompletion()
         {
-            return AreAllLootsGained() ? EObjectiveStatus.Success : EObjectiveStatus.Fail;
+            return AreAllLootsGained() ? EObjectiveStatus.Success : EObjectiveStatus.Failed;
         }
 
         private bool AreAllLootsGained()
@@ -47,7 +47,7 @@ namespace com.garrarel.coltexpress
             // of the first round after that index.
             if (m_RoundIndex != -1 && m_RoundIndex < Game.Instance.Logic.CurrentRoundIndex)
             {
-                Status = AreAllLootsGained() ? EObjectiveStatus.Success : EObjectiveStatus.Fail;
+                Status = AreAllLootsGained() ? EObjectiveStatus.Success : EObjectiveStatus.Failed;
                 RaisedOnObjectiveCompleted();
             }
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using BelmeZa;
 using UnityEngine;
 using System.Collections;
-using TemplateManagerExtensions = GarraRel.BelmeZa.TemplateManagerExtensions;
 using DG.Tweening;
 using com.garrarel.coltexpress.templates;
 using com.garrarel.coltexpress.templates.Card;
@@ -306,7 +305,7 @@ namespace com.garrarel.coltexpress
             return Data.Loots.Find(x => x.LootType == type) != null;
         }
 
-        public void RemoveBullet(int nbBullets)
+        public void RemoveBullet(int nbBullets = 1)
         {
             Debug.Log("Player::RemoveBullet " + nbBullets);
             // There is no lower bound here; BulletsLeft can go negative if more are removed than

@@ -129,7 +129,7 @@ namespace com.garrarel.coltexpress
 				index = RandomUtils.NextInt(0, m_RoundPlayers_234.Count);
 			}
 
-			if (aAlreadyUsedRounds.Contains(m_RoundPlayers_234[index]) || m_RoundPlayers_234[index].gameVariantType != (int) EGameVariantType.Default)
+			if (aAlreadyUsedRounds.Contains(m_RoundPlayers_234[index]) || m_RoundPlayers_234[index].gameVariantType != (int) EGameVariantType.None)
 			{
 				return GetRandomRoundPlayer234(aAlreadyUsedRounds);
 			}
@@ -147,7 +147,7 @@ namespace com.garrarel.coltexpress
 				index = RandomUtils.NextInt(0, m_RoundPlayers_56.Count);
 			}
 
-			if (aAlreadyUsedRounds.Contains(m_RoundPlayers_56[index]) || m_RoundPlayers_56[index].gameVariantType != (int)EGameVariantType.Default)
+			if (aAlreadyUsedRounds.Contains(m_RoundPlayers_56[index]) || m_RoundPlayers_56[index].gameVariantType != (int)EGameVariantType.None)
 			{
 				return GetRandomRoundPlayer56(aAlreadyUsedRounds);
 			}

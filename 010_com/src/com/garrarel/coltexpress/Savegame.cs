@@ -166,7 +166,7 @@ namespace com.garrarel.coltexpress
             Set<T>(key, value, com.garrarel.coltexpress.SaveData.ESaveType.Local, m_settingData);
         }
 
-        public void SetGameData<T>(String key, T value, SaveData.ESaveType saveType) where T : IConvertible {
+        public void SetGameData<T>(String key, T value, SaveData.ESaveType saveType = com.garrarel.coltexpress.SaveData.ESaveType.Both) where T : IConvertible {
             m_hasGameDataChanged = true;
             Set<T>(key, value, saveType, m_gameData);
         }

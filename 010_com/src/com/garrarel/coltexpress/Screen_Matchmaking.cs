@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.daysofwonder;
-using com.daysofwonder.async;
+using com.zenmerix;
+using com.zenmerix.async;
 using BelmeZa;
 
 namespace com.garrarel.coltexpress
@@ -271,7 +271,7 @@ namespace com.garrarel.coltexpress
 			// players into higher slots.
 			ClearPlayers();
 
-			List<Player> tPlayerList = obj.details.players;
+			List<com.zenmerix.Player> tPlayerList = obj.details.players;
 
 			for (Int32 i = 0; i < tPlayerList.Count; ++i)
 			{
@@ -341,7 +341,7 @@ namespace com.garrarel.coltexpress
 			// Reset player names when game details received
 			UpdatePlayerList(DoWOnlineManager.Instance.Persistence.CurrentGameDetails.players, true);
 
-			Player tAnsweredPlayer = obj.invitee;
+			com.zenmerix.Player tAnsweredPlayer = obj.invitee;
 
 			// make green check appear on player who accepted invitation
 			m_Players[tAnsweredPlayer.w_w_w_id].Prefab = MatchMaking_Player_Item.PrefabType.PlayerNotYou_GreenCheck;
@@ -355,7 +355,7 @@ namespace com.garrarel.coltexpress
 
 			// AddPlayer skips ids already present, so repeated join events do not duplicate
 			// entries.
-			foreach (Player p in gameDetail.players)
+			foreach (com.zenmerix.Player p in gameDetail.players)
             {
 				AddPlayer(p, false);
 			}
@@ -393,14 +393,14 @@ namespace com.garrarel.coltexpress
                     // matching entry, nothing changes.
                     if (DoWOnlineManager.Instance.Persistence.CurrentGameDetails != null && DoWOnlineManager.Instance.Persistence.CurrentGameDetails.game_id == t.game_id)
                     {
-                        List<Player> tPlayers = t.players;
+                        List<com.zenmerix.Player> tPlayers = t.players;
                         UpdatePlayerList(tPlayers);
                     }
                 }
             }
         }
         
-        private void Lobby_OnPlayerExitWaitingGame(Player player)
+        private void Lobby_OnPlayerExitWaitingGame(com.zenmerix.Player player)
         {
 			Debug.Log("Screen_Matchmaking.Lobby_OnPlayerExitWaitingGame()");
 
@@ -522,12 +522,12 @@ namespace com.garrarel.coltexpress
         #endregion
 
         #region FUNCTIONS
-        private void UpdatePlayerList(List<Player> players)
+        private void UpdatePlayerList(List<com.zenmerix.Player> players)
 		{
 			UpdatePlayerList(players, false);
 		}
 
-        private void UpdatePlayerList(List<Player> players, Boolean aJoining)
+        private void UpdatePlayerList(List<com.zenmerix.Player> players, Boolean aJoining)
         {
 			Debug.Log("Screen_Matchmaking.UpdatePlayerList()");
 
@@ -554,7 +554,7 @@ namespace com.garrarel.coltexpress
 			m_Players.Clear();
 		}
 
-        private void AddPlayer(Player player, Boolean aJoining)
+        private void AddPlayer(com.zenmerix.Player player, Boolean aJoining)
         {
 			if (player == null)
 			{
@@ -595,7 +595,7 @@ namespace com.garrarel.coltexpress
 					{
 						// keep the invitation icon until he answers
 						m_Players[player.w_w_w_id].Prefab = aJoining ?
-                            MatchMaking_Player_Item.PrefabType.Public_Wait4Player : MatchMaking_Player_Item.PrefabType.PlayerNotYou_PendingGreenCheck;
+                            MatchMaking_Player_Item.PrefabType.Public_Wait4Player : MatchMaking_Player_Item.PrefabType.PlayerJoining;
 					}
 				}
 			}
@@ -640,7 +640,7 @@ namespace com.garrarel.coltexpress
             }
         }
 
-        private Int32 FindPlayerSlot(Player player)
+        private Int32 FindPlayerSlot(com.zenmerix.Player player)
         {
             Int32 tSlot = -1;
             for (int i = 0; i < PlayerSlot.Length; ++i)
@@ -664,7 +664,7 @@ namespace com.garrarel.coltexpress
 			Game.Instance.Setup.DowPlayersById.Clear();
 
 			DoWOnlineManager.Instance.Lobby.Gameplay.PlayersSeats.Clear();
-			List<Player> tPlayers = new List<Player>();
+			List<com.zenmerix.Player> tPlayers = new List<com.zenmerix.Player>();
 
 			foreach (KeyValuePair<Int32, MatchMaking_Player_Item> tItem in m_Players)
 			{
@@ -776,12 +776,12 @@ namespace com.garrarel.coltexpress
 		}
 
         //Called from UnityEditor
-        public void OnPlayerClick(Player player)
+        public void OnPlayerClick(com.zenmerix.Player player)
         {
             SetPlayerDetails(player);
         }
 
-        private void SetPlayerDetails(Player player)
+        private void SetPlayerDetails(com.zenmerix.Player player)
         {
 			m_CurrentPlayerId = player.w_w_w_id;
 			PlayerDetails.SetPlayer(player);

@@ -97,7 +97,7 @@ namespace com.garrarel.coltexpress
             // A story that is not the tutorial returns to the story screen, while the tutorial and
             // other modes return to the main menu.
             if ( Game.Instance.Setup.GameMode == EGameMode.Story 
-                && Game.Instance.Setup.StoryTemplate.storyType != EStoryType.tutorial )
+                && Game.Instance.Setup.StoryTemplate.storyType != (int)EStoryType.Tutorial )
             {
                 Game.Instance.QuitGame( EEndGameReason.QuitPauseScreen, EScreen.StoryScreen );
             }

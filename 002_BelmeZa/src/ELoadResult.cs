@@ -1,0 +1,10 @@
+namespace BelmeZa
+{
+    public enum ELoadResult
+    {
+        Success,
+        FileNotFound,
+        NotRegistered,
+        Error
+    }
+}

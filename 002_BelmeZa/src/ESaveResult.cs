@@ -1,0 +1,9 @@
+namespace BelmeZa
+{
+    public enum ESaveResult
+    {
+        Success,
+        NotRegistered,
+        Error
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelmeZa
+{
+    public interface IDestroyable
+    {
+        void Destroy();
+    }
+}

@@ -1,0 +1,11 @@
+public enum AmplitudeEvent
+{
+	ScreenDisplay,
+	MatchStart,
+	MatchStop,
+	Milestone,
+	AchievementDone,
+	FriendManagement,
+	SettingChange,
+	Tutorial
+}

@@ -1,0 +1,96 @@
+using System;
+using BelmeZa;
+using com.garrarel.coltexpress;
+using com.zenmerix.@async;
+using RentaBex.Common.Plugin.Manager.Event;
+using RentaBex.PlayReal.Plugin.Manager.Persistence;
+using RentaBex.PlayReal.Plugin.Network;
+using UnityEngine;
+
+/// <summary>
+/// Owner of the online side: the server connection, what is kept of the session, the login
+/// logic and, once logged in, the lobby. It also runs the queued online notifications each
+/// frame, so their listeners run on the main loop.
+/// </summary>
+public class DoWOnlineManager : MonoSingleton<DoWOnlineManager>
+{
+	public event Action DisconnectedFromServerEvent;
+
+	public string ServerHost = "127.0.0.1";
+	public int ServerPort = 4000;
+	public int RankedGamesRequired = 10;
+
+	public ServerConnection ServerConnection { get; private set; }
+	public Persistence Persistence { get; private set; }
+	public MainMenuLogic Menu { get; private set; }
+	public Lobby Lobby { get; private set; }
+
+	public bool IsConnectedToServer
+	{
+		get { return ServerConnection != null && ServerConnection.ConnectionState >= ConnectionState.Connected; }
+	}
+
+	public bool PlayerIsConnected
+	{
+		get { return Menu != null && Menu.IsAuthenticated && Persistence.ConnectedPlayer != null; }
+	}
+
+	public bool PlayerHasEnoughRankedGame
+	{
+		get { return Persistence.ConnectedPlayer != null && Persistence.ConnectedPlayer.nb_games >= RankedGamesRequired; }
+	}
+
+	protected override void Init()
+	{
+		DontDestroyOnLoad(gameObject);
+		Persistence = new Persistence();
+		ServerConnection = new ServerConnection(ServerHost, ServerPort);
+		Menu = new MainMenuLogic(ServerConnection, Persistence);
+		Lobby = new Lobby(ServerConnection, Persistence);
+		Menu.Init();
+		Menu.AuthenticatedEvent += Menu_AuthenticatedEvent;
+		Menu.DisconnectedFromServerEvent += Menu_DisconnectedFromServerEvent;
+		MonoSingleton<CDCore>.Instance.SetCommandHandler(CDDispatchId.GET_AVATAR, OnGetAvatarCommand);
+	}
+
+	private void Update()
+	{
+		EventManager.Instance.ProcessEvents();
+	}
+
+	/// <summary>
+	/// Answers with a GET_AVATAR report: whether an avatar came, the player's id and the texture.
+	/// </summary>
+	public void FetchPlayerAvatar(com.zenmerix.Player aPlayer)
+	{
+		if (aPlayer.avatar == null || string.IsNullOrEmpty(aPlayer.avatar.image))
+		{
+			MonoSingleton<CDCore>.Instance.BroadcastReport(CDDispatchId.GET_AVATAR, false, aPlayer.w_w_w_id, null);
+			return;
+		}
+		throw new NotImplementedException();
+	}
+
+	public void ShowReconnectionPopup(Action aOnClosed)
+	{
+		throw new NotImplementedException();
+	}
+
+	private void OnGetAvatarCommand(CDDispatch aDispatch)
+	{
+		FetchPlayerAvatar((com.zenmerix.Player)aDispatch.m_Params[0]);
+	}
+
+	private void Menu_AuthenticatedEvent(AsyncConnectedRequest aRequest)
+	{
+		Lobby.Init();
+	}
+
+	private void Menu_DisconnectedFromServerEvent()
+	{
+		if (DisconnectedFromServerEvent != null)
+		{
+			DisconnectedFromServerEvent();
+		}
+	}
+}

@@ -1,0 +1,5 @@
+public enum EAnimationMeshType
+{
+	Idle = 0,
+	RoofIdle
+}

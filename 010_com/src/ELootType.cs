@@ -1,0 +1,13 @@
+public enum ELootType
+{
+	None = 0,
+	Pouch,
+	Gem,
+	Briefcase,
+	Amulet,
+	Dynamite,
+	VolleyGun,
+	Whiskey,
+	OldWhiskey,
+	DocStoryBriefcase
+}

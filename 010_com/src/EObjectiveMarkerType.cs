@@ -1,0 +1,5 @@
+public enum EObjectiveMarkerType
+{
+	None = 0,
+	VolleyGun
+}

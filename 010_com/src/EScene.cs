@@ -1,0 +1,6 @@
+public enum EScene
+{
+	EmptyScene = 0,
+	EmptySceneMenu,
+	Gameplay
+}

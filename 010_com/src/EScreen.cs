@@ -1,0 +1,42 @@
+/// <summary>
+/// Values are passed around as ints (RegisterPopup opens the legal screen with 29 as its previous screen), so each keeps an explicit number.
+/// </summary>
+public enum EScreen
+{
+	None = 0,
+	SplashScreen = 1,
+	MainMenuScreen = 2,
+	MenuTopScreen = 3,
+	MenuTopDebugScreen = 4,
+	StoryScreen = 5,
+	ClassicModeScreen = 6,
+	CustomGameScreen = 7,
+	CharacterSelectionScreen = 8,
+	GameLoadingScreen = 9,
+	GameHudScreen = 10,
+	GameplayExtraElements = 11,
+	RoundScreen = 12,
+	PauseMenuScreen = 13,
+	ResultScreen = 14,
+	ResultScreenStory = 15,
+	TutorialScreen = 16,
+	TooltipPopup = 17,
+	OptionScreen = 18,
+	SettingScreen = 19,
+	RulesScreen = 20,
+	LegalScreen = 21,
+	ProfileScreen = 22,
+	AchievementScreen = 23,
+	LeaderboardScreen = 24,
+	LobbyScreen = 25,
+	MatchMakingScreen = 26,
+	ServerBrowser = 27,
+	LoginPopup = 28,
+	RegisterPopup = 29,
+	InviteScreen = 30,
+	InvitationPopup = 31,
+	GenericPopupScreen = 32,
+	ErrorPopupScreen = 33,
+	DefaultTransition = 34,
+	Background = 35
+}

@@ -1,0 +1,12 @@
+public enum ETemplateErrorCode
+{
+	Success,
+	CensusFileNotLoaded,
+	CensusInformationNotFetched,
+	TemplateFilesLoadedFaked,
+	TemplateFilesLoadingFailed,
+	UpdateStarted,
+	NoUpdateRequire,
+	UpdateComplete,
+	UpdateFailed
+}

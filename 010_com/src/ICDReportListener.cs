@@ -1,0 +1,4 @@
+public interface ICDReportListener
+{
+	void OnReport(CDDispatch aDispatch);
+}

@@ -1,0 +1,8 @@
+namespace RentaBex.CrossPromo.Plugin.Domain
+{
+    public enum ProductStatus
+    {
+        Published,
+        ComingSoon
+    }
+}

@@ -1,0 +1,9 @@
+namespace RentaBex.PlayReal.Plugin.Domain.GameConfiguration
+{
+	public enum GameType
+	{
+		None,
+		Distant,
+		Demo
+	}
+}

@@ -1,0 +1,8 @@
+namespace RentaBex.PlayReal.Plugin.Domain.GameState
+{
+	public interface IEvent
+	{
+		int PlayerLocalID { get; set; }
+		long Time { get; set; }
+	}
+}

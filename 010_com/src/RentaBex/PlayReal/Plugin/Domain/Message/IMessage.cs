@@ -1,0 +1,6 @@
+namespace RentaBex.PlayReal.Plugin.Domain.Message
+{
+	public interface IMessage
+	{
+	}
+}

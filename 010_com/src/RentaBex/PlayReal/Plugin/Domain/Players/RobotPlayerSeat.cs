@@ -1,0 +1,25 @@
+using System;
+using ProtoBuf;
+
+namespace RentaBex.PlayReal.Plugin.Domain.Players
+{
+	[Serializable]
+	[ProtoContract]
+	public class RobotPlayerSeat : IPlayerSeat
+	{
+		[ProtoMember(1)]
+		public int LocalId { get; set; }
+		[ProtoMember(2)]
+		public string Name { get; set; }
+
+		public RobotPlayerSeat()
+		{
+		}
+
+		public RobotPlayerSeat(int aLocalId, string aName)
+		{
+			LocalId = aLocalId;
+			Name = aName;
+		}
+	}
+}

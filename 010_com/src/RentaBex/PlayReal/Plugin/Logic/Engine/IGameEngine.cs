@@ -1,0 +1,6 @@
+namespace RentaBex.PlayReal.Plugin.Logic.Engine
+{
+	public interface IGameEngine
+	{
+	}
+}

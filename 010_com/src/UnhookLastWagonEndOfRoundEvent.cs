@@ -1,0 +1,20 @@
+using System;
+using com.garrarel.coltexpress;
+
+public class UnhookLastWagonEndOfRoundEvent : GameAction
+{
+    protected override void SetUpAction()
+    {
+        RaiseSetupComplete();
+    }
+
+    public override void ExecuteAction()
+    {
+        throw new NotImplementedException();
+    }
+
+    public override string GetActionLogInfo()
+    {
+        return "UnhookLastWagonEndOfRoundEvent";
+    }
+}

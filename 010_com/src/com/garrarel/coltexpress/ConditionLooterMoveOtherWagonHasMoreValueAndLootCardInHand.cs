@@ -1,0 +1,20 @@
+using BelmeZa;
+
+namespace com.garrarel.coltexpress
+{
+	public class ConditionLooterMoveOtherWagonHasMoreValueAndLootCardInHand : ConditionMoveOtherWagonHasMoreValueAndLootCardInHand
+	{
+		public ConditionLooterMoveOtherWagonHasMoreValueAndLootCardInHand(int weight) : base(weight)
+		{
+		}
+
+		public override int Evaluate(AIGameState state, ECharacter executioner)
+		{
+			if (MonoSingleton<Game>.Instance.Logic.GetPlayerWithCharacter(executioner, false).GameStyle != EAIGameStyle.Looter)
+			{
+				return 0;
+			}
+			return base.Evaluate(state, executioner);
+		}
+	}
+}

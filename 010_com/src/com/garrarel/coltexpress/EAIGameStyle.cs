@@ -1,0 +1,8 @@
+namespace com.garrarel.coltexpress
+{
+	public enum EAIGameStyle
+	{
+		Brawler = 0,
+		Looter
+	}
+}

@@ -1,0 +1,8 @@
+namespace com.garrarel.coltexpress
+{
+	public enum EActionVariable
+	{
+		None = 0,
+		CameraWaitTime
+	}
+}

@@ -1,0 +1,9 @@
+namespace com.garrarel.coltexpress
+{
+	public enum ECameraDepthLayer
+	{
+		Close = 0,
+		Mid,
+		Far
+	}
+}

@@ -1,0 +1,9 @@
+namespace com.garrarel.coltexpress
+{
+	public enum EEndOfRoundType
+	{
+		None = 0,
+		DrawPile,
+		Flamethower
+	}
+}

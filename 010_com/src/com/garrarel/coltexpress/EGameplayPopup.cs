@@ -1,0 +1,7 @@
+namespace com.garrarel.coltexpress
+{
+	public enum EGameplayPopup
+	{
+		None = 0
+	}
+}

@@ -1,0 +1,10 @@
+namespace com.garrarel.coltexpress
+{
+	public enum EWagonDepthLayer
+	{
+		Back = 0,
+		Front,
+		Loot,
+		Hostage
+	}
+}

@@ -1,0 +1,20 @@
+using BelmeZa;
+
+namespace com.garrarel.coltexpress
+{
+	/// <summary>
+	/// The main menu: entry to story, classic and online play.
+	/// </summary>
+	public class MainMenuScreen : UIScreen
+	{
+		public void SetCamera(bool aEnabled)
+		{
+			if (m_ScreenCameras.Count > 0)
+			{
+				var cam = m_ScreenCameras[0];
+				if (cam != null)
+					cam.enabled = aEnabled;
+			}
+		}
+	}
+}

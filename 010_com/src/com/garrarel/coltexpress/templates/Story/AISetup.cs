@@ -1,0 +1,10 @@
+using System;
+
+namespace com.garrarel.coltexpress.templates.Story
+{
+	[Serializable]
+	public class AISetup
+	{
+		public int intelligenceLevel;
+	}
+}

@@ -1,0 +1,9 @@
+namespace com.garrarel.snowstorm.versioning
+{
+	public enum EServer
+	{
+		DEV,
+		QA,
+		DESIGN
+	}
+}

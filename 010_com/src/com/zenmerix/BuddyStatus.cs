@@ -1,0 +1,9 @@
+namespace com.zenmerix
+{
+	public enum BuddyStatus
+	{
+		None,
+		Friend,
+		Ignored
+	}
+}

@@ -1,0 +1,15 @@
+using ProtoBuf;
+
+namespace com.zenmerix
+{
+	[ProtoContract]
+	public class GameRankingInfo
+	{
+		public enum RankingUpdateCondition
+		{
+			Always,
+			GameCompleted,
+			Never
+		}
+	}
+}

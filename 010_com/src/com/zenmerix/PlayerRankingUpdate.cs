@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace com.zenmerix
+{
+	[ProtoContract]
+	public class PlayerRankingUpdate
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace com.zenmerix.@async
+{
+	[ProtoContract]
+	public class ClientChatBlockedRequest
+	{
+		[ProtoMember(1)]
+		public Player sender;
+	}
+}

@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace com.zenmerix.@async
+{
+	[ProtoContract]
+	public class GameAbortedRequest
+	{
+		[ProtoMember(1)]
+		public long game_id;
+	}
+}

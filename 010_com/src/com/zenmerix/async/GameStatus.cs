@@ -1,0 +1,11 @@
+namespace com.zenmerix.@async
+{
+	public enum GameStatus
+	{
+		WaitingForPlayers,
+		WaitingForAFriend,
+		Playing,
+		Over,
+		Aborted
+	}
+}

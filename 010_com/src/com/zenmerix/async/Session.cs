@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace com.zenmerix.@async
+{
+	[ProtoContract]
+	public class Session
+	{
+		[ProtoMember(1)]
+		public string id;
+	}
+}

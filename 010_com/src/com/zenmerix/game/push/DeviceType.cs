@@ -1,0 +1,10 @@
+namespace com.zenmerix.game.push
+{
+	public enum DeviceType
+	{
+		Unknown,
+		Ios,
+		Android,
+		Steam
+	}
+}

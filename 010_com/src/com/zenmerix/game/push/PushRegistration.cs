@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace com.zenmerix.game.push
+{
+	[ProtoContract]
+	public class PushRegistration
+	{
+	}
+}

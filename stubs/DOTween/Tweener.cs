@@ -1,0 +1,18 @@
+// Stand-in for DOTween's DG.Tweening.Tweener: a tween of one value; m_Setup reads the start value when the tween starts and returns how to apply a progress from 0 to 1.
+using System;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+	public class Tweener : Tween
+	{
+		internal readonly Func<Action<float>> m_Setup;
+
+		internal Tweener(Component aTarget, float aDuration, Func<Action<float>> aSetup)
+		{
+			m_Target = aTarget;
+			m_Duration = aDuration;
+			m_Setup = aSetup;
+		}
+	}
+}

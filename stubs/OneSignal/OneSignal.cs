@@ -1,0 +1,27 @@
+// Stand-in for the OneSignal push SDK (static OneSignal API): no push service here, so no notification ever opens.
+public static class OneSignal
+{
+	public delegate void NotificationOpened(OSNotificationOpenedResult aResult);
+
+	public class UnityBuilder
+	{
+		public string appID;
+		public string googleProjectNumber;
+		public NotificationOpened notificationOpenedDelegate;
+
+		public UnityBuilder HandleNotificationOpened(NotificationOpened aDelegate)
+		{
+			notificationOpenedDelegate = aDelegate;
+			return this;
+		}
+
+		public void EndInit()
+		{
+		}
+	}
+
+	public static UnityBuilder StartInit(string aAppID, string aGoogleProjectNumber = null)
+	{
+		return new UnityBuilder { appID = aAppID, googleProjectNumber = aGoogleProjectNumber };
+	}
+}

@@ -1,0 +1,66 @@
+// Stand-in for Unity's UnityEngine.UI.LayoutElement (engine not rebuilt): layout sizes set on a UI object (-1 = not set).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class LayoutElement : UIBehaviour, ILayoutElement
+	{
+		[SerializeField] private float m_MinWidth = -1f;
+		[SerializeField] private float m_MinHeight = -1f;
+		[SerializeField] private float m_PreferredWidth = -1f;
+		[SerializeField] private float m_PreferredHeight = -1f;
+		[SerializeField] private float m_FlexibleWidth = -1f;
+		[SerializeField] private float m_FlexibleHeight = -1f;
+		[SerializeField] private int m_LayoutPriority = 1;
+
+		public virtual float minWidth
+		{
+			get { return m_MinWidth; }
+			set { m_MinWidth = value; }
+		}
+
+		public virtual float minHeight
+		{
+			get { return m_MinHeight; }
+			set { m_MinHeight = value; }
+		}
+
+		public virtual float preferredWidth
+		{
+			get { return m_PreferredWidth; }
+			set { m_PreferredWidth = value; }
+		}
+
+		public virtual float preferredHeight
+		{
+			get { return m_PreferredHeight; }
+			set { m_PreferredHeight = value; }
+		}
+
+		public virtual float flexibleWidth
+		{
+			get { return m_FlexibleWidth; }
+			set { m_FlexibleWidth = value; }
+		}
+
+		public virtual float flexibleHeight
+		{
+			get { return m_FlexibleHeight; }
+			set { m_FlexibleHeight = value; }
+		}
+
+		public virtual int layoutPriority
+		{
+			get { return m_LayoutPriority; }
+			set { m_LayoutPriority = value; }
+		}
+
+		public virtual void CalculateLayoutInputHorizontal()
+		{
+		}
+
+		public virtual void CalculateLayoutInputVertical()
+		{
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for Unity's UnityEngine.Screen (engine not rebuilt): a fixed virtual screen.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; internal set; } = 1920;
+		public static int height { get; internal set; } = 1080;
+		public static float dpi { get; internal set; } = 160f;
+		public static Resolution currentResolution
+		{
+			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+		}
+
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+	}
+}

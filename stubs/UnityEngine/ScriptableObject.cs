@@ -1,0 +1,7 @@
+// Stand-in for Unity's UnityEngine.ScriptableObject (engine not rebuilt): a data asset object.
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+	}
+}
