@@ -4,7 +4,8 @@ namespace BelmeZa
 {
     /// <summary>
     /// One live component of type T. Instance looks for an existing one first (a subclass of T
-    /// counts), and otherwise creates one on a new GameObject, unless T is abstract.
+    /// counts), and otherwise creates one on a new GameObject that survives level changes, unless
+    /// T is abstract.
     /// </summary>
     public abstract class MonoSingleton<T> : UnityBehaviour where T : MonoBehaviour
     {
@@ -21,7 +22,9 @@ namespace BelmeZa
                     s_Instance = (T)FindObjectOfType(typeof(T));
                     if (s_Instance == null && !typeof(T).IsAbstract)
                     {
-                        s_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                        GameObject xOwner = new GameObject(typeof(T).Name);
+                        DontDestroyOnLoad(xOwner);
+                        s_Instance = xOwner.AddComponent<T>();
                     }
                     MonoSingleton<T> xSingleton = s_Instance as MonoSingleton<T>;
                     if (xSingleton != null)

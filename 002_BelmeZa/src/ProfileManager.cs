@@ -42,12 +42,16 @@ namespace BelmeZa
 
         public ESaveResult SaveDataToFile(string aNameFile)
         {
-            return m_SaveMethod.SaveDataToFile(SavePath, aNameFile, false);
+            ESaveResult xResult = m_SaveMethod.SaveDataToFile(SavePath, aNameFile, false);
+            UnityEngine.Debug.Log("ProfileManager: save " + aNameFile.TrimStart('/') + ": " + xResult);
+            return xResult;
         }
 
         public ELoadResult LoadDataFromFile(string aNameFile)
         {
-            return m_SaveMethod.LoadDataFromFile(SavePath, aNameFile, false);
+            ELoadResult xResult = m_SaveMethod.LoadDataFromFile(SavePath, aNameFile, false);
+            UnityEngine.Debug.Log("ProfileManager: load " + aNameFile.TrimStart('/') + ": " + xResult);
+            return xResult;
         }
     }
 }

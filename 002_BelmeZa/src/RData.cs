@@ -5,8 +5,9 @@ using UnityEngine;
 namespace BelmeZa
 {
     /// <summary>
-    /// A reference to an asset by its resource path (for a table entry, "table/key"), loaded on
-    /// first use of target. Two references to the same path are equal.
+    /// A reference to an asset by its resource path (for a table entry, "table/key") or by a guid
+    /// that RDatabaseManager turns into a path, loaded on first use of target. Two references to
+    /// the same asset are equal.
     /// </summary>
     [Serializable]
     public class RData
@@ -43,15 +44,24 @@ namespace BelmeZa
         /// </summary>
         public static bool IsNullOrEmpty(RData aData)
         {
-            return aData == null || string.IsNullOrEmpty(aData.m_Path) || aData.target == null;
+            return ReferenceEquals(aData, null) || string.IsNullOrEmpty(aData.m_Path) || aData.target == null;
+        }
+
+        /// <summary>
+        /// The resource path, also when the reference was made from a guid.
+        /// </summary>
+        public string Path
+        {
+            get { return RDatabaseManager.GetPath(m_Path); }
         }
 
         public string name
         {
             get
             {
-                int xSlash = m_Path.LastIndexOf('/');
-                return xSlash < 0 ? m_Path : m_Path.Substring(xSlash + 1);
+                string xPath = Path;
+                int xSlash = xPath.LastIndexOf('/');
+                return xSlash < 0 ? xPath : xPath.Substring(xSlash + 1);
             }
         }
 
@@ -61,7 +71,7 @@ namespace BelmeZa
             {
                 if (m_Target == null)
                 {
-                    m_Target = Resources.Load(m_Path, m_Type ?? typeof(UnityEngine.Object));
+                    m_Target = Resources.Load(Path, m_Type ?? typeof(UnityEngine.Object));
                 }
                 return m_Target;
             }
@@ -79,7 +89,7 @@ namespace BelmeZa
         {
             if (target == null)
             {
-                UnityEngine.Debug.LogWarning("RData: no asset at " + m_Path);
+                UnityEngine.Debug.LogWarning("RData: no asset at " + Path);
             }
             yield break;
         }
@@ -95,12 +105,23 @@ namespace BelmeZa
         public override bool Equals(object aOther)
         {
             RData xOther = aOther as RData;
-            return xOther != null && xOther.m_Path == m_Path;
+            return !ReferenceEquals(xOther, null) && xOther.Path == Path;
         }
 
         public override int GetHashCode()
         {
-            return m_Path == null ? 0 : m_Path.GetHashCode();
+            string xPath = Path;
+            return xPath == null ? 0 : xPath.GetHashCode();
+        }
+
+        public static bool operator ==(RData aLeft, RData aRight)
+        {
+            return ReferenceEquals(aLeft, aRight) || (!ReferenceEquals(aLeft, null) && aLeft.Equals(aRight));
+        }
+
+        public static bool operator !=(RData aLeft, RData aRight)
+        {
+            return !(aLeft == aRight);
         }
     }
 }

@@ -24,9 +24,13 @@ namespace BelmeZa
 
         private readonly Dictionary<string, RegistrationInfo> m_Registrations = new Dictionary<string, RegistrationInfo>();
 
+        /// <summary>
+        /// The file name may start with a separator ("/coltData"); it still names a file inside
+        /// aPath.
+        /// </summary>
         private static string GetFullPath(string aPath, string aNameFile)
         {
-            return Path.Combine(aPath, aNameFile);
+            return Path.Combine(aPath, aNameFile.TrimStart('/', '\\'));
         }
 
         /// <summary>

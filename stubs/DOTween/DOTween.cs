@@ -1,4 +1,4 @@
-// Stand-in for DOTween's DG.Tweening.DOTween: creates tweens and sequences and keeps the running ones.
+// Stand-in for DOTween's DG.Tweening.DOTween: creates tweens and sequences, keeps the running ones and plays them each frame on the virtual clock.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -12,9 +12,7 @@ namespace DG.Tweening
 
 		public static Sequence Sequence()
 		{
-			Sequence sequence = new Sequence();
-			s_Tweens.Add(sequence);
-			return sequence;
+			return Register(new Sequence());
 		}
 
 		public static Tweener To(DOSetter<float> aSetter, float aStartValue, float aEndValue, float aDuration)
@@ -24,9 +22,37 @@ namespace DG.Tweening
 
 		internal static Tweener Create(Component aTarget, float aDuration, Func<Action<float>> aSetup)
 		{
-			Tweener tweener = new Tweener(aTarget, aDuration, aSetup);
-			s_Tweens.Add(tweener);
-			return tweener;
+			return Register(new Tweener(aTarget, aDuration, aSetup));
+		}
+
+		private static T Register<T>(T aTween) where T : Tween
+		{
+			DOTweenComponent.Ensure();
+			s_Tweens.Add(aTween);
+			return aTween;
+		}
+
+		// A tween starts on the first update after its creation, so no callback runs inside the call that made it.
+		internal static void Update(float aDeltaTime)
+		{
+			foreach (Tween tween in s_Tweens.ToArray())
+			{
+				if (!tween.m_Active || !tween.m_Playing)
+				{
+					continue;
+				}
+				if (tween.IsTargetDestroyed)
+				{
+					Remove(tween);
+					continue;
+				}
+				tween.m_Elapsed += aDeltaTime;
+				tween.Goto(tween.m_Elapsed, true);
+				if (tween.m_Complete)
+				{
+					Remove(tween);
+				}
+			}
 		}
 
 		// Lists grow as needed here, so there is nothing to reserve.
@@ -46,17 +72,22 @@ namespace DG.Tweening
 
 		internal static int Kill(Predicate<Tween> aMatch, bool aComplete)
 		{
-			if (aComplete)
-			{
-				throw new NotImplementedException();
-			}
-			List<Tween> killed = s_Tweens.FindAll(aMatch);
+			List<Tween> killed = s_Tweens.FindAll(aTween => aTween.m_Active && aMatch(aTween));
 			foreach (Tween tween in killed)
 			{
-				tween.m_Active = false;
-				s_Tweens.Remove(tween);
+				if (aComplete && !tween.m_Complete && tween.m_Active)
+				{
+					tween.Goto(tween.m_Duration, false);
+				}
+				Remove(tween);
 			}
 			return killed.Count;
+		}
+
+		private static void Remove(Tween aTween)
+		{
+			aTween.m_Active = false;
+			s_Tweens.Remove(aTween);
 		}
 	}
 }

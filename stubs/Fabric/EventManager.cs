@@ -1,4 +1,4 @@
-// Stand-in for the Fabric audio middleware's Fabric.EventManager: posts events to the listening components (their status changes; no audio is played) and keeps parameters.
+// Stand-in for the Fabric audio middleware's Fabric.EventManager: logs each posted event and passes it to the listening components (their status changes; no audio is played); keeps parameters.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,6 +29,7 @@ namespace Fabric
 
 		public bool PostEvent(string aEventName, EventAction aAction, GameObject aParentGameObject)
 		{
+			Debug.Log("Fabric: PostEvent " + aEventName + " " + aAction);
 			bool handled = false;
 			foreach (EventListener listener in FindObjectsOfType<EventListener>())
 			{

@@ -15,5 +15,6 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
+		internal bool eligibleForClick { get; set; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.Selectable (engine not rebuilt): a UI control that can be interactable and selected.
+// Stand-in for Unity's UnityEngine.UI.Selectable (engine not rebuilt): a UI control that can be interactable (itself and every CanvasGroup above it) and selected.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -15,7 +15,19 @@ namespace UnityEngine.UI
 
 		public virtual bool IsInteractable()
 		{
-			return m_Interactable;
+			if (!m_Interactable)
+			{
+				return false;
+			}
+			for (Transform current = transform; current != null; current = current.parent)
+			{
+				CanvasGroup group = current.GetComponent<CanvasGroup>();
+				if (group != null && group.enabled && !group.interactable)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		public virtual void Select()

@@ -5,9 +5,16 @@ namespace UnityEngine
 {
 	public sealed class AnimationClip : Object
 	{
-		private readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+		[SerializeField]
+		private float m_Length;
+		[SerializeField]
+		private List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
-		public float length { get; set; }
+		public float length
+		{
+			get { return m_Length; }
+			set { m_Length = value; }
+		}
 
 		public AnimationEvent[] events
 		{
@@ -16,14 +23,28 @@ namespace UnityEngine
 			{
 				m_Events.Clear();
 				m_Events.AddRange(value);
-				m_Events.Sort((aLeft, aRight) => aLeft.time.CompareTo(aRight.time));
 			}
 		}
 
 		public void AddEvent(AnimationEvent aEvent)
 		{
 			m_Events.Add(aEvent);
-			m_Events.Sort((aLeft, aRight) => aLeft.time.CompareTo(aRight.time));
+		}
+
+		// Fires, in time order, the events of aEvents with aFrom < time <= aTo (aFrom < 0 on the first step, so events at 0 fire).
+		internal static void FireBetween(List<AnimationEvent> aEvents, float aFrom, float aTo, GameObject aTarget)
+		{
+			List<AnimationEvent> due = aEvents.FindAll(aEvent => aEvent.time > aFrom && aEvent.time <= aTo + 1e-5f);
+			due.Sort((aLeft, aRight) => aLeft.time.CompareTo(aRight.time));
+			foreach (AnimationEvent animationEvent in due)
+			{
+				animationEvent.Fire(aTarget);
+			}
+		}
+
+		internal List<AnimationEvent> EventList
+		{
+			get { return m_Events; }
 		}
 	}
 }

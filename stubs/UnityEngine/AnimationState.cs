@@ -12,6 +12,11 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 
+		public float length
+		{
+			get { return clip.length; }
+		}
+
 		public string name
 		{
 			get { return clip.name; }

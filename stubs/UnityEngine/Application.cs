@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application (engine not rebuilt): paths, platform, language, log event.
+// Stand-in for Unity's UnityEngine.Application (engine not rebuilt): paths (persistentDataPath settable, GAME_PERSISTENT_PATH), platform, language, log event, level loading.
 using System;
 using System.IO;
 
@@ -21,7 +21,12 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
 
-		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+
+		public static bool isPlaying
+		{
+			get { return true; }
+		}
 
 		public static string productName { get; internal set; } = "Game";
 
@@ -40,16 +45,38 @@ namespace UnityEngine
 			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
 		}
 
-		public static string persistentDataPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
+		private static string s_PersistentDataPath;
+
+		// Stand-in: settable; by default the GAME_PERSISTENT_PATH variable, else SaveData beside the program. The folder is made on use.
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = s_PersistentDataPath ?? Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
+				if (string.IsNullOrEmpty(path))
+				{
+					path = Path.Combine(AppContext.BaseDirectory, "SaveData");
+				}
+				Directory.CreateDirectory(path);
+				return path;
+			}
+			set { s_PersistentDataPath = value; }
+		}
 
 		public static void OpenURL(string aUrl)
 		{
-			Debug.Log("OpenURL: " + aUrl);
+			Debug.Log("Application.OpenURL: " + aUrl);
+		}
+
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			EngineLoop.SendToAll("OnApplicationQuit");
 		}
 
 		public static void LoadLevel(string aName)
 		{
-			throw new NotImplementedException();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(aName);
 		}
 	}
 }

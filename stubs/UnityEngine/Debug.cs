@@ -36,5 +36,12 @@ namespace UnityEngine
 		{
 			Write(LogType.Error, aMessage);
 		}
+
+		public static void LogException(Exception aException)
+		{
+			string text = aException.GetType().Name + ": " + aException.Message;
+			Console.WriteLine(text + Environment.NewLine + aException.StackTrace);
+			Application.RaiseLogMessageReceived(text, aException.StackTrace ?? string.Empty, LogType.Exception);
+		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.GameObject (engine not rebuilt): a list of components, an active flag, tag and layer.
+// Stand-in for Unity's UnityEngine.GameObject (engine not rebuilt): a list of components, an active flag (with OnEnable/OnDisable), tag, layer and messages.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,15 +7,20 @@ namespace UnityEngine
 {
 	public sealed class GameObject : Object
 	{
+		// The live objects (not prefab assets), in creation order.
 		internal static readonly List<GameObject> s_All = new List<GameObject>();
 		internal readonly List<Component> m_Components = new List<Component>();
-		private bool m_ActiveSelf = true;
+		internal bool m_ActiveSelf = true;
+		// A prefab loaded from Resources (or a copy being built): no lifecycle, not found, not updated.
+		internal bool m_IsAsset;
+		internal bool m_DontDestroyOnLoad;
 
 		public GameObject(string aName, params Type[] aComponents)
 		{
 			name = aName;
 			bool isRect = Array.Exists(aComponents, aType => typeof(RectTransform).IsAssignableFrom(aType));
 			AddComponentInternal(isRect ? new RectTransform() : new Transform());
+			s_All.Add(this);
 			foreach (Type type in aComponents)
 			{
 				if (!typeof(Transform).IsAssignableFrom(type))
@@ -23,7 +28,13 @@ namespace UnityEngine
 					AddComponent(type);
 				}
 			}
-			s_All.Add(this);
+		}
+
+		internal GameObject(string aName, bool aRect)
+		{
+			name = aName;
+			m_IsAsset = true;
+			AddComponentInternal(aRect ? new RectTransform() : new Transform());
 		}
 
 		public Transform transform
@@ -56,7 +67,13 @@ namespace UnityEngine
 
 		public void SetActive(bool aValue)
 		{
+			if (m_ActiveSelf == aValue)
+			{
+				return;
+			}
+			bool wasActive = activeInHierarchy;
 			m_ActiveSelf = aValue;
+			EngineLoop.OnActiveChanged(this, wasActive);
 		}
 
 		public bool CompareTag(string aTag)
@@ -64,26 +81,63 @@ namespace UnityEngine
 			return tag == aTag;
 		}
 
-		internal override void DestroySelf()
+		// All the objects of this hierarchy, parent before children.
+		internal List<GameObject> Hierarchy()
 		{
-			base.DestroySelf();
-			s_All.Remove(this);
-			foreach (Component component in m_Components.ToArray())
+			List<GameObject> result = new List<GameObject> { this };
+			for (int i = 0; i < result.Count; i++)
 			{
-				component.m_Destroyed = true;
+				foreach (Transform child in result[i].transform.m_Children)
+				{
+					result.Add(child.gameObject);
+				}
 			}
-			foreach (Transform child in transform.m_Children.ToArray())
+			return result;
+		}
+
+		internal override void DestroyNow()
+		{
+			if (m_Destroyed)
 			{
-				child.gameObject.DestroySelf();
+				return;
 			}
-			transform.SetParent(null);
+			List<GameObject> hierarchy = Hierarchy();
+			if (!m_IsAsset)
+			{
+				foreach (GameObject gameObject in hierarchy)
+				{
+					if (gameObject.activeInHierarchy)
+					{
+						foreach (Component component in gameObject.m_Components.ToArray())
+						{
+							EngineLoop.Disable(component as MonoBehaviour);
+						}
+					}
+				}
+				foreach (GameObject gameObject in hierarchy)
+				{
+					foreach (Component component in gameObject.m_Components.ToArray())
+					{
+						EngineLoop.CallDestroy(component as MonoBehaviour);
+					}
+				}
+			}
+			foreach (GameObject gameObject in hierarchy)
+			{
+				gameObject.m_Destroyed = true;
+				foreach (Component component in gameObject.m_Components)
+				{
+					component.m_Destroyed = true;
+				}
+				s_All.Remove(gameObject);
+			}
+			transform.SetParent(null, false);
 		}
 
 		#region Components
 		internal void AddComponentInternal(Component aComponent)
 		{
 			aComponent.m_GameObject = this;
-			aComponent.name = name;
 			m_Components.Add(aComponent);
 		}
 
@@ -91,6 +145,14 @@ namespace UnityEngine
 		{
 			Component component = (Component)Activator.CreateInstance(aType, true);
 			AddComponentInternal(component);
+			if (!m_IsAsset)
+			{
+				EngineLoop.Register(component as MonoBehaviour);
+				if (activeInHierarchy)
+				{
+					EngineLoop.Enable(component as MonoBehaviour);
+				}
+			}
 			return component;
 		}
 
@@ -101,7 +163,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type aType)
 		{
-			return m_Components.Find(aComponent => aType.IsInstanceOfType(aComponent));
+			return m_Components.Find(aComponent => aType.IsInstanceOfType(aComponent) && !aComponent.m_Destroyed);
 		}
 
 		public T GetComponent<T>()
@@ -114,7 +176,7 @@ namespace UnityEngine
 			List<T> results = new List<T>();
 			foreach (Component component in m_Components)
 			{
-				if (component is T typed)
+				if (component is T typed && !component.m_Destroyed)
 				{
 					results.Add(typed);
 				}
@@ -176,36 +238,52 @@ namespace UnityEngine
 		#endregion
 
 		#region Messages
-		internal void SendMessage(string aMethodName, object aValue, bool aRequireReceiver)
+		public void SendMessage(string aMethodName)
+		{
+			SendMessage(aMethodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string aMethodName, object aValue)
+		{
+			SendMessage(aMethodName, aValue, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string aMethodName, object aValue, SendMessageOptions aOptions)
 		{
 			bool received = false;
 			foreach (Component component in m_Components.ToArray())
 			{
-				if (!(component is MonoBehaviour))
+				if (!(component is MonoBehaviour) || component.m_Destroyed)
 				{
 					continue;
 				}
-				MethodInfo method = FindMethod(component.GetType(), aMethodName);
+				MethodInfo method = FindMethod(component.GetType(), aMethodName, aValue);
 				if (method != null)
 				{
 					object[] arguments = method.GetParameters().Length == 0 ? null : new object[] { aValue };
-					method.Invoke(component, arguments);
+					EngineLoop.Invoke(method, component, arguments);
 					received = true;
 				}
 			}
-			if (!received && aRequireReceiver)
+			if (!received && aOptions == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + aMethodName + " has no receiver!");
 			}
 		}
 
-		private static MethodInfo FindMethod(Type aType, string aMethodName)
+		// As in Unity: a method of that name with no parameter, or with one the value fits.
+		private static MethodInfo FindMethod(Type aType, string aMethodName, object aValue)
 		{
 			for (Type type = aType; type != null; type = type.BaseType)
 			{
 				foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (method.Name == aMethodName && method.GetParameters().Length <= 1)
+					if (method.Name != aMethodName)
+					{
+						continue;
+					}
+					ParameterInfo[] parameters = method.GetParameters();
+					if (parameters.Length == 0 || (parameters.Length == 1 && (aValue == null ? !parameters[0].ParameterType.IsValueType : parameters[0].ParameterType.IsInstanceOfType(aValue))))
 					{
 						return method;
 					}
@@ -214,16 +292,26 @@ namespace UnityEngine
 			return null;
 		}
 
+		public void BroadcastMessage(string aMethodName)
+		{
+			BroadcastMessage(aMethodName, null, SendMessageOptions.RequireReceiver);
+		}
+
 		public void BroadcastMessage(string aMethodName, object aParameter)
+		{
+			BroadcastMessage(aMethodName, aParameter, SendMessageOptions.RequireReceiver);
+		}
+
+		public void BroadcastMessage(string aMethodName, object aParameter, SendMessageOptions aOptions)
 		{
 			if (!activeInHierarchy)
 			{
 				return;
 			}
-			SendMessage(aMethodName, aParameter, false);
+			SendMessage(aMethodName, aParameter, SendMessageOptions.DontRequireReceiver);
 			foreach (Transform child in transform.m_Children.ToArray())
 			{
-				child.gameObject.BroadcastMessage(aMethodName, aParameter);
+				child.gameObject.BroadcastMessage(aMethodName, aParameter, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		#endregion
@@ -243,7 +331,7 @@ namespace UnityEngine
 					if (gameObject.transform.parent == null && gameObject.name == path.Substring(0, slash))
 					{
 						Transform found = gameObject.transform.Find(path.Substring(slash + 1));
-						if (found != null)
+						if (found != null && found.gameObject.activeInHierarchy)
 						{
 							return found.gameObject;
 						}

@@ -1,14 +1,13 @@
-// Stand-in for Unity's UnityEngine.Physics (engine not rebuilt): rays hit the collider the host points at (no geometry).
+// Stand-in for Unity's UnityEngine.Physics (engine not rebuilt): every ray hits the collider of the current touch's target object, if it has one (no geometry).
 namespace UnityEngine
 {
 	public static class Physics
 	{
-		internal static Collider s_PointedCollider;
-
 		private static bool TryHit(int aLayerMask, out RaycastHit aHit)
 		{
 			aHit = default(RaycastHit);
-			Collider target = s_PointedCollider;
+			GameObject pointed = Input.PointerTarget;
+			Collider target = pointed != null ? pointed.GetComponent<Collider>() : null;
 			if (!target || !target.enabled || !target.gameObject.activeInHierarchy || (aLayerMask & (1 << target.gameObject.layer)) == 0)
 			{
 				return false;

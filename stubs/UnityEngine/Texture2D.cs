@@ -5,6 +5,10 @@ namespace UnityEngine
 	{
 		private readonly Color[] m_Pixels;
 
+		internal Texture2D() : this(0, 0, default(TextureFormat), false)
+		{
+		}
+
 		public Texture2D(int aWidth, int aHeight, TextureFormat aFormat, bool aMipChain)
 		{
 			width = aWidth;

@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.Transform (engine not rebuilt): parent/children hierarchy with local and world position, rotation and scale.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -6,7 +7,9 @@ namespace UnityEngine
 {
 	public class Transform : Component, IEnumerable
 	{
+		[NonSerialized]
 		internal readonly List<Transform> m_Children = new List<Transform>();
+		[NonSerialized]
 		private Transform m_Parent;
 		private Vector3 m_LocalPosition = Vector3.zero;
 		private Quaternion m_LocalRotation = Quaternion.identity;
@@ -17,6 +20,11 @@ namespace UnityEngine
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get { return m_Parent == null ? this : m_Parent.root; }
 		}
 
 		public int childCount
@@ -34,6 +42,7 @@ namespace UnityEngine
 			Vector3 worldPosition = position;
 			Quaternion worldRotation = rotation;
 			Vector3 worldScale = lossyScale;
+			bool wasActive = gameObject.activeInHierarchy;
 			if (m_Parent != null)
 			{
 				m_Parent.m_Children.Remove(this);
@@ -50,6 +59,7 @@ namespace UnityEngine
 				Vector3 parentScale = m_Parent != null ? m_Parent.lossyScale : Vector3.one;
 				m_LocalScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
 			}
+			EngineLoop.OnActiveChanged(gameObject, wasActive);
 		}
 
 		public Transform GetChild(int aIndex)

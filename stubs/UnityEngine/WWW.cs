@@ -10,6 +10,13 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		private static readonly HttpClient s_Client = new HttpClient();
+
+		/// <summary>
+		/// Stand-in setting: every http(s) address the game fetches goes to this base (scheme, host and
+		/// port), keeping its path and query, so no run reaches an outside address. GAME_SERVER_URL
+		/// overrides the default, the game-server stand-in on this machine.
+		/// </summary>
+		public static string ServerBase = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:4080";
 		private readonly Task<byte[]> m_Task;
 
 		public WWW(string aUrl)
@@ -30,7 +37,7 @@ namespace UnityEngine
 			{
 				return await File.ReadAllBytesAsync(uri.LocalPath);
 			}
-			return await s_Client.GetByteArrayAsync(uri);
+			return await s_Client.GetByteArrayAsync(new Uri(new Uri(ServerBase), uri.PathAndQuery));
 		}
 
 		public string url { get; private set; }

@@ -1,4 +1,4 @@
-// Stand-in for DOTween's DG.Tweening.Core.DOTweenComponent: the hidden object that runs DOTween's coroutines.
+// Stand-in for DOTween's DG.Tweening.Core.DOTweenComponent: the hidden object that plays the tweens each frame and runs DOTween's coroutines.
 using System.Collections;
 using UnityEngine;
 
@@ -12,14 +12,26 @@ namespace DG.Tweening.Core
 		{
 			get
 			{
-				if (s_Instance == null)
-				{
-					GameObject owner = new GameObject("[DOTween]");
-					DontDestroyOnLoad(owner);
-					s_Instance = owner.AddComponent<DOTweenComponent>();
-				}
+				Ensure();
 				return s_Instance;
 			}
+		}
+
+		// The engine's Reset destroys every object: tweens of the old run go with the old component.
+		internal static void Ensure()
+		{
+			if (s_Instance == null)
+			{
+				DOTween.s_Tweens.Clear();
+				GameObject owner = new GameObject("[DOTween]");
+				DontDestroyOnLoad(owner);
+				s_Instance = owner.AddComponent<DOTweenComponent>();
+			}
+		}
+
+		private void Update()
+		{
+			DOTween.Update(Time.deltaTime);
 		}
 
 		internal IEnumerator WaitForCompletion(Tween aTween)

@@ -1,3 +1,5 @@
+using BelmeZa;
+
 namespace com.garrarel.coltexpress
 {
 	public class ConditionPlayedCardPreviousTurn : AICardCondition
@@ -15,9 +17,30 @@ namespace com.garrarel.coltexpress
 			m_actionType = actionType;
 		}
 
+		/// <summary>
+		/// The previous turn's card is the executioner's last card on the played pile.
+		/// </summary>
 		public override int Evaluate(AIGameState state, ECharacter executioner)
 		{
-			throw new System.NotImplementedException();
+			CharacterPosition position = state.CharacterPositions[executioner];
+			if (position == null || (m_floor != EWagonHeightLayer.None && position.Floor != m_floor))
+			{
+				return 0;
+			}
+			CommonDeck pile = MonoSingleton<Game>.Instance.Logic.CardPlayed;
+			if (pile == null)
+			{
+				return 0;
+			}
+			ActionData lastCard = null;
+			foreach (ActionData card in pile.GetCards())
+			{
+				if (card.Owner == executioner)
+				{
+					lastCard = card;
+				}
+			}
+			return lastCard != null && lastCard.ActionType == m_actionType ? Weight : 0;
 		}
 	}
 }

@@ -117,6 +117,7 @@ namespace com.garrarel.coltexpress
 					return new AgentArcher(this, 30, 30, 2, 0.3f);
 				case EPlayerIntelligenceLevel.AI_Hard:
 					return new AgentArcher(this, 30, 50, 2, 0.6f);
+				case EPlayerIntelligenceLevel.AI_PlainStupid:
 				default:
 					return new AIAgentRandom(this);
 			}
