@@ -72,7 +72,7 @@ namespace Host
 			Application.Quit();
 		}
 
-		// The boot scene: the launcher object, and the audio object from its asset description.
+		// The boot scene: the launcher object, and the game and audio objects from their asset descriptions.
 		public static void Boot()
 		{
 			GameObject launcher = new GameObject("Launcher");
@@ -85,10 +85,17 @@ namespace Host
 			{
 				Console.WriteLine("host: no launcher type " + LauncherType);
 			}
+			GameObject game = Resources.Load<GameObject>("Game");
+			if (game != null)
+			{
+				Object.DontDestroyOnLoad(Object.Instantiate(game));
+			}
 			GameObject audio = Resources.Load<GameObject>("Audio");
 			if (audio != null)
 			{
-				Object.Instantiate(audio).name = "Audio";
+				GameObject audioObject = Object.Instantiate(audio);
+				audioObject.name = "Audio";
+				Object.DontDestroyOnLoad(audioObject);
 			}
 			else
 			{

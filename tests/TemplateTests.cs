@@ -28,6 +28,14 @@ namespace Tests
 		{
 			EngineLoop.Reset();
 			Directory.Delete(m_Folder, true);
+			// The template and census caches are plain static singletons: the next game must not see this test's census.
+			ForgetSingleton<com.garrarel.snowstorm.template.TemplateManager>();
+			ForgetSingleton<com.garrarel.snowstorm.versioning.census.CensusCache>();
+		}
+
+		private static void ForgetSingleton<T>() where T : class, new()
+		{
+			typeof(frima.common.patterns.Singleton<T>).GetField("s_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		private void WriteFile(string aPath, string aText)

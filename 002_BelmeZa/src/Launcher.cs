@@ -5,7 +5,8 @@ namespace BelmeZa
 {
     /// <summary>
     /// The boot scene's launcher. On Start it creates each [FrimaManager] behaviour of the game on
-    /// its own persistent GameObject, makes the framework managers exist, then raises OnLaunched.
+    /// its own persistent GameObject, makes the framework managers exist (the screen manager with
+    /// its tooltip manager beside it, the input manager), then raises OnLaunched.
     /// </summary>
     public class Launcher : AbstractLauncher<RData>
     {
@@ -42,6 +43,12 @@ namespace BelmeZa
             Ensure<RDatabaseManager>();
             Ensure<ProfileManager>();
             Ensure<SoundManager>();
+            Ensure<allalor.coltexpress.input.InputManager>();
+            Ensure<ScreenManager>();
+            if (ScreenManager.Instance.GetComponent<TooltipManager>() == null)
+            {
+                ScreenManager.Instance.gameObject.AddComponent<TooltipManager>();
+            }
         }
 
         private static void Ensure<T>() where T : MonoSingleton<T>

@@ -11,6 +11,7 @@ namespace BelmeZa
     /// takes time returns a coroutine to yield on.
     /// A screen is an instance of the prefab its RData names, made under the root of its layer.
     /// The calls that name no layer use the layer the screen's prefab declares (UIScreen.m_Layer).
+    /// InitInfos runs only when a show or change gives infos (screens cast them without a null check).
     /// Within a layer, a higher priority is drawn above; among equal priorities, the last shown.
     /// </summary>
     public class ScreenManager : MonoSingleton<ScreenManager>
@@ -180,7 +181,10 @@ namespace BelmeZa
             m_ShownScreens.Add(xShown);
             SortLayer(xLayer);
 
-            xShown.m_Screen.InitInfos(aInitInfos);
+            if (aInitInfos != null)
+            {
+                xShown.m_Screen.InitInfos(aInitInfos);
+            }
             if (aCallback != null)
             {
                 aCallback(xShown.m_Screen);

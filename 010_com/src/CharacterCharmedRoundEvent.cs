@@ -1,6 +1,10 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 using com.garrarel.coltexpress;
 
+/// <summary>
+/// The template's character is charmed.
+/// </summary>
 public class CharacterCharmedRoundEvent : GameAction
 {
     protected override void SetUpAction()
@@ -10,7 +14,8 @@ public class CharacterCharmedRoundEvent : GameAction
 
     public override void ExecuteAction()
     {
-        throw new NotImplementedException();
+        List<DesperadoController> targets = RoundEventHelper.DesperadosOnTrain().FindAll(d => Data.TargetCharacters.Contains(d.Character));
+        RoundEventHelper.Charm(targets, true, "CharacterCharmed", RaiseExecuteComplete);
     }
 
     public override string GetActionLogInfo()

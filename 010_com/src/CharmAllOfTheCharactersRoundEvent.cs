@@ -1,6 +1,10 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 using com.garrarel.coltexpress;
 
+/// <summary>
+/// Every desperado but the template's character (the charmer) is charmed.
+/// </summary>
 public class CharmAllOfTheCharactersRoundEvent : GameAction
 {
     protected override void SetUpAction()
@@ -10,7 +14,8 @@ public class CharmAllOfTheCharactersRoundEvent : GameAction
 
     public override void ExecuteAction()
     {
-        throw new NotImplementedException();
+        List<DesperadoController> targets = RoundEventHelper.DesperadosOnTrain().FindAll(d => !Data.TargetCharacters.Contains(d.Character));
+        RoundEventHelper.Charm(targets, true, "CharmAllOfTheCharacters", RaiseExecuteComplete);
     }
 
     public override string GetActionLogInfo()

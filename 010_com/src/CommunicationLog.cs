@@ -81,6 +81,11 @@ public static class CommunicationLog
 
 	private static void Write(string aLine)
 	{
+		// The data folder may have moved since the path was set (a new persistent data path).
+		if (Path.GetDirectoryName(FilePath) != Folder)
+		{
+			ResetFilePathToDefault();
+		}
 		Directory.CreateDirectory(Folder);
 		File.AppendAllText(FilePath, DateTime.Now.ToString("HH:mm:ss.fff ") + aLine + Environment.NewLine);
 	}

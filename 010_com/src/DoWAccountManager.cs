@@ -89,8 +89,20 @@ public class DoWAccountManager : MonoSingleton<DoWAccountManager>
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Without a signed-in account the unlock fails at once; the achievement stays local until a
+	/// later send.
+	/// </summary>
 	public void UnlockAchievement(string aAchievement)
 	{
+		if (!IsAuthenticate)
+		{
+			if (OnAchievementUnlockFail != null)
+			{
+				OnAchievementUnlockFail(aAchievement, "not signed in");
+			}
+			return;
+		}
 		throw new NotImplementedException();
 	}
 }

@@ -1,3 +1,4 @@
+using BelmeZa;
 using UnityEngine;
 
 /// <summary>
@@ -9,12 +10,32 @@ public class TooltipManager : MonoBehaviour
 
     public void ShowTooltip(TooltipPopupinfos aInfos)
     {
-        throw new System.NotImplementedException();
+        ScreenManager.Instance.ShowScreen(EScreenMap.Value[EScreen.TooltipPopup].m_Screen, aInfos, (UIScreen aScreen) =>
+        {
+            m_CurrentTooltip = aScreen as TooltipPopup;
+        });
     }
 
+    /// <summary>
+    /// Hides the shown tooltip: at once, or through its fade-out (which ends in OnHideTooltip).
+    /// </summary>
     public void HideTooltip(bool aImmediate)
     {
-        throw new System.NotImplementedException();
+        if (m_CurrentTooltip == null)
+        {
+            ScreenManager.Instance.HideScreen(EScreenMap.Value[EScreen.TooltipPopup].m_Screen);
+            return;
+        }
+        if (aImmediate)
+        {
+            TooltipPopup xTooltip = m_CurrentTooltip;
+            OnHideTooltip(xTooltip);
+            ScreenManager.Instance.HideScreen(xTooltip);
+        }
+        else
+        {
+            m_CurrentTooltip.FadeOut();
+        }
     }
 
     public void OnHideTooltip(TooltipPopup aTooltip)

@@ -1,6 +1,10 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 using com.garrarel.coltexpress;
 
+/// <summary>
+/// The charm wears off every desperado.
+/// </summary>
 public class UncharmAllOfTheCharactersRoundEvent : GameAction
 {
     protected override void SetUpAction()
@@ -10,7 +14,8 @@ public class UncharmAllOfTheCharactersRoundEvent : GameAction
 
     public override void ExecuteAction()
     {
-        throw new NotImplementedException();
+        List<DesperadoController> targets = RoundEventHelper.DesperadosOnTrain().FindAll(d => d.AttributeSystem.HasAttribute(ECharacterAttribute.Charmed));
+        RoundEventHelper.Charm(targets, false, "UncharmAllOfTheCharacters", RaiseExecuteComplete);
     }
 
     public override string GetActionLogInfo()

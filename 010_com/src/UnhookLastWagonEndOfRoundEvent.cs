@@ -1,6 +1,11 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 using com.garrarel.coltexpress;
 
+/// <summary>
+/// The last wagon still hooked to the train is unhooked and left behind with whoever is in it;
+/// the locomotive always keeps one wagon.
+/// </summary>
 public class UnhookLastWagonEndOfRoundEvent : GameAction
 {
     protected override void SetUpAction()
@@ -10,7 +15,14 @@ public class UnhookLastWagonEndOfRoundEvent : GameAction
 
     public override void ExecuteAction()
     {
-        throw new NotImplementedException();
+        int wagonIndex = RoundEventHelper.LastHookedWagonIndex();
+        if (wagonIndex <= 1)
+        {
+            Debug.Log("Round event UnhookLastWagon: only one wagon left behind the locomotive");
+            RaiseExecuteComplete();
+            return;
+        }
+        RoundEventHelper.Detach(wagonIndex, "UnhookLastWagon", RaiseExecuteComplete);
     }
 
     public override string GetActionLogInfo()

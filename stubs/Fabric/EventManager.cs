@@ -22,6 +22,15 @@ namespace Fabric
 			}
 		}
 
+		// As Fabric's manager (its "don't destroy on load" setting), the audio hierarchy outlives level loads.
+		private void Awake()
+		{
+			if (transform.parent == null)
+			{
+				DontDestroyOnLoad(gameObject);
+			}
+		}
+
 		public bool PostEvent(string aEventName, EventAction aAction)
 		{
 			return PostEvent(aEventName, aAction, null);

@@ -1,4 +1,4 @@
-// Stand-in for the Helpshift help-desk SDK (Helpshift.HelpshiftSdk): no network here, so it only keeps its settings.
+// Stand-in for the Helpshift help-desk SDK (Helpshift.HelpshiftSdk): no network here, so it keeps its settings and logs the help pages it is asked to show.
 namespace Helpshift
 {
 	public class HelpshiftSdk
@@ -29,6 +29,7 @@ namespace Helpshift
 
 		public void showFAQs()
 		{
+			UnityEngine.Debug.Log("Helpshift: showFAQs (language " + (m_Language ?? "default") + ")");
 		}
 	}
 }

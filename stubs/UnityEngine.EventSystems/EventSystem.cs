@@ -237,7 +237,15 @@ namespace UnityEngine.EventSystems
 			{
 				if (IsLive(handler))
 				{
-					aAction(handler);
+					// As Unity's ExecuteEvents: a handler's exception is logged and the event goes on.
+					try
+					{
+						aAction(handler);
+					}
+					catch (Exception exception)
+					{
+						Debug.LogException(exception);
+					}
 				}
 			}
 		}

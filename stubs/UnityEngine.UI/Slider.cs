@@ -1,10 +1,12 @@
 // Stand-in for Unity's UnityEngine.UI.Slider (engine not rebuilt): a value between its min and max; a change invokes onValueChanged.
+// A drag moves it by the pointer's horizontal travel over the slider's width; the arrow keys move the selected slider by a tenth.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Slider : Selectable
+	public class Slider : Selectable, IDragHandler, IMoveHandler
 	{
 		[Serializable]
 		public class SliderEvent : UnityEvent<float>
@@ -34,6 +36,25 @@ namespace UnityEngine.UI
 				}
 				m_Value = newValue;
 				m_OnValueChanged.Invoke(m_Value);
+			}
+		}
+
+		public virtual void OnDrag(PointerEventData aEventData)
+		{
+			RectTransform rectTransform = transform as RectTransform;
+			float width = rectTransform != null ? rectTransform.rect.width : 0f;
+			if (IsActive() && IsInteractable() && width > 0f)
+			{
+				value = m_Value + aEventData.delta.x / width * (m_MaxValue - m_MinValue);
+			}
+		}
+
+		public virtual void OnMove(AxisEventData aEventData)
+		{
+			if (IsActive() && IsInteractable() && (aEventData.moveDir == MoveDirection.Left || aEventData.moveDir == MoveDirection.Right))
+			{
+				float step = (m_MaxValue - m_MinValue) * 0.1f;
+				value = m_Value + (aEventData.moveDir == MoveDirection.Right ? step : -step);
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Toggle (engine not rebuilt): an on/off control; a change of isOn invokes onValueChanged.
+// In a ToggleGroup, turning one on first turns the others off; a click does not turn off the group's last one unless the group allows it.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -13,12 +14,30 @@ namespace UnityEngine.UI
 		}
 
 		[SerializeField] private bool m_IsOn;
+		[SerializeField] private ToggleGroup m_Group;
 		[SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
 		public ToggleEvent onValueChanged
 		{
 			get { return m_OnValueChanged; }
 			set { m_OnValueChanged = value; }
+		}
+
+		public ToggleGroup group
+		{
+			get { return m_Group; }
+			set
+			{
+				if (m_Group != null)
+				{
+					m_Group.UnregisterToggle(this);
+				}
+				m_Group = value;
+				if (m_Group != null && IsActive())
+				{
+					m_Group.RegisterToggle(this);
+				}
+			}
 		}
 
 		public bool isOn
@@ -31,8 +50,30 @@ namespace UnityEngine.UI
 					return;
 				}
 				m_IsOn = value;
+				if (m_IsOn && m_Group != null && m_Group.isActiveAndEnabled && IsActive())
+				{
+					m_Group.NotifyToggleOn(this);
+				}
 				m_OnValueChanged.Invoke(m_IsOn);
 			}
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			if (m_Group != null)
+			{
+				m_Group.RegisterToggle(this);
+			}
+		}
+
+		protected override void OnDisable()
+		{
+			if (m_Group != null)
+			{
+				m_Group.UnregisterToggle(this);
+			}
+			base.OnDisable();
 		}
 
 		public virtual void OnPointerClick(PointerEventData aEventData)
@@ -47,10 +88,16 @@ namespace UnityEngine.UI
 
 		private void InternalToggle()
 		{
-			if (IsActive() && IsInteractable())
+			if (!IsActive() || !IsInteractable())
 			{
-				isOn = !isOn;
+				return;
 			}
+			if (m_IsOn && m_Group != null && m_Group.isActiveAndEnabled && !m_Group.allowSwitchOff)
+			{
+				m_OnValueChanged.Invoke(true);
+				return;
+			}
+			isOn = !isOn;
 		}
 	}
 }

@@ -245,6 +245,12 @@ namespace UnityEngine
 				return aRemap(unityObject);
 			}
 			Type type = aValue.GetType();
+			if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && !IsEngineType(type) && (type.Namespace == null || !type.Namespace.StartsWith("System", StringComparison.Ordinal)))
+			{
+				// A struct of the game (aValue is a boxed copy): its references into the hierarchy must point into the copy.
+				CopyFields(aValue, aValue, aRemap, aDepth + 1, aReceivers);
+				return aValue;
+			}
 			if (type.IsValueType || aValue is string)
 			{
 				return aValue;

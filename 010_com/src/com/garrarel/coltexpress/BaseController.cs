@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
+using com.garrarel.coltexpress.templates.Animation;
 using com.garrarel.coltexpress.templates.Character;
 
 namespace com.garrarel.coltexpress
@@ -23,6 +24,12 @@ namespace com.garrarel.coltexpress
 		public AttributeSystem AttributeSystem;
 
 		public AnimationSystem AnimationSystem;
+
+		/// <summary>
+		/// Id of the TAnimationBundle template that gives the character its animations.
+		/// </summary>
+		[SerializeField]
+		private string m_AnimationBundle;
 
 		public ECharacter Character { get; protected set; }
 
@@ -46,7 +53,8 @@ namespace com.garrarel.coltexpress
 			}
 			if (this.AnimationSystem != null)
 			{
-				this.AnimationSystem.Initialize(null, this);
+				TAnimationBundle lBundle = string.IsNullOrEmpty(this.m_AnimationBundle) ? null : MonoSingleton<TemplateManager>.Instance.GetTemplate<TAnimationBundle>(this.m_AnimationBundle);
+				this.AnimationSystem.Initialize(lBundle, this);
 			}
 		}
 

@@ -1,17 +1,67 @@
+using System.Collections.Generic;
 using BelmeZa;
+using TMPro;
+using UnityEngine.UI;
 
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
-	/// Setup of a classic game: number of players, local or online play.
+	/// Setup of a classic game: number of players, variants, local or online play, then on to the
+	/// character selection. m_VariantToggles holds one toggle per variant, in EGameVariantType order
+	/// from the first variant after None.
 	/// </summary>
 	public class CustomGameScreen : UIScreen
 	{
-		private CustomGameScreenInfos m_Infos;
+		public const int MAX_PLAYER_COUNT = 6;
+		public const string ONLINE_SELECTED_CUSTOM_PLAY = "OnlineSelectedCustumPlay";
+
+		public TextMeshProUGUI m_NbPlayerText;
+		public AutoLocalization m_ModeLabel;
+		public List<Toggle> m_VariantToggles = new List<Toggle>();
+
+		private int m_NbPlayer = 4;
+		private bool m_IsOnline;
+
+		public int NbPlayer
+		{
+			get { return m_NbPlayer; }
+		}
+
+		public bool IsOnline
+		{
+			get { return m_IsOnline; }
+		}
+
+		private void Awake()
+		{
+			for (int i = 0; i < m_VariantToggles.Count; i++)
+			{
+				EGameVariantType lVariant = (EGameVariantType)(i + 1);
+				m_VariantToggles[i].onValueChanged.AddListener(aIsOn => OnVariantValueChanged(lVariant, aIsOn));
+			}
+		}
+
+		/// <summary>
+		/// Variants left by a quick play are not this game's choice: they are cleared.
+		/// </summary>
+		private void Start()
+		{
+			if (Game.Instance.Setup.IsQuickPlay)
+			{
+				Game.Instance.Setup.IsQuickPlay = false;
+				Game.Instance.Setup.Variant.Clear();
+			}
+			Refresh();
+		}
 
 		public override void InitInfos(object aInfos)
 		{
-			m_Infos = aInfos as CustomGameScreenInfos;
+			CustomGameScreenInfos lInfos = aInfos as CustomGameScreenInfos;
+			if (lInfos != null)
+			{
+				m_NbPlayer = UnityEngine.Mathf.Clamp(lInfos.nbPlayer, Game.MIN_PLAYER_COUNT, MAX_PLAYER_COUNT);
+				m_IsOnline = lInfos.isOnline;
+			}
 			base.InitInfos(aInfos);
 		}
 
@@ -25,9 +75,93 @@ namespace com.garrarel.coltexpress
 			}
 		}
 
+		public void OnClickMorePlayers()
+		{
+			SetNbPlayer(m_NbPlayer + 1);
+		}
+
+		public void OnClickLessPlayers()
+		{
+			SetNbPlayer(m_NbPlayer - 1);
+		}
+
+		public void SetNbPlayer(int aNbPlayer)
+		{
+			m_NbPlayer = UnityEngine.Mathf.Clamp(aNbPlayer, Game.MIN_PLAYER_COUNT, MAX_PLAYER_COUNT);
+			Refresh();
+		}
+
 		public void OnLocalClick()
 		{
-			throw new System.NotImplementedException();
+			SetOnline(false);
+		}
+
+		/// <summary>
+		/// Online play needs a logged-in player: the login popup comes first.
+		/// </summary>
+		public void OnOnlineClick()
+		{
+			Game.Instance.ShowLoginPopup(() => SetOnline(true));
+		}
+
+		private void SetOnline(bool aOnline)
+		{
+			m_IsOnline = aOnline;
+			Savegame.Instance.SetSetting(ONLINE_SELECTED_CUSTOM_PLAY, aOnline ? 1 : 0);
+			Refresh();
+		}
+
+		private void OnVariantValueChanged(EGameVariantType aVariant, bool aIsOn)
+		{
+			if (aIsOn == Game.Instance.Setup.VariantIsActive(aVariant))
+			{
+				return;
+			}
+			Game.Instance.Setup.ToggleVariant(aVariant);
+			Refresh();
+		}
+
+		/// <summary>
+		/// Fills Game.Setup with this screen's choices; a local game goes on to the character selection.
+		/// </summary>
+		public void OnClickPlay()
+		{
+			GameSetup lSetup = Game.Instance.Setup;
+			lSetup.GameMode = EGameMode.Classic;
+			lSetup.IsQuickPlay = false;
+			lSetup.IsOnline = m_IsOnline;
+			lSetup.NumberOfPlayers = m_NbPlayer;
+			Savegame.Instance.SetSetting(ONLINE_SELECTED_CUSTOM_PLAY, m_IsOnline ? 1 : 0);
+
+			if (m_IsOnline)
+			{
+				UnityEngine.Debug.Log("CustomGameScreen::OnClickPlay an online game is created by the online lobby");
+				return;
+			}
+			Game.Instance.HideScreen(EScreen.MenuTopScreen);
+			Game.Instance.ChangeScreen(EScreen.CharacterSelectionScreen, EScreen.CustomGameScreen);
+		}
+
+		public void OnClickBack()
+		{
+			Savegame.Instance.SetSetting(ONLINE_SELECTED_CUSTOM_PLAY, m_IsOnline ? 1 : 0);
+			Game.Instance.HideScreen(EScreen.CustomGameScreen);
+		}
+
+		private void Refresh()
+		{
+			if (m_NbPlayerText != null)
+			{
+				m_NbPlayerText.text = m_NbPlayer.ToString();
+			}
+			if (m_ModeLabel != null)
+			{
+				m_ModeLabel.SetNewKey(m_IsOnline ? "LABEL_CUSTOM_MODE_ONLINE" : "LABEL_CUSTOM_MODE_LOCAL");
+			}
+			for (int i = 0; i < m_VariantToggles.Count; i++)
+			{
+				m_VariantToggles[i].isOn = Game.Instance.Setup.VariantIsActive((EGameVariantType)(i + 1));
+			}
 		}
 	}
 }

@@ -6,20 +6,27 @@ namespace com.garrarel.coltexpress
 	public class ExtraElementScreen : AbstractHUDScreen
 	{
 		public ButtonIgloo m_ExpandButton;
+		public UnityEngine.GameObject m_Panel;
 
 		public void HideExpandButton()
 		{
 			m_ExpandButton.gameObject.SetActive(false);
+			m_Panel.SetActive(false);
+		}
+
+		public void OnExpandClicked()
+		{
+			m_Panel.SetActive(!m_Panel.activeSelf);
 		}
 
 		protected override void HideHudScreen()
 		{
-			throw new System.NotImplementedException();
+			m_ExpandButton.gameObject.SetActive(false);
 		}
 
 		protected override void ShowHudScreen()
 		{
-			throw new System.NotImplementedException();
+			m_ExpandButton.gameObject.SetActive(true);
 		}
 	}
 }

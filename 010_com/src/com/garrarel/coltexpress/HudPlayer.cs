@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
@@ -7,10 +10,80 @@ namespace com.garrarel.coltexpress
 	{
 		public HudCards Cards;
 		public HudDeck Deck;
+		public Player Player;
 
+		/// <summary>
+		/// Puts each card visual where the player's data says it is: the hand's cards in the hand
+		/// (laid out again), the deck's cards under the deck, hidden. Cards still flying out of the
+		/// deck are left alone when asked.
+		/// </summary>
 		public void RefreshCardsParents(bool skipBeingDrawn = false)
 		{
-			throw new System.NotImplementedException();
+			if (Player == null || Player.Data == null)
+			{
+				return;
+			}
+
+			HashSet<string> inHand = new HashSet<string>();
+			foreach (ActionData data in Player.Hand.GetCopyOfCards())
+			{
+				inHand.Add(data.CardID);
+			}
+
+			List<ActionCard> shown = new List<ActionCard>();
+			foreach (Transform child in Cards.transform)
+			{
+				ActionCard card = CardManager.Instance.GetCard(child.gameObject);
+				if (card != null && !inHand.Contains(card.ActionData.CardID))
+				{
+					shown.Add(card);
+				}
+			}
+			foreach (ActionCard card in shown)
+			{
+				Cards.Remove(card);
+			}
+
+			foreach (ActionData data in Player.Deck.GetCards())
+			{
+				ActionCard card = CardManager.Instance.GetCard(data);
+				if (card != null && !(skipBeingDrawn && Deck.IsBeingDrawn(card)))
+				{
+					Deck.Put(card);
+				}
+			}
+
+			foreach (ActionData data in Player.Hand.GetCopyOfCards())
+			{
+				ActionCard card = CardManager.Instance.GetCard(data);
+				if (card == null || (skipBeingDrawn && Deck.IsBeingDrawn(card)))
+				{
+					continue;
+				}
+				Deck.EndDraw(card);
+				Label(card);
+				Cards.Add(card);
+			}
+
+			if (!skipBeingDrawn)
+			{
+				Deck.EndAllDraws();
+			}
+			Cards.ReorganizeCards();
+		}
+
+		/// <summary>
+		/// A card in hand is named by its id; a human's card shows its action.
+		/// </summary>
+		private void Label(ActionCard aCard)
+		{
+			aCard.Visual.name = aCard.ActionData.CardID;
+			Transform label = aCard.Visual.transform.Find("Label");
+			TMPro.TMP_Text text = label != null ? label.GetComponent<TMPro.TMP_Text>() : null;
+			if (text != null)
+			{
+				text.text = Player.IsHuman ? aCard.ActionData.ActionType.ToString() : string.Empty;
+			}
 		}
 	}
 }

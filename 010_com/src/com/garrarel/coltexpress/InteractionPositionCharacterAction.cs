@@ -1,4 +1,5 @@
 using System;
+using BelmeZa;
 
 namespace com.garrarel.coltexpress
 {
@@ -18,9 +19,31 @@ namespace com.garrarel.coltexpress
 			this.Callback = aCallback;
 		}
 
+		/// <summary>
+		/// Both characters must stand on the same floor of one wagon; otherwise they keep their places.
+		/// </summary>
 		public override void Execute()
 		{
-			throw new NotImplementedException();
+			CharacterPosition lLeft = this.m_LeftController.Position;
+			CharacterPosition lRight = this.m_RightController.Position;
+			if (lLeft == null || lRight == null || lLeft.WagonIndex != lRight.WagonIndex || lLeft.Floor != lRight.Floor)
+			{
+				this.RaiseCallback();
+				return;
+			}
+			Wagon lWagon = MonoSingleton<Game>.Instance.Logic.Train.Wagons[lLeft.WagonIndex];
+			float lTime = MonoSingleton<AnimationTimeBank>.Instance.PunchTargetMovementTime;
+			int lPending = 2;
+			Action lOnPlaced = delegate
+			{
+				lPending--;
+				if (lPending == 0)
+				{
+					this.RaiseCallback();
+				}
+			};
+			lWagon.RepositionDesperado(this.m_LeftController.gameObject, lLeft.Floor, lLeft.Depth, 0, lTime, lOnPlaced);
+			lWagon.RepositionDesperado(this.m_RightController.gameObject, lRight.Floor, lRight.Depth, 1, lTime, lOnPlaced);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using BelmeZa;
 using UnityEngine;
 
 namespace com.garrarel.coltexpress
@@ -19,6 +20,12 @@ namespace com.garrarel.coltexpress
 			if (aInfo == null || aInfo.Character == ECharacter.None)
 			{
 				return null;
+			}
+
+			// The setup's settings give the default deck that SetupCharacter deals.
+			if (MonoSingleton<Game>.Instance.Setup.GameSettings == null)
+			{
+				MonoSingleton<Game>.Instance.Setup.GameSettings = MonoSingleton<Game>.Instance.DefaultGameSettings;
 			}
 
 			GameObject lPlayerObject = new GameObject("Player_" + aInfo.Character);

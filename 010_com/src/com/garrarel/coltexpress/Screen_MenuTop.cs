@@ -4,7 +4,8 @@ using UnityEngine;
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
-	/// The bar at the top of the menus, with the chat button and its notification.
+	/// The bar at the top of the menus: profile, chat (online, after the login popup) with its
+	/// notification, and options.
 	/// </summary>
 	public class Screen_MenuTop : UIScreen
 	{
@@ -13,6 +14,24 @@ namespace com.garrarel.coltexpress
 		public void ActivateChatNotification(bool aActive)
 		{
 			m_ChatNotification.SetActive(aActive);
+		}
+
+		public void OnClickProfile()
+		{
+			Game.Instance.ShowScreen(EScreen.ProfileScreen);
+		}
+
+		public void OnClickChat()
+		{
+			Game.Instance.ShowLoginPopup(() => Game.Instance.ShowScreen(EScreen.LobbyScreen));
+		}
+
+		public void OnClickOptions()
+		{
+			if (!ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.OptionScreen].m_Screen))
+			{
+				Game.Instance.ShowScreen(EScreen.OptionScreen);
+			}
 		}
 	}
 }

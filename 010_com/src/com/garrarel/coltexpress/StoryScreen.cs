@@ -3,7 +3,7 @@ using BelmeZa;
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
-	/// The story menu: choice of a character's story and its chapters.
+	/// The story menu: choice of a character's story and its chapters, and back to the main menu.
 	/// </summary>
 	public class StoryScreen : UIScreen
 	{
@@ -15,6 +15,11 @@ namespace com.garrarel.coltexpress
 				if (cam != null)
 					cam.enabled = aEnabled;
 			}
+		}
+
+		public void OnClickBack()
+		{
+			Game.Instance.ChangeScreen(EScreen.MainMenuScreen);
 		}
 	}
 }

@@ -384,7 +384,7 @@ namespace com.garrarel.coltexpress
 			mDispositionWorkers[EWagonHeightLayer.Roof][EWagonDepthLayer.Back].Initialize(PositionLeftExtreme, PositionRightExtreme, mWagonDepths[EWagonDepthLayer.Back], WagonRoofHeight);
 
 			// Create a container for each Loot type per height
-			foreach (EWagonHeightLayer height in System.Enum.GetValues(typeof(EWagonHeightLayer)))
+			foreach (EWagonHeightLayer height in new[] { EWagonHeightLayer.Inside, EWagonHeightLayer.Roof })
 			{
 				// Loot only lives inside or on the roof; the Character and Under layers get no
 				// containers, so looking up Loots with those layers throws.
