@@ -141,28 +141,30 @@ namespace Tests
 			return aTrace;
 		}
 
-		private static Trace s_Game;
+		private static readonly Dictionary<int, Trace> s_Games = new Dictionary<int, Trace>();
 
 		/// <summary>
-		/// The three-player game the tests read, played once.
+		/// The game of aPlayers players the tests read, played once.
 		/// </summary>
-		private static Trace ThreePlayerGame()
+		private static Trace PlayedGame(int aPlayers)
 		{
-			if (s_Game == null)
+			if (!s_Games.ContainsKey(aPlayers))
 			{
 				Trace lTrace = new Trace();
-				lTrace.Log = RunAIGame(3, 1234, () => ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen), 1500f, () => Watch(lTrace));
+				lTrace.Log = RunAIGame(aPlayers, 1234 + aPlayers, () => ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen), 1500f, () => Watch(lTrace));
 				Messenger.RemoveListener<List<ActionData>>(EventMessages.OnSchemingPhaseEnded, lTrace.OnScheming);
 				EngineLoop.Reset();
-				s_Game = lTrace;
+				s_Games[aPlayers] = lTrace;
 			}
-			return s_Game;
+			return s_Games[aPlayers];
 		}
 
-		[Fact]
-		public void ThreeAIPlayersPlayAWholeGameByTheRules()
+		[Theory]
+		[InlineData(3)]
+		[InlineData(6)]
+		public void AIPlayersPlayAWholeGameByTheRules(int aPlayers)
 		{
-			Trace lTrace = ThreePlayerGame();
+			Trace lTrace = PlayedGame(aPlayers);
 			string lLog = lTrace.Log;
 
 			Assert.DoesNotContain("Exception", lLog);
@@ -215,7 +217,7 @@ namespace Tests
 		[Fact]
 		public void EachStepTypePlaysInItsOrder()
 		{
-			Trace lTrace = ThreePlayerGame();
+			Trace lTrace = PlayedGame(3);
 
 			Assert.Equal(lTrace.Steps.Count, lTrace.Scheming.Count);
 			HashSet<ERoundStepType> lSeen = new HashSet<ERoundStepType>();
@@ -240,7 +242,7 @@ namespace Tests
 		[Fact]
 		public void BestShootersGetTheAwardInTheirScore()
 		{
-			Trace lTrace = ThreePlayerGame();
+			Trace lTrace = PlayedGame(3);
 			int lMostFired = lTrace.Players.Max(p => p.Data.BulletsFired);
 
 			Assert.True(lMostFired > 0);

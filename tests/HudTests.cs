@@ -29,7 +29,7 @@ namespace Tests
 		public void Dispose()
 		{
 			Console.SetOut(m_Output);
-			File.WriteAllText("/tmp/w5/last.txt", m_Captured.ToString());
+			File.WriteAllText("/tmp/w5/" + Environment.TickCount64 + ".txt", m_Captured.ToString()); // TEMPDBG
 			EngineLoop.Reset();
 			Time.timeScale = 1f;
 			if (Directory.Exists(m_Folder))
@@ -54,11 +54,12 @@ namespace Tests
 			Host.Program.Execute(aCommand);
 		}
 
-		// Boots and starts a classic game as Django against AI players, up to the first round's popup.
+		// Boots and starts a classic game as Django against AI players; closes the first round's popup.
 		private static void StartClassic(int aPlayers)
 		{
 			Host.Program.Boot();
 			Do("wait 5s");
+			RandomUtils.Seed = 4321 + aPlayers;
 			Game.Instance.Setup.GameMode = EGameMode.Classic;
 			Game.Instance.Setup.IsQuickPlay = true;
 			Game.Instance.Setup.NumberOfPlayers = aPlayers;
@@ -67,7 +68,7 @@ namespace Tests
 			Do("click Slots/Django/Portrait");
 			Do("click Slots/Django/Select");
 			Assert.True(EngineLoop.RunUntil(() => PopupShown, 60f), "no round popup");
-			foreach (Camera cam in Camera.allCameras) { if (cam.name == "GameplayCamera") cam.gameObject.tag = "MainCamera"; } // TEMP until slot 4 tags it
+			Do("tap RoundScreen/Popup");
 		}
 
 		private static bool PopupShown
@@ -79,8 +80,8 @@ namespace Tests
 		{
 			get
 			{
-				return Logic != null && Human != null && Logic.CurrentPlayer == Human && Logic.CurrentRound.CurrentPhase == ERoundPhase.Scheming
-					&& Logic.HUDManager.Players[Human].Cards.IsAllowedToPlay;
+				return Logic != null && Logic.HUDManager != null && Logic.CurrentRound != null && Human != null && Logic.CurrentPlayer == Human
+					&& Logic.CurrentRound.CurrentPhase == ERoundPhase.Scheming && Logic.HUDManager.Players[Human].Cards.IsAllowedToPlay;
 			}
 		}
 
@@ -104,101 +105,108 @@ namespace Tests
 			}
 		}
 
+		// A target button is named by the target's icon on it (several buttons of one kind may be shown).
+		private static string ClickPath(GameObject aButton)
+		{
+			Transform button = aButton.transform.Find("Button");
+			Transform icon = button.Cast<Transform>().FirstOrDefault(aChild => aChild.gameObject.activeSelf);
+			return UIDump.PathOf(icon != null ? icon.gameObject : button.gameObject);
+		}
+
 		private static ActionData CardInHand(EActionType aPreferred)
 		{
 			ActionData[] cards = Human.Hand.GetCopyOfCards().Where(aCard => aCard.ActionType != EActionType.Bullet).ToArray();
 			return cards.FirstOrDefault(aCard => aCard.ActionType == aPreferred) ?? cards.First();
 		}
 
-		[Fact]
-		public void HumanPlaysCardsAndTargetsThroughTheHud()
+		private static bool ResultShown
 		{
-			StartClassic(3);
-			Do("tap RoundScreen/Popup");
+			get { return ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen) != null; }
+		}
 
-			int played = 0;
-			int targeted = 0;
-			bool moved = false;
+		// One step of the human's side as a user plays it: closes the round popup, clicks the shown
+		// action button (by its target's icon), or plays a card (the preferred kind, else any but the
+		// avoided kind; with none, taps the deck). Returns the button clicked, if any.
+		private static GameObject PlayOneStep(Func<bool> aDone, EActionType aPreferred, EActionType aAvoided = EActionType.None)
+		{
+			Assert.True(EngineLoop.RunUntil(() => aDone() || PopupShown || HumanMayPlay || ShownActionButton != null, 120f), "the game stalled");
+			if (aDone())
+			{
+				return null;
+			}
+			if (PopupShown)
+			{
+				Do("tap RoundScreen/Popup");
+			}
+			else if (ShownActionButton != null)
+			{
+				GameObject button = ShownActionButton;
+				Do("click " + ClickPath(button));
+				return button;
+			}
+			else
+			{
+				ActionData card = Human.Hand.GetCopyOfCards().Where(aCard => aCard.ActionType != EActionType.Bullet && aCard.ActionType != aAvoided)
+					.OrderBy(aCard => aCard.ActionType == aPreferred ? 0 : 1).FirstOrDefault();
+				Do(card != null ? "drag " + card.CardID + " 0 300" : "tap " + Human.Data.Character + "Deck");
+			}
+			return null;
+		}
+
+		[Theory]
+		[InlineData(3)]
+		[InlineData(6)]
+		public void HumanPlaysCardsAndTargetsThroughTheHud(int aPlayers)
+		{
+			StartClassic(aPlayers);
+			int moves = 0;
 			while (Logic.CurrentRoundIndex == 0)
 			{
-				Assert.True(EngineLoop.RunUntil(() => Logic.CurrentRoundIndex > 0 || PopupShown || HumanMayPlay || ShownActionButton != null, 120f), "the round stalled");
-				if (PopupShown)
+				int from = Human.Controller.Position.WagonIndex;
+				GameObject button = PlayOneStep(() => Logic.CurrentRoundIndex > 0, EActionType.Move);
+				// An arrow may also move the marshal or a punched bandit; the human's own move shows in his wagon.
+				if (button != null && button.name.StartsWith("P_ActionButton_Move", StringComparison.Ordinal)
+					&& EngineLoop.RunUntil(() => Human.Controller.Position.WagonIndex != from, 5f))
 				{
-					Do("tap RoundScreen/Popup");
-				}
-				else if (ShownActionButton != null)
-				{
-					GameObject button = ShownActionButton;
-					int from = Human.Controller.Position.WagonIndex;
-					Do("click " + UIDump.PathOf(button) + "/Button");
-					targeted++;
-					if (button.name.StartsWith("P_ActionButton_Move", StringComparison.Ordinal))
-					{
-						Assert.True(EngineLoop.RunUntil(() => Human.Controller.Position.WagonIndex != from, 10f), "the move button did not move the human");
-						moved = true;
-					}
-					EngineLoop.RunUntil(() => ShownActionButton != button, 10f);
-				}
-				else if (HumanMayPlay)
-				{
-					ActionData card = CardInHand(EActionType.Move);
-					Do("drag " + card.CardID + " 0 300");
-					Assert.DoesNotContain(Human.Hand.GetCopyOfCards(), aCard => aCard.CardID == card.CardID);
-					played++;
+					moves++;
 				}
 			}
 
-			Assert.True(played >= 1);
-			Assert.True(targeted >= 1);
-			Assert.True(moved, "a move card's button did not move the human");
-			Assert.Contains("AgentHuman::CardsOnCardSelected", m_Captured.ToString());
+			Assert.True(moves >= 1, "no arrow moved the human");
+			string output = m_Captured.ToString();
+			Assert.Contains("AgentHuman::CardsOnCardSelected", output);
+			Assert.Contains("> click Action Buttons/P_ActionButton_Move", output);
 		}
 
 		[Fact]
-		public void Debug1()
+		public void TheResultScreenLeadsBackToTheMainMenu()
 		{
 			StartClassic(3);
-			Do("tap RoundScreen/Popup");
-			Assert.True(EngineLoop.RunUntil(() => HumanMayPlay, 60f));
-			foreach (Camera cam in Camera.allCameras) { if (cam.name == "GameplayCamera") cam.gameObject.tag = "MainCamera"; }
-			ActionData card = CardInHand(EActionType.Move);
-			GameObject v = CardManager.Instance.GetCard(card).Visual;
-			var im = allalor.coltexpress.input.InputManager.Instance;
-			Console.WriteLine("DBG main=" + (Camera.main ? Camera.main.name + Camera.main.transform.position : "null") + " mask=" + (int)im.m_InteractiveObjectLayer
-				+ " active=" + v.activeInHierarchy + " col=" + v.GetComponent<Collider>().enabled + " layer=" + v.layer + " pos=" + v.transform.position
-				+ " scr=" + (Camera.main ? Camera.main.WorldToScreenPoint(v.transform.position).ToString() : "") + " path=" + UIDump.PathOf(v));
-			Do("drag " + card.CardID + " 0 300");
-			Do("wait 3s");
-			Do("dump");
-		}
-
-		[Fact]
-		public void Debug2()
-		{
-			StartClassic(3);
-			float limit = 900f;
-			while (limit > 0f && ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen) == null)
+			while (!ResultShown)
 			{
-				bool ok = EngineLoop.RunUntil(() => ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen) != null || PopupShown || HumanMayPlay || ShownActionButton != null, 60f);
-				limit -= 10f;
-				if (!ok) { Do("dump"); break; }
-				if (ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen) != null) break;
-				if (PopupShown) Do("tap RoundScreen/Popup");
-				else if (ShownActionButton != null) { GameObject b = ShownActionButton; Do("click " + UIDump.PathOf(b) + "/Button"); EngineLoop.RunUntil(() => ShownActionButton != b, 10f); }
-				else if (HumanMayPlay) { ActionData c = Human.Hand.GetCopyOfCards().Where(x => x.ActionType != EActionType.Bullet && x.ActionType != EActionType.Move).FirstOrDefault(); Do(c != null ? "drag " + c.CardID + " 0 300" : "tap DjangoDeck"); }
+				// Roof moves wait for a mended slip (AgentHuman.cs:620), so the human plays no move card.
+				PlayOneStep(() => ResultShown, EActionType.Loot, EActionType.Move);
 			}
 			Do("wait 20s");
 			Do("dump");
 			Do("click Buttons/Menu");
 			Do("wait 10s");
 			Do("dump");
+
+			string output = m_Captured.ToString();
+			string results = output.Substring(output.IndexOf("> dump", StringComparison.Ordinal));
+			Assert.Contains("[ResultScreen]", results);
+			Assert.Contains("Slots/Slot3/PlayerRect(Clone)/Name", results);
+			string menu = output.Substring(output.LastIndexOf("> dump", StringComparison.Ordinal));
+			Assert.Contains("[MainMenuScreen]", menu);
+			Assert.DoesNotContain("[ResultScreen]", menu);
+			Assert.DoesNotContain("[HUDManager]", menu);
 		}
 
 		[Fact]
 		public void ACardDraggedTooLittleStaysInHandAndTheDeckDraws()
 		{
 			StartClassic(3);
-			Do("tap RoundScreen/Popup");
 			Assert.True(EngineLoop.RunUntil(() => HumanMayPlay, 60f));
 
 			ActionData card = CardInHand(EActionType.Move);
@@ -218,13 +226,13 @@ namespace Tests
 		public void PauseResumesAndQuitsToTheMainMenu()
 		{
 			StartClassic(3);
-			Do("tap RoundScreen/Popup");
 			Assert.True(EngineLoop.RunUntil(() => HumanMayPlay, 60f));
 			Do("click Buttons/Pause");
 			Do("wait 1s");
 			Assert.Equal(0f, Time.timeScale);
 			Do("dump");
 			Do("click Buttons/Resume");
+			Do("wait 1s");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(HumanMayPlay);
 

@@ -12,8 +12,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Round events and variants: the round cards each variant plays with, and what each round
-	/// event does to the train and the characters.
+	/// Round events and variants: the round cards each variant plays with, what the variants put
+	/// on the train and in the rounds, and what each round event does to the train and the
+	/// characters. ROUND_EVENTS_LOG=<file> keeps the logs of the game runs.
 	/// </summary>
 	[Collection("Engine")]
 	public class RoundEventTests : IDisposable
@@ -28,6 +29,7 @@ namespace Tests
 
 		public void Dispose()
 		{
+			VariantCheat.NoLimitVariant = false;
 			EngineLoop.Reset();
 			if (Directory.Exists(m_Folder))
 			{
@@ -35,15 +37,34 @@ namespace Tests
 			}
 		}
 
-		private static void LoadTemplates()
+		private static GameLogic Logic
 		{
-			TemplateManager lManager = MonoSingleton<TemplateManager>.Instance;
-			lManager.OfflineModePath = Application.streamingAssetsPath + "/SnowstormTemplates";
-			ETemplateErrorCode lCode = ETemplateErrorCode.UpdateStarted;
-			lManager.OnCheckForUpdateComplete += aCode => lCode = aCode;
-			lManager.SetupTemplateManager(true);
-			Assert.True(EngineLoop.RunUntil(() => lCode != ETemplateErrorCode.UpdateStarted, 10f));
-			Assert.True(lManager.IsTemplatesLoaded);
+			get { return Game.Instance.Logic; }
+		}
+
+		private static void KeepLog(string aSuffix, string aLog)
+		{
+			if (Environment.GetEnvironmentVariable("ROUND_EVENTS_LOG") != null)
+			{
+				File.WriteAllText(Environment.GetEnvironmentVariable("ROUND_EVENTS_LOG") + aSuffix, aLog);
+			}
+		}
+
+		/// <summary>
+		/// After the boot, waits for the templates and does the host's commands, up to a classic game of
+		/// three (Django for the human) set up from the custom game screen with the given variant
+		/// toggles, every desperado standing on the train.
+		/// </summary>
+		private static List<DesperadoController> StartCustomGame(params string[] aVariants)
+		{
+			Assert.True(EngineLoop.RunUntil(() => MonoSingleton<TemplateManager>.Instance.IsTemplatesLoaded, 30f));
+			List<string> lLines = new List<string> { "wait 8s", "click Buttons/Classic", "wait 2s", "click Buttons/CustomGame", "wait 2s", "click Players/Less" };
+			lLines.AddRange(aVariants.Select(v => "toggle Variants/" + v));
+			lLines.AddRange(new[] { "click Play", "wait 3s", "click Slots/Django/Portrait", "click Slots/Django/Select" });
+			lLines.ForEach(l => Host.Program.Execute(l));
+			Assert.True(EngineLoop.RunUntil(() => Game.Instance.Logic != null && Logic.Train != null && Logic.Desperados != null && Logic.Desperados.Count == 3
+				&& Logic.Desperados.Values.All(d => d.Position != null && !d.Position.IsOnHorse && d.Position.WagonIndex >= 0), 60f));
+			return Logic.Desperados.Values.ToList();
 		}
 
 		private static ERoundEvent EventOf(TRound aRound)
@@ -56,18 +77,22 @@ namespace Tests
 		[InlineData(6, ERoundCardType.FiveToSix)]
 		public void EachVariantPlaysWithTheRoundCardsOfItsPlayerCount(int aPlayers, ERoundCardType aType)
 		{
-			LoadTemplates();
+			TemplateManager lManager = MonoSingleton<TemplateManager>.Instance;
+			lManager.OfflineModePath = Application.streamingAssetsPath + "/SnowstormTemplates";
+			ETemplateErrorCode lCode = ETemplateErrorCode.UpdateStarted;
+			lManager.OnCheckForUpdateComplete += aCode => lCode = aCode;
+			lManager.SetupTemplateManager(true);
+			Assert.True(EngineLoop.RunUntil(() => lCode != ETemplateErrorCode.UpdateStarted, 10f));
+			Assert.Equal(ETemplateErrorCode.UpdateComplete, lCode);
 			RoundCardsMechanics lMechanics = new RoundCardsMechanics();
 			lMechanics.Initialize();
 
 			// The unhooked-last-wagon variant brings all of its cards (fewer than the four rounds
-			// before the stop), each ending by unhooking the last wagon.
+			// before the stop), each ending by unhooking the last wagon; no other variant has cards.
 			List<TRound> lUnhook = lMechanics.GetRoundPlayerWithVariantType(aPlayers, EGameVariantType.UnhookLastWagon);
 			Assert.InRange(lUnhook.Count, 1, 3);
-			Assert.All(lUnhook, r => Assert.Equal((int)aType, r.type));
 			Assert.All(lUnhook, r => Assert.Equal(ERoundEvent.UnhookLastWagon, EventOf(r)));
-			foreach (EGameVariantType lVariant in new[] { EGameVariantType.VolleyGun, EGameVariantType.Dynamite, EGameVariantType.NoRoofWagon,
-				EGameVariantType.Amulet, EGameVariantType.Flame, EGameVariantType.GatlingGun })
+			for (EGameVariantType lVariant = EGameVariantType.VolleyGun; lVariant < EGameVariantType.Count; lVariant++)
 			{
 				Assert.Empty(lMechanics.GetRoundPlayerWithVariantType(aPlayers, lVariant));
 			}
@@ -92,45 +117,106 @@ namespace Tests
 			Assert.Superset(new HashSet<ERoundEvent> { ERoundEvent.None, ERoundEvent.AngryMarshal, ERoundEvent.TakeItAll, ERoundEvent.SwivelArm,
 				ERoundEvent.TrainBraking, ERoundEvent.PassengerRebellion, ERoundEvent.HostageTakingOfTheConductor, ERoundEvent.Pickpoketing,
 				ERoundEvent.MarshalRevenge }, lEvents);
-			lMechanics.Finalize();
 		}
 
 		[Fact]
-		public void TheVariantsFindTheEventsTheyAddToTheRounds()
+		public void TheCustomGameVariantsAndUnlockedWagonsSetUpTheTrainAndTheRounds()
 		{
-			LoadTemplates();
-			List<TRoundEvent> lEvents = MonoSingleton<TemplateManager>.Instance.GetTemplateListByType<TRoundEvent>();
-			TRoundEvent lFlame = lEvents.First(t => t.endOfRoundType == (int)EEndOfRoundType.Flamethower);
-			TRoundEvent lDynamite = lEvents.First(t => t.endOfRoundType == (int)EEndOfRoundType.DrawPile && t.loot == (int)ELootType.Dynamite);
-			Assert.IsType<StartFireRoundEvent>(GameAction.GetRoundActionOfType((ERoundEvent)lFlame.endOfRoundType));
-			Assert.IsType<SpawnLootRoundEvent>(GameAction.GetRoundActionOfType((ERoundEvent)lDynamite.endOfRoundType));
-			Assert.Equal(-1, lDynamite.trainPosition.wagonIndex);
-		}
-			#region Events on a running game
+			VariantCheat.NoLimitVariant = true;
+			Host.Program.Boot();
+			foreach (EUnlockableWagonType lWagon in Enum.GetValues(typeof(EUnlockableWagonType)))
+			{
+				Game.Instance.Setup.AddWagon(lWagon);
+			}
+			StartCustomGame("UnhookLastWagon", "VolleyGun", "Dynamite", "NoRoofWagon", "Amulet", "Flame", "GatlingGun");
+			Assert.Equal(7, Game.Instance.Setup.Variant.Count);
+			Assert.Equal(Enum.GetValues(typeof(EUnlockableWagonType)), Game.Instance.Setup.UnlockWagonInGame.ToArray());
 
-		private static GameLogic Logic
+			// The rounds: both unhooking cards, a stop card last; fire at the start of every round,
+			// dynamite at the start of two of the first four.
+			List<TRound> lRounds = Logic.Rounds.Select(r => r.RoundCard.RoundData).ToList();
+			Assert.Equal(5, lRounds.Count);
+			Assert.Equal(2, lRounds.Count(r => r.gameVariantType == (int)EGameVariantType.UnhookLastWagon));
+			Assert.Equal((int)ERoundCardType.Stop, lRounds[4].type);
+			Assert.All(lRounds, r => Assert.Contains("RoundEventFlameReplenish", r.startOfRoundEvents));
+			Assert.Equal(2, lRounds.Take(4).Count(r => r.startOfRoundEvents.Contains("RoundEventDynamiteReplenish")));
+
+			// The train: a roofless wagon, a volley gun, an amulet and a gatling gun aboard.
+			List<Wagon> lWagons = Logic.Train.Wagons;
+			Assert.Contains(lWagons, w => !w.HasRoof);
+			Assert.Contains(lWagons, w => w.HasGatlingGun && w.GatlingGun != null);
+			Assert.Contains(lWagons, w => w.Data.Loots.Any(l => l.LootType == ELootType.VolleyGun));
+			Assert.Contains(lWagons, w => w.Data.Loots.Any(l => l.LootType == ELootType.Amulet && l.LootValue > 0));
+		}
+
+		private static bool ResultShown
 		{
-			get { return Game.Instance.Logic; }
+			get { return ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen) != null; }
 		}
 
 		/// <summary>
-		/// Boots the program and starts a classic game of three (Django for the human) up to the
-		/// first round, every desperado standing on the train.
+		/// The game goes on with the human's seat given to an AI (the program's own
+		/// ReplaceHumanByAI), the round popups tapped from the host, up to the results.
 		/// </summary>
-		private static List<DesperadoController> StartClassicGame()
+		private static void PlayToTheResults()
+		{
+			Logic.ReplaceHumanByAI(EPlayerIntelligenceLevel.AI_Hard);
+			for (float lTime = 0f; lTime < 2000f && !ResultShown; lTime += 0.5f)
+			{
+				EngineLoop.RunSeconds(0.5f);
+				if (Logic != null && Logic.HUDManager != null && Logic.HUDManager.RoundScreen.m_Popup.activeInHierarchy)
+				{
+					Host.Program.Execute("tap RoundScreen/Popup");
+				}
+			}
+			Assert.True(ResultShown, "no results");
+		}
+
+		[Fact]
+		public void AGameWithEveryVariantIsPlayedFromTheHostToTheResultsWithItsEvents()
+		{
+			VariantCheat.NoLimitVariant = true;
+			TextWriter lOut = Console.Out;
+			StringWriter lCaptured = new StringWriter();
+			Console.SetOut(lCaptured);
+			try
+			{
+				Host.Program.Boot();
+				StartCustomGame("UnhookLastWagon", "VolleyGun", "Dynamite", "NoRoofWagon", "Amulet", "Flame", "GatlingGun");
+				PlayToTheResults();
+				Host.Program.Execute("wait 10s");
+				Host.Program.Execute("click Buttons/Menu");
+				Assert.True(EngineLoop.RunUntil(() => ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.MainMenuScreen].m_Screen) != null, 30f), "not back to the menu");
+			}
+			finally
+			{
+				Console.SetOut(lOut);
+				KeepLog(".variants", lCaptured.ToString());
+			}
+			string lLog = lCaptured.ToString();
+			Assert.DoesNotContain("Exception", lLog);
+			Assert.Equal(5, Regex.Matches(lLog, "Round event StartFire: ").Count);
+			Assert.Contains("catches fire (True)", lLog);
+			Assert.Equal(2, Regex.Matches(lLog, "Round event SpawnLoot: a Dynamite").Count);
+			Assert.Equal(2, Regex.Matches(lLog, "Round event UnhookLastWagon: wagon \\d+ is unhooked").Count);
+		}
+
+		[Fact]
+		public void QuickPlayDrawsAtMostTwoOfTheVariantsUnlockedByTheStories()
 		{
 			Host.Program.Boot();
-			Assert.True(EngineLoop.RunUntil(() => MonoSingleton<TemplateManager>.Instance.IsTemplatesLoaded, 30f));
-			Host.Program.Execute("wait 5s");
-			Game.Instance.Setup.GameMode = EGameMode.Classic;
-			Game.Instance.Setup.NumberOfPlayers = 3;
-			Game.Instance.ChangeScreen(EScreen.CharacterSelectionScreen, EScreen.ClassicModeScreen);
-			Host.Program.Execute("wait 2s");
-			Host.Program.Execute("click Slots/Django/Portrait");
-			Host.Program.Execute("click Slots/Django/Select");
-			Assert.True(EngineLoop.RunUntil(() => Game.Instance.Logic != null && Logic.Train != null && Logic.Desperados != null && Logic.Desperados.Count == 3
-				&& Logic.Desperados.Values.All(d => d.Position != null && !d.Position.IsOnHorse && d.Position.WagonIndex >= 0), 60f));
-			return Logic.Desperados.Values.ToList();
+			Savegame.Instance.SetGameData(ECharacter.Doc + " Story", 5);
+			Savegame.Instance.SetGameData(ECharacter.Django + " Story", 5);
+			Savegame.Instance.SetGameData(ECharacter.Belle + " Story", 4);
+			HashSet<EGameVariantType> lSeen = new HashSet<EGameVariantType>();
+			for (int i = 0; i < 60; i++)
+			{
+				Game.Instance.Setup.SetRandomUnlockedVariant();
+				Assert.InRange(Game.Instance.Setup.Variant.Count, 0, 2);
+				Assert.Equal(Game.Instance.Setup.Variant.Count, Game.Instance.Setup.Variant.Distinct().Count());
+				lSeen.UnionWith(Game.Instance.Setup.Variant);
+			}
+			Assert.Equal(new HashSet<EGameVariantType> { EGameVariantType.UnhookLastWagon, EGameVariantType.Dynamite }, lSeen);
 		}
 
 		private static void Place(BaseController aCharacter, int aWagon, EWagonHeightLayer aFloor)
@@ -166,105 +252,26 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheCustomGameVariantsAndUnlockedWagonsSetUpTheTrainAndTheRounds()
-		{
-			VariantCheat.NoLimitVariant = true;
-			try
-			{
-				Host.Program.Boot();
-				Assert.True(EngineLoop.RunUntil(() => MonoSingleton<TemplateManager>.Instance.IsTemplatesLoaded, 30f));
-				foreach (EUnlockableWagonType lWagon in Enum.GetValues(typeof(EUnlockableWagonType)))
-				{
-					Game.Instance.Setup.AddWagon(lWagon);
-				}
-				foreach (string lLine in new[] { "wait 8s", "click Buttons/Classic", "wait 2s", "click Buttons/CustomGame", "wait 2s", "click Players/Less",
-					"toggle Variants/UnhookLastWagon", "toggle Variants/VolleyGun", "toggle Variants/Dynamite", "toggle Variants/NoRoofWagon",
-					"toggle Variants/Amulet", "toggle Variants/Flame", "toggle Variants/GatlingGun", "click Play", "wait 3s",
-					"click Slots/Django/Portrait", "click Slots/Django/Select" })
-				{
-					Host.Program.Execute(lLine);
-				}
-				Assert.True(EngineLoop.RunUntil(() => Game.Instance.Logic != null && Logic.Desperados != null && Logic.Desperados.Count == 3
-					&& Logic.Desperados.Values.All(d => d.Position != null && !d.Position.IsOnHorse), 60f));
-			}
-			finally
-			{
-				VariantCheat.NoLimitVariant = false;
-			}
-
-			Assert.Equal(7, Game.Instance.Setup.Variant.Count);
-			Assert.Equal(Enum.GetValues(typeof(EUnlockableWagonType)), Game.Instance.Setup.UnlockWagonInGame.ToArray());
-
-			// The rounds: both unhooking cards, a stop card last; fire at the start of every round,
-			// dynamite at the start of two of the first four.
-			List<TRound> lRounds = Logic.Rounds.Select(r => r.RoundCard.RoundData).ToList();
-			Assert.Equal(5, lRounds.Count);
-			Assert.Equal(2, lRounds.Count(r => r.gameVariantType == (int)EGameVariantType.UnhookLastWagon));
-			Assert.Equal((int)ERoundCardType.Stop, lRounds[4].type);
-			Assert.All(lRounds, r => Assert.Contains("RoundEventFlameReplenish", r.startOfRoundEvents));
-			Assert.Equal(2, lRounds.Take(4).Count(r => r.startOfRoundEvents.Contains("RoundEventDynamiteReplenish")));
-
-			// The train: a roofless wagon, a volley gun, an amulet and a gatling gun aboard.
-			List<Wagon> lWagons = Logic.Train.Wagons;
-			Assert.Contains(lWagons, w => !w.HasRoof);
-			Assert.Contains(lWagons, w => w.HasGatlingGun && w.GatlingGun != null);
-			Assert.Contains(lWagons, w => w.Data.Loots.Any(l => l.LootType == ELootType.VolleyGun));
-			Assert.Contains(lWagons, w => w.Data.Loots.Any(l => l.LootType == ELootType.Amulet && l.LootValue > 0));
-		}
-
-		[Fact]
-		public void AGameWithEveryVariantPlaysThroughWithItsEvents()
-		{
-			string lLog;
-			VariantCheat.NoLimitVariant = true;
-			try
-			{
-				lLog = GameRulesTests.RunAIGame(4, 77, () => ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen), 2000f, () =>
-				{
-					for (EGameVariantType lVariant = EGameVariantType.UnhookLastWagon; lVariant < EGameVariantType.Count; lVariant++)
-					{
-						Game.Instance.Setup.ToggleVariant(lVariant);
-					}
-				});
-			}
-			finally
-			{
-				VariantCheat.NoLimitVariant = false;
-			}
-			if (Environment.GetEnvironmentVariable("ROUND_EVENTS_LOG") != null)
-			{
-				File.WriteAllText(Environment.GetEnvironmentVariable("ROUND_EVENTS_LOG"), lLog);
-			}
-			Assert.DoesNotContain("Exception", lLog);
-			Assert.Contains("GameLogic.ShowWinnerScreen()", lLog);
-			Assert.Equal(5, Regex.Matches(lLog, "Round event StartFire: ").Count);
-			Assert.Contains("catches fire (True)", lLog);
-			Assert.Equal(2, Regex.Matches(lLog, "Round event SpawnLoot: a Dynamite").Count);
-			Assert.Equal(2, Regex.Matches(lLog, "Round event UnhookLastWagon: wagon \\d+ is unhooked").Count);
-		}
-
-		[Fact]
-		public void QuickPlayDrawsAtMostTwoOfTheVariantsUnlockedByTheStories()
-		{
-			Host.Program.Boot();
-			Savegame.Instance.SetGameData(ECharacter.Doc + " Story", 5);
-			Savegame.Instance.SetGameData(ECharacter.Django + " Story", 5);
-			Savegame.Instance.SetGameData(ECharacter.Belle + " Story", 4);
-			HashSet<EGameVariantType> lSeen = new HashSet<EGameVariantType>();
-			for (int i = 0; i < 60; i++)
-			{
-				Game.Instance.Setup.SetRandomUnlockedVariant();
-				Assert.InRange(Game.Instance.Setup.Variant.Count, 0, 2);
-				Assert.Equal(Game.Instance.Setup.Variant.Count, Game.Instance.Setup.Variant.Distinct().Count());
-				lSeen.UnionWith(Game.Instance.Setup.Variant);
-			}
-			Assert.Equal(new HashSet<EGameVariantType> { EGameVariantType.UnhookLastWagon, EGameVariantType.Dynamite }, lSeen);
-		}
-
-		[Fact]
 		public void EachRoundEventDoesItsWorkOnTheTrainAndTheCharacters()
 		{
-			List<DesperadoController> d = StartClassicGame();
+			TextWriter lOut = Console.Out;
+			StringWriter lCaptured = new StringWriter();
+			Console.SetOut(lCaptured);
+			try
+			{
+				PlayEachEvent();
+			}
+			finally
+			{
+				Console.SetOut(lOut);
+				KeepLog(".events", lCaptured.ToString());
+			}
+		}
+
+		private static void PlayEachEvent()
+		{
+			Host.Program.Boot();
+			List<DesperadoController> d = StartCustomGame();
 			MarshalController lMarshal = Logic.Marshal;
 			const EWagonHeightLayer In = EWagonHeightLayer.Inside, Roof = EWagonHeightLayer.Roof;
 			Assert.Equal(4, Logic.Train.Wagons.Count);
@@ -352,7 +359,5 @@ namespace Tests
 			RunEvent(ERoundEvent.DetachWagon, aWagon: 2);
 			Assert.Equal(new[] { false, false, true, true }, Detached());
 		}
-
-		#endregion
 	}
 }

@@ -26,6 +26,7 @@ public class HostageTakingOfTheConductorEndOfRoundEvent : GameAction
             return;
         }
 
+        Debug.Log("Round event HostageTakingOfTheConductor: " + winners.Count + " desperado(s) in wagon " + wagonIndex + " get a ransom");
         CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
         sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(new List<int>() { wagonIndex }, false)));
         foreach (DesperadoController winner in winners)

@@ -34,6 +34,7 @@ public class MarshalRevengeEndOfRoundEvent : GameAction
             return;
         }
 
+        Debug.Log("Round event MarshalRevenge: " + victims.Count + " desperado(s) on the roof of wagon " + wagonIndex + " drop their cheapest " + lootType);
         CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
         sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(new List<int>() { wagonIndex }, true)));
         sequence.Append(marshal.GetAnimationAction(EAnimation.Alert));

@@ -36,6 +36,7 @@ public class PickpocketingEndOfRoundEvent : GameAction
             return;
         }
 
+        Debug.Log("Round event Pickpocketing: " + pickpockets.Count + " desperado(s) alone with a " + lootType + " pick it up");
         CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
         sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(pickpockets.ConvertAll(d => d.Position.WagonIndex), false)));
         foreach (DesperadoController pickpocket in pickpockets)

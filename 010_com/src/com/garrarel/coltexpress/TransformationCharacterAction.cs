@@ -314,16 +314,16 @@ namespace com.garrarel.coltexpress
                 {
                     this.m_Controller.AnimationSystem.PlayAnimation(EAnimation.ClimbEnd, 1f, delegate
                     {
-                        // The officer check uses the floor the character is leaving, as read from
-                        // Position.Floor.
-                        if (MonoSingleton<Game>.Instance.Logic.Train.GetOfficer(this.m_Controller.Position.WagonIndex, (this.m_Controller.Position.Floor == EWagonHeightLayer.Roof) ? EWagonHeightLayer.Roof : EWagonHeightLayer.BehindWall).Count > 0)
+                        // Position.Floor still holds the floor being left, so the officer check looks
+                        // at the other floor, the one the character arrives on.
+                        if (MonoSingleton<Game>.Instance.Logic.Train.GetOfficer(this.m_Controller.Position.WagonIndex, (this.m_Controller.Position.Floor == EWagonHeightLayer.Roof) ? EWagonHeightLayer.BehindWall : EWagonHeightLayer.Roof).Count > 0)
                         {
                             List<int> wagonsToShow2 = new List<int>();
                             wagonsToShow.Add(this.m_Controller.Position.WagonIndex);
                             CharacterActionSequence characterActionSequence = new CharacterActionSequence(this.Callback);
                             // GetOfficerSeq fills wagonsToShow2 through the ref parameter, and the
                             // camera then frames the wagons it added.
-                            characterActionSequence.Append(DesperadoController.GetOfficerSeq((DesperadoController)this.m_Controller, this.m_Controller.Position.WagonIndex, this.m_Controller.Position.IsOnTop ? EWagonHeightLayer.Roof : EWagonHeightLayer.BehindWall, ref wagonsToShow2, false, null));
+                            characterActionSequence.Append(DesperadoController.GetOfficerSeq((DesperadoController)this.m_Controller, this.m_Controller.Position.WagonIndex, this.m_Controller.Position.IsOnTop ? EWagonHeightLayer.BehindWall : EWagonHeightLayer.Roof, ref wagonsToShow2, false, null));
                             characterActionSequence.Execute();
                             CameraUtils.GameplayCamera.ShowWagonsOnScreen(wagonsToShow2, false, 2);
                         }
@@ -335,7 +335,7 @@ namespace com.garrarel.coltexpress
                                 this.m_Controller.AnimationSystem.PlayAnimation(EAnimation.Move, MonoSingleton<AnimationTimeBank>.Instance.MoveToEdgeOfWagonTime, null);
                                 // The character settles on the other layer: Roof when it was
                                 // inside, BehindWall when it was on top.
-                                this.m_Controller.ChangeCharacterPosition(new CharacterPosition(this.m_Controller.Position.WagonIndex, this.m_Controller.Position.IsOnTop ? EWagonHeightLayer.Roof : EWagonHeightLayer.BehindWall, this.m_Controller.Position.Depth), MonoSingleton<AnimationTimeBank>.Instance.MoveToEdgeOfWagonTime, this.Callback);
+                                this.m_Controller.ChangeCharacterPosition(new CharacterPosition(this.m_Controller.Position.WagonIndex, this.m_Controller.Position.IsOnTop ? EWagonHeightLayer.BehindWall : EWagonHeightLayer.Roof, this.m_Controller.Position.Depth), MonoSingleton<AnimationTimeBank>.Instance.MoveToEdgeOfWagonTime, this.Callback);
                                 this.m_Controller.Position.InMovement = false;
                             });
                         }

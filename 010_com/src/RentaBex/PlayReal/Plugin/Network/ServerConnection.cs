@@ -107,8 +107,16 @@ namespace RentaBex.PlayReal.Plugin.Network
 			throw new NotImplementedException();
 		}
 
+		/// <summary>
+		/// Without a signed-in connection there is no lobby to enter: the request is dropped (a
+		/// solo game's result screen asks for it on its way back to the menu).
+		/// </summary>
 		public void EnterLobbyRequest()
 		{
+			if (ConnectionState < ConnectionState.Authenticated)
+			{
+				return;
+			}
 			throw new NotImplementedException();
 		}
 
