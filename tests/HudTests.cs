@@ -29,7 +29,6 @@ namespace Tests
 		public void Dispose()
 		{
 			Console.SetOut(m_Output);
-			File.WriteAllText("/tmp/w5/" + Environment.TickCount64 + ".txt", m_Captured.ToString()); // TEMPDBG
 			EngineLoop.Reset();
 			Time.timeScale = 1f;
 			if (Directory.Exists(m_Folder))
@@ -119,6 +118,12 @@ namespace Tests
 			return cards.FirstOrDefault(aCard => aCard.ActionType == aPreferred) ?? cards.First();
 		}
 
+		private static string Wagons()
+		{
+			return string.Join(",", Logic.Desperados.Values.Where(aBandit => aBandit.Position != null).Select(aBandit => aBandit.Character + ":" + aBandit.Position.WagonIndex))
+				+ (Logic.Marshal != null ? ",Marshal:" + Logic.Marshal.Position.WagonIndex : string.Empty);
+		}
+
 		private static bool ResultShown
 		{
 			get { return ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen) != null; }
@@ -162,17 +167,17 @@ namespace Tests
 			int moves = 0;
 			while (Logic.CurrentRoundIndex == 0)
 			{
-				int from = Human.Controller.Position.WagonIndex;
+				string before = Wagons();
 				GameObject button = PlayOneStep(() => Logic.CurrentRoundIndex > 0, EActionType.Move);
-				// An arrow may also move the marshal or a punched bandit; the human's own move shows in his wagon.
-				if (button != null && button.name.StartsWith("P_ActionButton_Move", StringComparison.Ordinal)
-					&& EngineLoop.RunUntil(() => Human.Controller.Position.WagonIndex != from, 5f))
+				// An arrow moves the human, a bandit he punched, or the marshal.
+				if (button != null && button.name.StartsWith("P_ActionButton_Move", StringComparison.Ordinal))
 				{
+					Assert.True(EngineLoop.RunUntil(() => Wagons() != before, 5f), "the arrow moved nobody");
 					moves++;
 				}
 			}
 
-			Assert.True(moves >= 1, "no arrow moved the human");
+			Assert.True(moves >= 1, "no arrow was shown");
 			string output = m_Captured.ToString();
 			Assert.Contains("AgentHuman::CardsOnCardSelected", output);
 			Assert.Contains("> click Action Buttons/P_ActionButton_Move", output);

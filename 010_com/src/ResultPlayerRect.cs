@@ -176,7 +176,7 @@ public class ResultPlayerRect : UnityEngine.MonoBehaviour, ICDReportListener
 		PlayerNumber.SetActive(index != 0);
 		// The displayed rank is one-based: index 2 shows "3". At index 0 the number is hidden and
 		// the first-place image shows instead.
-		PlayerNumber.GetComponentInChildren<TextMeshProUGUI>().text = (index+1).ToString();
+		PlayerNumber.GetComponentInChildren<TextMeshProUGUI>(true).text = (index+1).ToString();
 		PlayerIcon.gameObject.GetComponent<RectTransform>().sizeDelta = (index == 0) ? Player1IconSize : OtherIconSize;
 	}
 

@@ -127,6 +127,8 @@ namespace com.garrarel.coltexpress
 
                 retVal.Add(new CharacterPosition(idx, fromPosition.Floor, EWagonDepthLayer.Back));
             }
+            // Past an unhooked coupling no wagon may be left: the punched bandit stays in his own.
+            if (retVal.Count == 0) retVal.Add(new CharacterPosition(fromPosition.WagonIndex, fromPosition.Floor, EWagonDepthLayer.Back));
             return retVal;
         }
 

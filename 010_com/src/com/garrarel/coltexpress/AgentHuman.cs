@@ -618,15 +618,14 @@ namespace com.garrarel.coltexpress
 					var wagon = MonoSingleton<Game>.Instance.Logic.Train.Wagons[pos.WagonIndex];
 					Vector3 posOffset = wagon.TopIconPosition.position + Vector3.up * 0.5f
 						+ ((wagon.WagonTemplate.isLocomotive ? 0.6f : 0.9f) * (wagon.TopIconPosition.position.x > attackerPos.transform.position.x ? Vector3.left : Vector3.right));
-					var arrow = ActionButtonCreator.CreateNewActionButton(attackerPos.Position.WagonIndex < pos.WagonIndex ? EActionButtonType.PunchRight : EActionButtonType.PunchLeft, posOffset, new List<ECharacterAttribute>(), () => {
+					var arrow = ActionButtonCreator.CreateNewActionButton(attackerPos.Position.WagonIndex < pos.WagonIndex ? EActionButtonType.MoveTopRight : EActionButtonType.MoveTopLeft, posOffset, new List<ECharacterAttribute>(), () => {
 						OnMoveTargetSelected(pos);
 					});
 					arrow.WagonIndex = pos.WagonIndex;
 				} else {
 					var arrowModel = attackerPos.Position.WagonIndex < pos.WagonIndex ? EActionButtonType.MoveRight : EActionButtonType.MoveLeft;
-					// Inside moves place the arrow one wagon past the target, on the side it is
-					// reached from.
-					ActionButtonCreator.CreateNewActionButton(arrowModel, arrowModel == EActionButtonType.MoveRight ? pos.WagonIndex + 1 : pos.WagonIndex - 1,
+					// Inside moves place the arrow in the mover's own wagon, on the side it leaves by.
+					ActionButtonCreator.CreateNewActionButton(arrowModel, attackerPos.Position.WagonIndex,
 						EWagonHeightLayer.Inside, new List<ECharacterAttribute>(), () => {
 						OnMoveTargetSelected(pos);
 					});
@@ -895,7 +894,7 @@ namespace com.garrarel.coltexpress
 			for (int i = 0; i < targetPositions.Count; i++) {
 				var pos = targetPositions[i];
 				var arrowModel = attackerPos.Position.WagonIndex < pos.WagonIndex ? EActionButtonType.MoveRight : EActionButtonType.MoveLeft;
-				ActionButtonCreator.CreateNewActionButton(arrowModel, arrowModel == EActionButtonType.MoveRight ? pos.WagonIndex + 1 : pos.WagonIndex - 1,
+				ActionButtonCreator.CreateNewActionButton(arrowModel, attackerPos.Position.WagonIndex,
 					attackerPos.Position.Floor, new List<ECharacterAttribute>(), () => {
 					OnDynamiteTargetSelected(pos);
 				});

@@ -73,11 +73,12 @@ namespace com.garrarel.coltexpress
 		}
 
 		/// <summary>
-		/// A card in hand is named by its id; a human's card shows its action.
+		/// A human's card in hand is named by its id and shows its action; an AI's card stays
+		/// hidden until the pile presents it.
 		/// </summary>
 		private void Label(ActionCard aCard)
 		{
-			aCard.Visual.name = aCard.ActionData.CardID;
+			aCard.Visual.name = Player.IsHuman ? aCard.ActionData.CardID : aCard.ActionData.Owner + "_Card";
 			Transform label = aCard.Visual.transform.Find("Label");
 			TMPro.TMP_Text text = label != null ? label.GetComponent<TMPro.TMP_Text>() : null;
 			if (text != null)

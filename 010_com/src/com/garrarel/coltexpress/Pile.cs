@@ -86,6 +86,13 @@ namespace com.garrarel.coltexpress
 			card.transform.SetParent(m_PresentPosition, true);
 			if (actionCard != null)
 			{
+				card.name = actionCard.ActionData.CardID;
+				Transform label = card.transform.Find("Label");
+				TMPro.TMP_Text text = label != null ? label.GetComponent<TMPro.TMP_Text>() : null;
+				if (text != null)
+				{
+					text.text = actionCard.ActionData.ActionType.ToString();
+				}
 				actionCard.ResetRotation();
 				actionCard.ShowFrontFace(false);
 			}
