@@ -15,7 +15,7 @@ namespace Host
 	/// Does Unity's part of starting the game: creates the boot scene's objects, runs frames and feeds
 	/// the commands of a script (or of standard input), one a line:
 	/// wait 3s | wait 10 (frames) | click obj | tap obj | drag obj x y | key KeyCode | type obj text | toggle obj | dump | quit.
-	/// An object is named by its path ("Root/Child/Leaf", the end of a path, or a unique name; "(Clone)" may be left out).
+	/// An object is named by its path ("Root/Child/Leaf", the end of a path, or a unique name; "(Clone)" may be left out; "obj#2" takes the second of several objects alike).
 	/// </summary>
 	public static class Program
 	{
@@ -282,10 +282,21 @@ namespace Host
 			return target;
 		}
 
-		// A full path, the end of a path, or a name; among several, the active ones, then the one with that full path.
+		// A full path, the end of a path, or a name; among several, the active ones, then the one with that full path;
+		// "path#N" takes the N-th (from 1, in creation order) of objects sharing that path (e.g. several roof-move buttons).
 		public static GameObject FindObject(string aPath)
 		{
 			string wanted = Plain(aPath.Trim().Trim('"'));
+			int index = 0;
+			int hash = wanted.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(wanted.Substring(hash + 1), out index) && index > 0)
+			{
+				wanted = wanted.Substring(0, hash);
+			}
+			else
+			{
+				index = 0;
+			}
 			List<GameObject> all = new List<GameObject>();
 			foreach (GameObject root in EngineLoop.RootObjects)
 			{
@@ -298,6 +309,10 @@ namespace Host
 			});
 			found = Prefer(found, aObject => aObject.activeInHierarchy);
 			found = Prefer(found, aObject => Plain(UIDump.PathOf(aObject)) == wanted);
+			if (index > 0 && index <= found.Count)
+			{
+				return found[index - 1];
+			}
 			if (found.Count == 1)
 			{
 				return found[0];

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BelmeZa;
 using com.garrarel.coltexpress;
 using com.garrarel.coltexpress.templates.AI.Condition;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -170,6 +172,146 @@ namespace Tests
 				lDir = lDir.Parent;
 			}
 			return Path.Combine(lDir.FullName, "010_com", "StreamingAssets", "SnowstormTemplates", "versionables");
+		}
+	}
+
+	/// <summary>
+	/// The agents of each AI level in a running classic game (GameRulesTests.RunAIGame).
+	/// </summary>
+	[Collection("Engine")]
+	public class AIPlayerTests
+	{
+		private const ECharacter ME = ECharacter.Django;
+
+		private static GameLogic Logic { get { return MonoSingleton<Game>.Instance.Logic; } }
+
+		private static bool In(List<CharacterPosition> aPositions, CharacterPosition aTarget)
+		{
+			return aTarget != null && aPositions.Any(p => p.WagonIndex == aTarget.WagonIndex && p.Floor == aTarget.Floor);
+		}
+
+		private static T Action<T>(EActionType aType) where T : GameAction, new()
+		{
+			return new T { Data = new ActionData { Owner = ME, ActionType = aType } };
+		}
+
+		/// <summary>
+		/// A 3-player game stopped once the hands are dealt: Django and Belle (a punch target) inside a
+		/// wagon holding loot, Tuco (a shot target) inside the next one, the marshal two wagons away.
+		/// Each level, through PlayerEntity.SwapAgent, picks a card and sets up every action.
+		/// </summary>
+		[Fact]
+		public void EachLevelChoosesALegalCardAndLegalTargets()
+		{
+			Assert.DoesNotContain("Exception", GameRulesTests.RunAIGame(3, 77, () => Logic != null && Logic.IsRunning && Logic.Players.All(p => p.Hand.CardCount > 0), 120f));
+			PlayerEntity lMe = Logic.GetPlayerWithCharacter(ME);
+			int lWagon = Enumerable.Range(1, Logic.Train.Wagons.Count - 3).First(w => Logic.Train.Wagons[w].Data.Loots.Any(l => l.Location == EWagonHeightLayer.Inside));
+			foreach (KeyValuePair<ECharacter, int> lPlace in new Dictionary<ECharacter, int> { { ME, lWagon }, { ECharacter.Belle, lWagon }, { ECharacter.Tuco, lWagon + 1 } })
+			{
+				Logic.Desperados[lPlace.Key].TeleportDesperadoToPosition(new CharacterPosition(lPlace.Value, EWagonHeightLayer.Inside, EWagonDepthLayer.Back));
+			}
+			Logic.Marshal.Position = new CharacterPosition(lWagon + 2, EWagonHeightLayer.Inside, EWagonDepthLayer.Back);
+
+			// Level, agent type, and for AgentArcher: base weight, prediction cap, randomizer percent.
+			object[][] lLevels =
+			{
+				new object[] { EPlayerIntelligenceLevel.AI_PlainStupid, typeof(AIAgentRandom) },
+				new object[] { EPlayerIntelligenceLevel.AI_Easy, typeof(AgentArcher), 30, 10, 0f },
+				new object[] { EPlayerIntelligenceLevel.AI_Medium, typeof(AgentArcher), 30, 30, 0.3f },
+				new object[] { EPlayerIntelligenceLevel.AI_Hard, typeof(AgentArcher), 30, 50, 0.6f },
+			};
+			foreach (object[] lLevel in lLevels)
+			{
+				string lWhat = lLevel[0] + ": ";
+				lMe.SwapAgent((EPlayerIntelligenceLevel)lLevel[0]);
+				AgentEntity lAgent = lMe.Agent;
+				Assert.IsType((Type)lLevel[1], lAgent);
+				AgentArcher lArcher = lAgent as AgentArcher;
+				if (lArcher != null)
+				{
+					Assert.Equal(new object[] { lLevel[2], lLevel[3], 2, lLevel[4], lLevel[0].Equals(EPlayerIntelligenceLevel.AI_Hard) },
+						new object[] { lArcher.BaseActionWeight, lArcher.MaxNumberOfPredicate, lArcher.DrawThreshold, lArcher.RandomizerSelectionPercent, lArcher.IsAlwaysUsingBestAction });
+				}
+
+				List<EActionType> lPlayable = lMe.Hand.GetPossiblesAction().Concat(new[] { EActionType.DrawCards }).ToList();
+				ActionData lCard = null;
+				lAgent.OnCardSelected += c => lCard = c;
+				lAgent.SelectCardToPlay(1);
+				Assert.True(lCard != null && lPlayable.Contains(lCard.ActionType), lWhat + "card " + (lCard == null ? "none" : lCard.ActionType + " not in " + string.Join(",", lPlayable)));
+
+				int lSetups = 0;
+				ActionMove lMove = Action<ActionMove>(EActionType.Move);
+				ActionShootHandGun lShoot = Action<ActionShootHandGun>(EActionType.Shoot);
+				ActionPunch lPunch = Action<ActionPunch>(EActionType.Punch);
+				ActionLoot lLoot = Action<ActionLoot>(EActionType.Loot);
+				ActionMoveSheriff lSheriff = Action<ActionMoveSheriff>(EActionType.MoveSheriff);
+				List<BaseController> lShotTargets = lShoot.GetPossibleTargets();
+				List<ECharacter> lPunchTargets = lPunch.GetPossiblesTargets().Select(c => c.Character).ToList();
+				List<ELootType> lLoots = lLoot.GetPossibleLoots();
+				Assert.True(lShotTargets.Count > 0 && lPunchTargets.Count > 0 && lLoots.Count > 0, "the set position offers targets");
+				foreach (GameAction lAction in new GameAction[] { lMove, lShoot, lPunch, lLoot, lSheriff })
+				{
+					lAgent.SetupAction(lAction, () => lSetups++);
+				}
+
+				Assert.Equal(5, lSetups);
+				Assert.True(In(lMove.GetPossiblePositions(), lMove.Data.TargetPosition), lWhat + "move");
+				// The handgun shoots Data.TargetControllers[0].
+				Assert.True(lShoot.Data.TargetControllers.Count == 1 && lShotTargets.Contains(lShoot.Data.TargetControllers[0]), lWhat + "shot, " + lShoot.Data.TargetControllers.Count + " controllers");
+				Assert.True(lPunchTargets.Contains(lPunch.Data.TargetCharacters[0]), lWhat + "punch");
+				Assert.True(In(lPunch.GetPossibleWagons(Logic.Desperados[lPunch.Data.TargetCharacters[0]]), lPunch.Data.TargetCharacterPosition), lWhat + "punch push");
+				Assert.True(lLoots.Contains(lLoot.Data.TargetLoot), lWhat + "loot " + lLoot.Data.TargetLoot);
+				Assert.True(In(lSheriff.GetPossiblesPositions(), lSheriff.Data.TargetPosition), lWhat + "marshal");
+			}
+			EngineLoop.Reset();
+		}
+
+		/// <summary>
+		/// Both ends of the real train count as end wagons for the flame condition.
+		/// </summary>
+		[Fact]
+		public void BothEndWagonsNextToFlamesScore()
+		{
+			GameRulesTests.RunAIGame(3, 77, () => Logic != null && Logic.IsRunning, 120f);
+			int lLast = Logic.Train.Wagons.Count - 1;
+			AIGameState lState = new AIGameState();
+			lState.CopyActualGameState(ME);
+			AICardCondition lCondition = new ConditionInEndWagonAndAdjacentToFlamesAndOnFloor(1, EWagonHeightLayer.Inside);
+
+			foreach (int lWagon in new[] { 0, lLast })
+			{
+				lState.CharacterPositions[ME] = new CharacterPosition(lWagon, EWagonHeightLayer.Inside, EWagonDepthLayer.Back);
+				lState.WagonOnFire = new List<int> { lWagon == 0 ? 1 : lLast - 1 };
+				Assert.True(lCondition.Evaluate(lState, ME) == 1, "end wagon " + lWagon + " of 0.." + lLast);
+			}
+			EngineLoop.Reset();
+		}
+
+		/// <summary>
+		/// Whole classic games of 3 and 6 players with the plain, easy and medium levels seated
+		/// together (GameRulesTests plays the hard level), each seat's agent swapped in once the game
+		/// has created its players.
+		/// </summary>
+		[Theory]
+		[InlineData(3)]
+		[InlineData(6)]
+		public void EveryLevelPlaysAWholeGame(int aPlayers)
+		{
+			EPlayerIntelligenceLevel[] lLevels = { EPlayerIntelligenceLevel.AI_PlainStupid, EPlayerIntelligenceLevel.AI_Easy, EPlayerIntelligenceLevel.AI_Medium };
+			string lLog = GameRulesTests.RunAIGame(aPlayers, 40 + aPlayers, () => ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.ResultScreen].m_Screen), 1500f, () =>
+			{
+				EngineLoop.RunUntil(() => Logic != null && Logic.AllPlayers != null && Logic.AllPlayers.Count == aPlayers, 60f);
+				for (int i = 0; i < aPlayers; i++)
+				{
+					Logic.AllPlayers[i].SwapAgent(lLevels[i % lLevels.Length]);
+				}
+			});
+			EngineLoop.Reset();
+
+			Assert.DoesNotContain("Exception", lLog);
+			Assert.Contains("GameLogic.ShowWinnerScreen()", lLog);
+			Assert.All(lLevels, l => Assert.Contains("PlayerEntity::SwapAgent " + l, lLog));
+			Assert.Contains("AIAgentRandom::SelectCardToPlay", lLog);
 		}
 	}
 }

@@ -109,7 +109,11 @@ namespace Tests
 		{
 			Transform button = aButton.transform.Find("Button");
 			Transform icon = button.Cast<Transform>().FirstOrDefault(aChild => aChild.gameObject.activeSelf);
-			return UIDump.PathOf(icon != null ? icon.gameObject : button.gameObject);
+			string path = UIDump.PathOf(icon != null ? icon.gameObject : button.gameObject);
+			// Alike arrows (several roof-move targets) share a path: "path#n" names the n-th.
+			GameObject[] alike = aButton.transform.parent.Cast<Transform>().Where(aOther => aOther.gameObject.activeSelf && aOther.name == aButton.name)
+				.Select(aOther => aOther.gameObject).ToArray();
+			return alike.Length > 1 ? path + "#" + (Array.IndexOf(alike, aButton) + 1) : path;
 		}
 
 		private static ActionData CardInHand(EActionType aPreferred)
@@ -130,9 +134,9 @@ namespace Tests
 		}
 
 		// One step of the human's side as a user plays it: closes the round popup, clicks the shown
-		// action button (by its target's icon), or plays a card (the preferred kind, else any but the
-		// avoided kind; with none, taps the deck). Returns the button clicked, if any.
-		private static GameObject PlayOneStep(Func<bool> aDone, EActionType aPreferred, EActionType aAvoided = EActionType.None)
+		// action button (by its target's icon), or plays a card (the preferred kind, else any; with
+		// none, taps the deck). Returns the button clicked, if any.
+		private static GameObject PlayOneStep(Func<bool> aDone, EActionType aPreferred)
 		{
 			Assert.True(EngineLoop.RunUntil(() => aDone() || PopupShown || HumanMayPlay || ShownActionButton != null, 120f), "the game stalled");
 			if (aDone())
@@ -151,7 +155,7 @@ namespace Tests
 			}
 			else
 			{
-				ActionData card = Human.Hand.GetCopyOfCards().Where(aCard => aCard.ActionType != EActionType.Bullet && aCard.ActionType != aAvoided)
+				ActionData card = Human.Hand.GetCopyOfCards().Where(aCard => aCard.ActionType != EActionType.Bullet)
 					.OrderBy(aCard => aCard.ActionType == aPreferred ? 0 : 1).FirstOrDefault();
 				Do(card != null ? "drag " + card.CardID + " 0 300" : "tap " + Human.Data.Character + "Deck");
 			}
@@ -187,10 +191,10 @@ namespace Tests
 		public void TheResultScreenLeadsBackToTheMainMenu()
 		{
 			StartClassic(3);
-			while (!ResultShown)
+			EActionType[] kinds = { EActionType.Move, EActionType.Loot, EActionType.Climb, EActionType.Shoot, EActionType.Punch, EActionType.MoveSheriff };
+			for (int step = 0; !ResultShown; step++)
 			{
-				// Roof moves wait for a mended slip (AgentHuman.cs:620), so the human plays no move card.
-				PlayOneStep(() => ResultShown, EActionType.Loot, EActionType.Move);
+				PlayOneStep(() => ResultShown, kinds[step % kinds.Length]);
 			}
 			Do("wait 20s");
 			Do("dump");

@@ -239,7 +239,7 @@ public class AIGameState
 			// character is not on train. Not an end wagon 
 			return false;
 		}
-		return position.WagonIndex == 0 || position.WagonIndex == Game.Instance.Logic.Train.Wagons.Count;
+		return position.WagonIndex == 0 || position.WagonIndex == Game.Instance.Logic.Train.Wagons.Count - 1;
 	}
 
 	private Dictionary<TKey, TValue> CloneDic<TValue, TKey>(Dictionary<TKey, TValue> dic) where TValue : class, ICloneable

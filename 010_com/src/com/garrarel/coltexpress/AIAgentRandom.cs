@@ -88,8 +88,14 @@ namespace com.garrarel.coltexpress
 		{
 			List<BaseController> _targets = action.GetPossibleTargets();
             action.Data.TargetCharacters.Clear();
+            action.Data.TargetControllers.Clear();
+            BaseController _target = _targets.Count > 0 ? _targets[UnityRandom.Value.NextInt(_targets.Count)] : null;
             // ECharacter.None stands for a shot with no target.
-            action.Data.TargetCharacters.Add(_targets.Count > 0 ? _targets[UnityRandom.Value.NextInt(_targets.Count)].Character : ECharacter.None);
+            action.Data.TargetCharacters.Add(_target != null ? _target.Character : ECharacter.None);
+            if (_target != null)
+            {
+                action.Data.TargetControllers.Add(_target);
+            }
 			m_setupCallback();
 		}
 		protected override void SetupShootVolleyGunAction(ActionShootVolleyGun action)
