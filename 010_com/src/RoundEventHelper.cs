@@ -144,11 +144,37 @@ public static class RoundEventHelper
 	}
 
 	/// <summary>
-	/// Walks the desperados on the roof to their new wagons, all at once.
+	/// Where each desperado on a roof ends a walk of aStep wagons at a time, at most aMaxSteps
+	/// times; those who cannot move are left out.
 	/// </summary>
-	public static CharacterActionSequence RoofWalk(Dictionary<DesperadoController, int> aMoves)
+	public static Dictionary<DesperadoController, int> RoofWalkMoves(int aStep, int aMaxSteps)
 	{
-		CharacterActionSequence lSequence = new CharacterActionSequence();
+		Dictionary<DesperadoController, int> lMoves = new Dictionary<DesperadoController, int>();
+		foreach (DesperadoController lDesperado in DesperadosOnFloor(EWagonHeightLayer.Roof))
+		{
+			int lTarget = RoofWalkTarget(lDesperado.Position.WagonIndex, aStep, aMaxSteps);
+			if (lTarget != lDesperado.Position.WagonIndex)
+			{
+				lMoves[lDesperado] = lTarget;
+			}
+		}
+		return lMoves;
+	}
+
+	/// <summary>
+	/// Shows the wagons and walks the desperados on the roof to their new wagons, all at once,
+	/// then runs aDone (at once when nobody moves).
+	/// </summary>
+	public static void PlayRoofWalk(Dictionary<DesperadoController, int> aMoves, Action aDone)
+	{
+		if (aMoves.Count == 0)
+		{
+			aDone();
+			return;
+		}
+		CharacterActionSequence lSequence = new CharacterActionSequence(aDone);
+		lSequence.Append(new WaitCharacterAction(ShowWagons(aMoves.Keys.Select(d => d.Position.WagonIndex).Concat(aMoves.Values), true)));
+		CharacterActionSequence lWalks = new CharacterActionSequence();
 		foreach (KeyValuePair<DesperadoController, int> lMove in aMoves)
 		{
 			DesperadoController lDesperado = lMove.Key;
@@ -157,9 +183,10 @@ public static class RoundEventHelper
 			CharacterActionSequence lWalk = new CharacterActionSequence();
 			lWalk.Append(lDesperado.GetRotationCharacterAction(lLeft ? ECharacterTransformationType.RotateLeft : ECharacterTransformationType.RotateRight));
 			lWalk.Append(lDesperado.GetMovementCharacterAction(lMove.Value));
-			lSequence.Join(lWalk);
+			lWalks.Join(lWalk);
 		}
-		return lSequence;
+		lSequence.Append(lWalks);
+		lSequence.Execute();
 	}
 
 	/// <summary>

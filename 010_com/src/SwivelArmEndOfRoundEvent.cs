@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using com.garrarel.coltexpress;
 
@@ -16,27 +15,9 @@ public class SwivelArmEndOfRoundEvent : GameAction
 
     public override void ExecuteAction()
     {
-        Dictionary<DesperadoController, int> moves = new Dictionary<DesperadoController, int>();
-        int wagonCount = RoundEventHelper.Logic.Train.Wagons.Count;
-        foreach (DesperadoController desperado in RoundEventHelper.DesperadosOnFloor(EWagonHeightLayer.Roof))
-        {
-            int target = RoundEventHelper.RoofWalkTarget(desperado.Position.WagonIndex, 1, wagonCount);
-            if (target != desperado.Position.WagonIndex)
-            {
-                moves[desperado] = target;
-            }
-        }
+        Dictionary<DesperadoController, int> moves = RoundEventHelper.RoofWalkMoves(1, RoundEventHelper.Logic.Train.Wagons.Count);
         Debug.Log("Round event SwivelArm: " + moves.Count + " desperado(s) swept to the end of the train");
-        if (moves.Count == 0)
-        {
-            RaiseExecuteComplete();
-            return;
-        }
-
-        CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
-        sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(moves.Keys.Select(d => d.Position.WagonIndex).Concat(moves.Values), true)));
-        sequence.Append(RoundEventHelper.RoofWalk(moves));
-        sequence.Execute();
+        RoundEventHelper.PlayRoofWalk(moves, RaiseExecuteComplete);
     }
 
     public override string GetActionLogInfo()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using com.garrarel.coltexpress;
 
@@ -15,26 +14,9 @@ public class TrainBrakingEndOfRoundEvent : GameAction
 
     public override void ExecuteAction()
     {
-        Dictionary<DesperadoController, int> moves = new Dictionary<DesperadoController, int>();
-        foreach (DesperadoController desperado in RoundEventHelper.DesperadosOnFloor(EWagonHeightLayer.Roof))
-        {
-            int target = RoundEventHelper.RoofWalkTarget(desperado.Position.WagonIndex, -1, 1);
-            if (target != desperado.Position.WagonIndex)
-            {
-                moves[desperado] = target;
-            }
-        }
+        Dictionary<DesperadoController, int> moves = RoundEventHelper.RoofWalkMoves(-1, 1);
         Debug.Log("Round event TrainBraking: " + moves.Count + " desperado(s) thrown toward the locomotive");
-        if (moves.Count == 0)
-        {
-            RaiseExecuteComplete();
-            return;
-        }
-
-        CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
-        sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(moves.Keys.Select(d => d.Position.WagonIndex).Concat(moves.Values), true)));
-        sequence.Append(RoundEventHelper.RoofWalk(moves));
-        sequence.Execute();
+        RoundEventHelper.PlayRoofWalk(moves, RaiseExecuteComplete);
     }
 
     public override string GetActionLogInfo()
