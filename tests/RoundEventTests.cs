@@ -182,6 +182,7 @@ namespace Tests
 			try
 			{
 				Host.Program.Boot();
+				RandomUtils.Seed = 7;
 				StartCustomGame("UnhookLastWagon", "VolleyGun", "Dynamite", "NoRoofWagon", "Amulet", "Flame", "GatlingGun");
 				PlayToTheResults();
 				Host.Program.Execute("wait 10s");
