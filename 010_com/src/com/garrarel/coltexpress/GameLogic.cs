@@ -1768,13 +1768,19 @@ namespace com.garrarel.coltexpress
 				if (MonoSingleton<Game>.Instance.Setup.GameMode == EGameMode.Story)
 				{
 					List<StoryObjective> objectivesDone;
-					MonoSingleton<StoryObjectiveManager>.Instance.ValidateChapterObjective(out objectivesDone);
+					bool lChapterWon = MonoSingleton<StoryObjectiveManager>.Instance.ValidateChapterObjective(out objectivesDone);
 
 					// Non-tutorial story chapters stop here without updating play counters or
-					// showing the good-game message.
+					// showing the good-game message; a won chapter is saved and its train leaves
+					// for the story result screen, a lost one waits on the game-over popup.
 					if (MonoSingleton<Game>.Instance.Setup.StoryTemplate.storyType != (int)EStoryType.Tutorial)
 					{
 						Debug.Log("GameLogic::LaunchNextRound > no play tutorial");
+						if (lChapterWon)
+						{
+							MonoSingleton<Game>.Instance.SaveStoryProgression(true);
+							TriggerEndOfGame();
+						}
 						return;
 					}
 				}

@@ -92,9 +92,17 @@ namespace com.garrarel.coltexpress
 			Data.CreateDeck(aDeckTemplate);
 		}
 
+		/// <summary>
+		/// A story round's tweak at its step: the bandit plays on at the intelligence level of his
+		/// chapter setup (e.g. after the scripted cards of the round's first steps).
+		/// </summary>
 		public void ApplyCharacterTweaks(CharacterTweak aTweak)
 		{
-			throw new NotImplementedException();
+			EPlayerIntelligenceLevel lLevel = (EPlayerIntelligenceLevel)(uint)Setup.aiSetup.intelligenceLevel;
+			if (!IsHuman && lLevel != EPlayerIntelligenceLevel.None && lLevel != m_IntelligenceLevel)
+			{
+				SwapAgent(lLevel, true);
+			}
 		}
 
 		private AgentEntity CreateAgent(EPlayerIntelligenceLevel aLevel)
