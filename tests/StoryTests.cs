@@ -122,5 +122,43 @@ namespace Tests
 			Assert.True(lStory.m_ChapterButtons[1].interactable);
 			Assert.False(lStory.m_ChapterButtons[2].interactable);
 		}
+
+		/// <summary>
+		/// Ghost's fourth chapter: Tuco is not aboard at the start and rides in on his horse in the
+		/// second round; the chapter is played to its end (the result or the game-over popup).
+		/// </summary>
+		[Fact]
+		public void ABanditOnStandbyRidesInOnHisHorseInTheRoundHisSetupNames()
+		{
+			Host.Program.Boot();
+			MonoSingleton<Savegame>.Instance.SetGameData<int>("Ghost Story", 3);
+			StoryScreen lStory = OpenStory("Ghost");
+			Assert.True(lStory.m_ChapterButtons[3].interactable);
+			StartChapter(4, 3);
+			Assert.DoesNotContain(Logic.Players, p => p.Data.Character == ECharacter.Tuco);
+			Assert.Contains(Logic.StandbyPlayers, p => p.Data.Character == ECharacter.Tuco);
+
+			Assert.True(PlayUntil(() => Logic.CurrentRoundIndex >= 1 && Logic.Players.Any(p => p.Data.Character == ECharacter.Tuco), 600f), "Tuco never came");
+			Assert.NotNull(Logic.GetPlayerWithCharacter(ECharacter.Tuco, false).Controller.Position);
+			Assert.True(PlayUntil(() => Screen<ResultScreenStory>(EScreen.ResultScreenStory) != null || Screen<GenericPopupScreen>(EScreen.GenericPopupScreen) != null, 1500f), "the chapter did not end");
+			Assert.DoesNotContain("Exception", m_Captured.ToString());
+		}
+
+		/// <summary>
+		/// Cheyenne's fourth chapter sets two deputies aboard, beside the Marshal, where the chapter
+		/// places them.
+		/// </summary>
+		[Fact]
+		public void DeputiesStandWhereTheChapterPlacesThem()
+		{
+			Host.Program.Boot();
+			MonoSingleton<Savegame>.Instance.SetGameData<int>("Cheyenne Story", 3);
+			OpenStory("Cheyenne");
+			StartChapter(4, 3);
+			Assert.Equal(2, Logic.Deputies.Count);
+			Assert.Equal(new[] { 1, 2 }, Logic.Deputies.Select(d => d.Position.WagonIndex).OrderBy(i => i).ToArray());
+			Assert.NotNull(Logic.Marshal);
+			Assert.True(MonoSingleton<StoryObjectiveManager>.Instance.HasObjective(EStoryObjective.KillXDeputies));
+		}
 	}
 }

@@ -96,7 +96,7 @@ public class AIGameState
 
 	private Dictionary<ECharacter, int> CopyGameBulletShotByCharacter()
 	{
-		List<PlayerEntity> players = Game.Instance.Logic.Players;
+		List<PlayerEntity> players = Game.Instance.Logic.AllPlayers;
 		Dictionary<ECharacter, int> bulletFiredByCharacter = new Dictionary<ECharacter, int>();
 
 		for (int i = 0; i < players.Count; i++)
