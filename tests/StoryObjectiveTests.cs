@@ -125,6 +125,24 @@ namespace Tests
 			Assert.Equal(Bandit(ECharacter.Tuco).Controller.Position.WagonIndex == lWagon ? EObjectiveStatus.Success : EObjectiveStatus.Failed, lGroup.EvaluateObjectiveStatus());
 		}
 
+		/// <summary>
+		/// At the chapter's end an objective won from the start, one won mid-game and one judged
+		/// then all count, whatever their order in the chapter.
+		/// </summary>
+		[Fact]
+		public void TheChapterIsWonWhenAnEarlierObjectiveWasAlreadyCompleted()
+		{
+			Objective lAvoid = new Objective { descriptionID = string.Empty, failedTextID = string.Empty, objectiveType = (int)EStoryObjective.PickLootOfType, groupIndex = -1, inverse = true, succeedByDefault = true, intTargets = new List<int> { (int)ELootType.Briefcase } };
+			Objective lPick = new Objective { descriptionID = string.Empty, failedTextID = string.Empty, objectiveType = (int)EStoryObjective.PickLootOfType, groupIndex = -1, intTargets = new List<int> { (int)ELootType.Gem } };
+			Objective lShot = new Objective { descriptionID = string.Empty, failedTextID = string.Empty, objectiveType = (int)EStoryObjective.GetShotLessThan, groupIndex = -1, intTargets = new List<int> { 5 } };
+			MonoSingleton<StoryObjectiveManager>.Instance.SetChapterObjectives(new List<Objective> { lAvoid, lPick, lShot });
+			Bandit(ECharacter.Belle).AddLoot(new LootData(ELootType.Gem, 500, EWagonHeightLayer.Inside));
+
+			List<StoryObjective> lFailed;
+			Assert.True(MonoSingleton<StoryObjectiveManager>.Instance.ValidateChapterObjective(out lFailed));
+			Assert.Empty(lFailed);
+		}
+
 		[Fact]
 		public void AGroupFailsWithItsFirstFailingMemberAndTheManagerShowsTheGameOver()
 		{

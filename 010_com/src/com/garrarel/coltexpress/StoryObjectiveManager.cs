@@ -414,9 +414,14 @@ namespace com.garrarel.coltexpress
 
             // Walks backwards because MoveToCompleteList removes the entry from this same list and
             // may append follow-ups at its end; follow-ups appended past the index are not
-            // evaluated in this pass.
+            // evaluated in this pass. Once every chapter objective is done the list is emptied, so
+            // indexes past its end are skipped.
             for (int i = obj.Count - 1; i >= 0; i--)
             {
+                if (i >= obj.Count)
+                {
+                    continue;
+                }
                 // Check if objective status has already been changed
                 if ((int)obj[i].Status == 0)
                 {
