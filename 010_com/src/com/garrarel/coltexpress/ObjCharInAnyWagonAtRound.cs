@@ -7,16 +7,14 @@ namespace com.garrarel.coltexpress
 	/// progress): succeeds if targetCharacter is then in one of the wagons listed in intTargets[1..],
 	/// on either floor (none listed: anywhere on the train), fails otherwise.
 	/// </summary>
-	public class ObjCharInAnyWagonAtRound : StoryObjective
+	public class ObjCharInAnyWagonAtRound : ObjJudgedAtRoundEnd
 	{
 		private ECharacter m_character;
-		private int m_roundIndex;
 		private List<int> m_wagonIndexes;
 
 		public ObjCharInAnyWagonAtRound(templates.Story.Objective def) : base(def)
 		{
 			m_character = (ECharacter)def.targetCharacter;
-			m_roundIndex = def.intTargets[0];
 			m_wagonIndexes = def.intTargets.GetRange(1, def.intTargets.Count - 1);
 		}
 
@@ -26,30 +24,6 @@ namespace com.garrarel.coltexpress
 			CharacterPosition position = controller != null ? controller.Position : null;
 			bool inWagon = position != null && (m_wagonIndexes.Count == 0 || m_wagonIndexes.Contains(position.WagonIndex));
 			return inWagon ? EObjectiveStatus.Success : EObjectiveStatus.Failed;
-		}
-
-		protected override void RegisterEvents()
-		{
-			Game.Instance.Logic.RoundEnded += OnRoundEndedHandler;
-		}
-
-		protected override void UnregisterEvents()
-		{
-			if (Game.Instance.Logic != null)
-			{
-				Game.Instance.Logic.RoundEnded -= OnRoundEndedHandler;
-			}
-		}
-
-		private void OnRoundEndedHandler(Round aRound)
-		{
-			// A round objective is validated and deactivated by the manager earlier in this same
-			// RoundEnded call.
-			if (IsActive && m_roundIndex <= Game.Instance.Logic.CurrentRoundIndex)
-			{
-				Status = EvaluateForCompletion();
-				RaisedOnObjectiveCompleted();
-			}
 		}
 	}
 }

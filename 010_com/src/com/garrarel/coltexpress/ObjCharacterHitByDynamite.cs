@@ -1,5 +1,3 @@
-using BelmeZa;
-
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
@@ -8,45 +6,15 @@ namespace com.garrarel.coltexpress
 	/// explosion hits the bandits inside the dynamited wagon or a neighbouring one and those on the
 	/// dynamited wagon's roof. Fails when evaluated short of that.
 	/// </summary>
-	public class ObjCharacterHitByDynamite : StoryObjective
+	public class ObjCharacterHitByDynamite : ObjCharacterHitCount
 	{
-		private ECharacter m_Character;
-		private int m_HitsRequired;
-		private int m_Hits;
-
 		public ObjCharacterHitByDynamite(templates.Story.Objective def) : base(def)
 		{
-			m_Character = (ECharacter)def.targetCharacter;
-			m_HitsRequired = def.intTargets.Count > 0 ? def.intTargets[0] : 1;
 		}
 
-		protected override EObjectiveStatus EvaluateForCompletion()
+		protected override EventMessages HitMessage
 		{
-			return m_Hits >= m_HitsRequired ? EObjectiveStatus.Success : EObjectiveStatus.Failed;
-		}
-
-		protected override void RegisterEvents()
-		{
-			Messenger.AddListener<ECharacter>(EventMessages.CharacterHitByDynamiteEvent, OnHitByDynamite);
-		}
-
-		protected override void UnregisterEvents()
-		{
-			Messenger.RemoveListener<ECharacter>(EventMessages.CharacterHitByDynamiteEvent, OnHitByDynamite);
-		}
-
-		private void OnHitByDynamite(ECharacter aCharacter)
-		{
-			if (m_Character != ECharacter.None && aCharacter != m_Character)
-			{
-				return;
-			}
-			m_Hits++;
-			if (m_Hits >= m_HitsRequired)
-			{
-				Status = EObjectiveStatus.Success;
-				RaisedOnObjectiveCompleted();
-			}
+			get { return EventMessages.CharacterHitByDynamiteEvent; }
 		}
 	}
 }

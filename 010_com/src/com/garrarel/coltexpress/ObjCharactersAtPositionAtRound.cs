@@ -8,16 +8,14 @@ namespace com.garrarel.coltexpress
 	/// (ECharacter values) then stand in wagon intTargets[1] on floor intTargets[2] (an
 	/// EWagonHeightLayer, 0 for either floor), fails otherwise.
 	/// </summary>
-	public class ObjCharactersAtPositionAtRound : StoryObjective
+	public class ObjCharactersAtPositionAtRound : ObjJudgedAtRoundEnd
 	{
 		private List<ECharacter> m_characters = new List<ECharacter>();
-		private int m_roundIndex;
 		private int m_wagonIndex;
 		private EWagonHeightLayer m_floor;
 
 		public ObjCharactersAtPositionAtRound(templates.Story.Objective def) : base(def)
 		{
-			m_roundIndex = def.intTargets[0];
 			m_wagonIndex = def.intTargets[1];
 			m_floor = (EWagonHeightLayer)def.intTargets[2];
 			m_characters.Add((ECharacter)def.targetCharacter);
@@ -30,30 +28,6 @@ namespace com.garrarel.coltexpress
 		protected override EObjectiveStatus EvaluateForCompletion()
 		{
 			return m_characters.TrueForAll(IsAtPosition) ? EObjectiveStatus.Success : EObjectiveStatus.Failed;
-		}
-
-		protected override void RegisterEvents()
-		{
-			Game.Instance.Logic.RoundEnded += OnRoundEndedHandler;
-		}
-
-		protected override void UnregisterEvents()
-		{
-			if (Game.Instance.Logic != null)
-			{
-				Game.Instance.Logic.RoundEnded -= OnRoundEndedHandler;
-			}
-		}
-
-		private void OnRoundEndedHandler(Round aRound)
-		{
-			// A round objective is validated and deactivated by the manager earlier in this same
-			// RoundEnded call.
-			if (IsActive && m_roundIndex <= Game.Instance.Logic.CurrentRoundIndex)
-			{
-				Status = EvaluateForCompletion();
-				RaisedOnObjectiveCompleted();
-			}
 		}
 
 		private bool IsAtPosition(ECharacter aCharacter)
