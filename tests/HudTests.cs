@@ -42,12 +42,12 @@ namespace Tests
 			get { return Game.Instance.Logic; }
 		}
 
-		private static PlayerEntity Human
+		internal static PlayerEntity Human
 		{
 			get { return Logic.Players.FirstOrDefault(aPlayer => aPlayer.IsHuman); }
 		}
 
-		private static void Do(string aCommand)
+		internal static void Do(string aCommand)
 		{
 			Console.WriteLine("> " + aCommand);
 			Host.Program.Execute(aCommand);
@@ -70,12 +70,12 @@ namespace Tests
 			Do("tap RoundScreen/Popup");
 		}
 
-		private static bool PopupShown
+		internal static bool PopupShown
 		{
 			get { return Logic != null && Logic.HUDManager != null && Logic.HUDManager.RoundScreen.m_Popup.activeInHierarchy; }
 		}
 
-		private static bool HumanMayPlay
+		internal static bool HumanMayPlay
 		{
 			get
 			{
@@ -84,7 +84,7 @@ namespace Tests
 			}
 		}
 
-		private static GameObject ShownActionButton
+		internal static GameObject ShownActionButton
 		{
 			get
 			{
@@ -105,7 +105,7 @@ namespace Tests
 		}
 
 		// A target button is named by the target's icon on it (several buttons of one kind may be shown).
-		private static string ClickPath(GameObject aButton)
+		internal static string ClickPath(GameObject aButton)
 		{
 			Transform button = aButton.transform.Find("Button");
 			Transform icon = button.Cast<Transform>().FirstOrDefault(aChild => aChild.gameObject.activeSelf);
@@ -136,7 +136,7 @@ namespace Tests
 		// One step of the human's side as a user plays it: closes the round popup, clicks the shown
 		// action button (by its target's icon), or plays a card (the preferred kind, else any; with
 		// none, taps the deck). Returns the button clicked, if any.
-		private static GameObject PlayOneStep(Func<bool> aDone, EActionType aPreferred)
+		internal static GameObject PlayOneStep(Func<bool> aDone, EActionType aPreferred)
 		{
 			Assert.True(EngineLoop.RunUntil(() => aDone() || PopupShown || HumanMayPlay || ShownActionButton != null, 120f), "the game stalled");
 			if (aDone())

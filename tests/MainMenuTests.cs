@@ -65,9 +65,6 @@ namespace Tests
 				Assert.True(Shown(EScreen.MainMenuScreen));
 				Assert.False(Shown(EScreen.StoryScreen));
 
-				aDo("click Buttons/Tutorial");
-				Assert.True(Shown(EScreen.MainMenuScreen));
-
 				aDo("click Buttons/Rules");
 				Assert.True(Shown(EScreen.RulesScreen));
 

@@ -114,7 +114,7 @@ namespace com.garrarel.coltexpress
 
 			string name = aPlayer.Data.Character.ToString();
 			HudCards cards = Instantiate(m_HandTemplate.gameObject, m_HandsRoot.transform).GetComponent<HudCards>();
-			cards.name = name;
+			cards.name = "Cards";
 			HudDeck deck = Instantiate(m_DeckTemplate.gameObject, m_HandsRoot.transform).GetComponent<HudDeck>();
 			deck.name = name + "Deck";
 

@@ -50,20 +50,13 @@ namespace com.garrarel.coltexpress
 		}
 
 		/// <summary>
-		/// Starts the tutorial story as the options screen does; without a tutorial story template
-		/// the menu stays.
+		/// Starts the tutorial story as the options screen does.
 		/// </summary>
 		public void OnClickTutorial()
 		{
-			TStory lTutorial = TemplateManager.Instance.GetTemplateListByType<TStory>().FirstOrDefault(s => s.storyType == (int)EStoryType.Tutorial);
-			if (lTutorial == null)
-			{
-				UnityEngine.Debug.Log("MainMenuScreen::OnClickTutorial no tutorial story");
-				return;
-			}
 			Game.Instance.Setup.CurrentChapterIndex = 0;
 			Game.Instance.Setup.GameMode = EGameMode.Story;
-			Game.Instance.Setup.StoryTemplate = lTutorial;
+			Game.Instance.Setup.StoryTemplate = TemplateManager.Instance.GetTemplateListByType<TStory>().First(s => s.storyType == (int)EStoryType.Tutorial);
 			Game.Instance.Setup.IsOnline = false;
 			Game.Instance.CreateGame(EScreen.MainMenuScreen);
 		}

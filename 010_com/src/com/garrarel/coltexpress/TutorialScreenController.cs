@@ -14,8 +14,8 @@ namespace com.garrarel.coltexpress
 	{
 		public RectTransform ScreenBlockerRectTransform;
 		public RectTransform TextBoxRectTransform;
-		public RectTransform LeftPointer;
-		public RectTransform RightPointer;
+		public TutorialPointerController LeftPointer;
+		public TutorialPointerController RightPointer;
 		public GameObject LeftNextArrow;
 		public GameObject RightNextArrow;
 		public GameObject QuotationMarks;
@@ -36,6 +36,11 @@ namespace com.garrarel.coltexpress
 		public Transform LeftPortraitContainer;
 		public Transform RightPortraitContainer;
 
+		/// <summary>
+		/// Raised when the player taps the text box to go on.
+		/// </summary>
+		public event System.Action OnTapped;
+
 		public void Initialize()
 		{
 			HideAllPointers();
@@ -50,28 +55,19 @@ namespace com.garrarel.coltexpress
 		#region Pointers
 
 		/// <summary>
-		/// The pointer is placed on the target's screen position, moved by aOffset and turned by
-		/// aRotation degrees.
+		/// The pointer follows the target, moved by aOffset and turned by aRotation degrees.
 		/// </summary>
 		public void ShowPointer(TutorialStep.ETutorialPointer aPointer, Vector2 aOffset, float aRotation, TutorialPointerTarget aTarget)
 		{
 			HideAllPointers();
-			RectTransform lPointer = aPointer == TutorialStep.ETutorialPointer.LeftPointer ? LeftPointer : aPointer == TutorialStep.ETutorialPointer.RightPointer ? RightPointer : null;
+			TutorialPointerController lPointer = aPointer == TutorialStep.ETutorialPointer.LeftPointer ? LeftPointer : aPointer == TutorialStep.ETutorialPointer.RightPointer ? RightPointer : null;
 			if (lPointer == null || aTarget == null)
 			{
 				return;
 			}
-			Vector3 lScreenPosition = aTarget.transform.position;
-			if (!(aTarget.transform is RectTransform))
-			{
-				Camera lCamera = CameraUtils.GetCamera(aTarget.TargetCamera);
-				if (lCamera != null)
-				{
-					lScreenPosition = lCamera.WorldToScreenPoint(aTarget.transform.position);
-				}
-			}
-			lPointer.position = new Vector3(lScreenPosition.x + aOffset.x, lScreenPosition.y + aOffset.y, 0f);
-			lPointer.localEulerAngles = new Vector3(0f, 0f, aRotation);
+			lPointer.SetPointerOffset(aOffset);
+			lPointer.SetPointerTarget(aTarget);
+			lPointer.transform.localEulerAngles = new Vector3(0f, 0f, aRotation);
 			lPointer.gameObject.SetActive(true);
 		}
 
@@ -83,12 +79,21 @@ namespace com.garrarel.coltexpress
 
 		public void HideLeftPointer()
 		{
-			SetActive(LeftPointer, false);
+			HidePointer(LeftPointer);
 		}
 
 		public void HideRightPointer()
 		{
-			SetActive(RightPointer, false);
+			HidePointer(RightPointer);
+		}
+
+		private static void HidePointer(TutorialPointerController aPointer)
+		{
+			if (aPointer != null)
+			{
+				aPointer.SetPointerTarget(null);
+				aPointer.gameObject.SetActive(false);
+			}
 		}
 
 		#endregion
@@ -169,6 +174,14 @@ namespace com.garrarel.coltexpress
 		{
 			SetText(CharacterNameText, LocalizationUtil.LocalizeCharacterName(aCharacter));
 			SetText(TextBoxMiddleText, Localize(aKey));
+		}
+
+		public void OnClickNext()
+		{
+			if (OnTapped != null)
+			{
+				OnTapped();
+			}
 		}
 
 		public void ShowLeftNextArrow()
