@@ -14,7 +14,7 @@ namespace Host
 	/// <summary>
 	/// Does Unity's part of starting the game: creates the boot scene's objects, runs frames and feeds
 	/// the commands of a script (or of standard input), one a line:
-	/// wait 3s | wait 10 (frames) | click obj | tap obj | drag obj x y | key KeyCode | type obj text | toggle obj | dump | quit.
+	/// wait 3s | wait 10 (frames) | click obj | tap obj | drag obj x y | key KeyCode[+KeyCode…] | type obj text | toggle obj | dump | quit.
 	/// An object is named by its path ("Root/Child/Leaf", the end of a path, or a unique name; "(Clone)" may be left out; "obj#2" takes the second of several objects alike).
 	/// </summary>
 	public static class Program
@@ -208,17 +208,23 @@ namespace Host
 			EngineLoop.Frame();
 		}
 
-		private static void Key(string aName)
+		// key A+B+C: the keys held together, pressed in the same frame.
+		private static void Key(string aNames)
 		{
-			KeyCode key;
-			if (!Enum.TryParse(aName, true, out key))
+			List<KeyCode> keys = new List<KeyCode>();
+			foreach (string name in aNames.Split('+'))
 			{
-				Console.WriteLine("host: no key " + aName);
-				return;
+				KeyCode key;
+				if (!Enum.TryParse(name, true, out key))
+				{
+					Console.WriteLine("host: no key " + name);
+					return;
+				}
+				keys.Add(key);
 			}
-			Input.PressKey(key);
+			keys.ForEach(Input.PressKey);
 			EngineLoop.Frame();
-			Input.ReleaseKey(key);
+			keys.ForEach(Input.ReleaseKey);
 			EngineLoop.Frame();
 		}
 

@@ -49,6 +49,12 @@ namespace UnityEngine
 			return state != null && state.m_Down <= Frame && (state.m_Up < state.m_Down || Frame < state.m_Up);
 		}
 
+		public static bool GetKeyDown(KeyCode aKey)
+		{
+			KeyState state = Key(aKey);
+			return state != null && state.m_Down == Frame;
+		}
+
 		public static bool GetKeyUp(KeyCode aKey)
 		{
 			KeyState state = Key(aKey);
