@@ -1,7 +1,31 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using ProtoBuf;
 
 public sealed partial class PlayRealSerializer
 {
+	private static readonly Dictionary<Type, Dictionary<int, MemberInfo>> s_Members = new Dictionary<Type, Dictionary<int, MemberInfo>>();
+
+	/// <summary>
+	/// Writes one request as the game server connection frames it: a length-prefixed message whose
+	/// field number is the request type's key, so the reader knows the type.
+	/// </summary>
+	public void WriteRequest(Stream aStream, object aRequest)
+	{
+		SerializeWithLengthPrefix(aStream, aRequest, aRequest.GetType(), PrefixStyle.Base128, GetKeyImpl(aRequest.GetType()));
+	}
+
+	/// <summary>
+	/// The next request on the stream, or null when the stream ends.
+	/// </summary>
+	public object ReadRequest(Stream aStream)
+	{
+		return DeserializeWithLengthPrefix(aStream, null, null, PrefixStyle.Base128, 0, TypeOfKey);
+	}
+
 	protected override int GetKeyImpl(Type type)
 	{
 		int key;
@@ -10,7 +34,7 @@ public sealed partial class PlayRealSerializer
 
 	protected override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest)
 	{
-		throw new NotImplementedException();
+		WriteFields(value, dest);
 	}
 
 	protected override object Deserialize(int key, object value, ProtoBuf.ProtoReader source)
@@ -33,7 +57,202 @@ public sealed partial class PlayRealSerializer
 			case 239: return _239(value, source);
 			case 240: return _240(value, source);
 		}
-		throw new NotImplementedException();
+		return ReadFields(value ?? Activator.CreateInstance(TypeOfKey(key)), source);
+	}
+
+	/// <summary>
+	/// The class that a key stands for (a key shared with an interface stands for its first class).
+	/// </summary>
+	private static Type TypeOfKey(int aKey)
+	{
+		foreach (KeyValuePair<Type, int> lKnown in knownTypes)
+		{
+			if (lKnown.Value == aKey && !lKnown.Key.IsAbstract)
+			{
+				return lKnown.Key;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The [ProtoMember] fields and properties of a type, by field number.
+	/// </summary>
+	private static Dictionary<int, MemberInfo> Members(Type aType)
+	{
+		lock (s_Members)
+		{
+			Dictionary<int, MemberInfo> lMembers;
+			if (!s_Members.TryGetValue(aType, out lMembers))
+			{
+				lMembers = new Dictionary<int, MemberInfo>();
+				foreach (MemberInfo lMember in aType.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					ProtoMemberAttribute lAttribute = lMember.GetCustomAttribute<ProtoMemberAttribute>();
+					if (lAttribute != null)
+					{
+						lMembers[lAttribute.Tag] = lMember;
+					}
+				}
+				s_Members[aType] = lMembers;
+			}
+			return lMembers;
+		}
+	}
+
+	private static Type TypeOf(MemberInfo aMember)
+	{
+		FieldInfo lField = aMember as FieldInfo;
+		return lField != null ? lField.FieldType : ((PropertyInfo)aMember).PropertyType;
+	}
+
+	private static object Get(MemberInfo aMember, object aTarget)
+	{
+		FieldInfo lField = aMember as FieldInfo;
+		return lField != null ? lField.GetValue(aTarget) : ((PropertyInfo)aMember).GetValue(aTarget);
+	}
+
+	private static void Set(MemberInfo aMember, object aTarget, object aValue)
+	{
+		FieldInfo lField = aMember as FieldInfo;
+		if (lField != null)
+		{
+			lField.SetValue(aTarget, aValue);
+		}
+		else
+		{
+			((PropertyInfo)aMember).SetValue(aTarget, aValue);
+		}
+	}
+
+	/// <summary>
+	/// Writes every member that has a value; a list is written as its items, one field each.
+	/// </summary>
+	private static void WriteFields(object aValue, ProtoWriter aWriter)
+	{
+		foreach (KeyValuePair<int, MemberInfo> lMember in Members(aValue.GetType()))
+		{
+			object lValue = Get(lMember.Value, aValue);
+			if (lValue is IList && !(lValue is byte[]))
+			{
+				foreach (object lItem in (IList)lValue)
+				{
+					WriteField(lMember.Key, lItem, aWriter);
+				}
+			}
+			else if (lValue != null)
+			{
+				WriteField(lMember.Key, lValue, aWriter);
+			}
+		}
+	}
+
+	private static void WriteField(int aNumber, object aValue, ProtoWriter aWriter)
+	{
+		switch (aValue)
+		{
+			case string lString:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.String, aWriter);
+				ProtoWriter.WriteString(lString, aWriter);
+				break;
+			case byte[] lBytes:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.String, aWriter);
+				ProtoWriter.WriteBytes(lBytes, aWriter);
+				break;
+			case bool lBool:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.Variant, aWriter);
+				ProtoWriter.WriteBoolean(lBool, aWriter);
+				break;
+			case int _:
+			case Enum _:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.Variant, aWriter);
+				ProtoWriter.WriteInt32(Convert.ToInt32(aValue), aWriter);
+				break;
+			case long lLong:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.Variant, aWriter);
+				ProtoWriter.WriteInt64(lLong, aWriter);
+				break;
+			case float lFloat:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.Fixed32, aWriter);
+				ProtoWriter.WriteSingle(lFloat, aWriter);
+				break;
+			default:
+				ProtoWriter.WriteFieldHeader(aNumber, WireType.String, aWriter);
+				SubItemToken lToken = ProtoWriter.StartSubItem(aValue, aWriter);
+				WriteFields(aValue, aWriter);
+				ProtoWriter.EndSubItem(lToken, aWriter);
+				break;
+		}
+	}
+
+	/// <summary>
+	/// Reads the fields into aValue; a repeated field adds to its list. Unknown fields are skipped.
+	/// </summary>
+	private static object ReadFields(object aValue, ProtoReader aReader)
+	{
+		Dictionary<int, MemberInfo> lMembers = Members(aValue.GetType());
+		int lNumber;
+		while ((lNumber = aReader.ReadFieldHeader()) > 0)
+		{
+			MemberInfo lMember;
+			if (!lMembers.TryGetValue(lNumber, out lMember))
+			{
+				aReader.SkipField();
+				continue;
+			}
+			Type lType = TypeOf(lMember);
+			if (lType.IsGenericType && lType.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList lList = (IList)Get(lMember, aValue);
+				if (lList == null)
+				{
+					lList = (IList)Activator.CreateInstance(lType);
+					Set(lMember, aValue, lList);
+				}
+				lList.Add(ReadField(lType.GetGenericArguments()[0], aReader));
+			}
+			else
+			{
+				Set(lMember, aValue, ReadField(Nullable.GetUnderlyingType(lType) ?? lType, aReader));
+			}
+		}
+		return aValue;
+	}
+
+	private static object ReadField(Type aType, ProtoReader aReader)
+	{
+		if (aType == typeof(string))
+		{
+			return aReader.ReadString();
+		}
+		if (aType == typeof(byte[]))
+		{
+			return ProtoReader.AppendBytes(null, aReader);
+		}
+		if (aType == typeof(bool))
+		{
+			return aReader.ReadBoolean();
+		}
+		if (aType.IsEnum)
+		{
+			return Enum.ToObject(aType, aReader.ReadInt32());
+		}
+		if (aType == typeof(int))
+		{
+			return aReader.ReadInt32();
+		}
+		if (aType == typeof(long))
+		{
+			return aReader.ReadInt64();
+		}
+		if (aType == typeof(float))
+		{
+			return aReader.ReadSingle();
+		}
+		SubItemToken lToken = ProtoReader.StartSubItem(aReader);
+		object lValue = ReadFields(Activator.CreateInstance(aType), aReader);
+		ProtoReader.EndSubItem(lToken, aReader);
+		return lValue;
 	}
 
 	private static com.zenmerix.@async.AsyncIgnoreManagementRequest.Operation Read(com.zenmerix.@async.AsyncIgnoreManagementRequest.Operation value, ProtoBuf.ProtoReader reader)

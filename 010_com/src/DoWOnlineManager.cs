@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using BelmeZa;
 using com.garrarel.coltexpress;
 using com.zenmerix.@async;
@@ -43,6 +44,12 @@ public class DoWOnlineManager : MonoSingleton<DoWOnlineManager>
 	protected override void Init()
 	{
 		DontDestroyOnLoad(gameObject);
+		ServerHost = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? ServerHost;
+		int lPort;
+		if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out lPort))
+		{
+			ServerPort = lPort;
+		}
 		Persistence = new Persistence();
 		ServerConnection = new ServerConnection(ServerHost, ServerPort);
 		Menu = new MainMenuLogic(ServerConnection, Persistence);
@@ -68,12 +75,28 @@ public class DoWOnlineManager : MonoSingleton<DoWOnlineManager>
 			MonoSingleton<CDCore>.Instance.BroadcastReport(CDDispatchId.GET_AVATAR, false, aPlayer.w_w_w_id, null);
 			return;
 		}
-		throw new NotImplementedException();
+		StartCoroutine(LoadAvatar(aPlayer));
 	}
 
+	/// <summary>
+	/// Tells the player the connection to the server was lost; aOnClosed runs when it is closed.
+	/// </summary>
 	public void ShowReconnectionPopup(Action aOnClosed)
 	{
-		throw new NotImplementedException();
+		GenericPopupScreenInfos lInfos = new GenericPopupScreenInfos();
+		lInfos.Title = LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, "LABEL_MAIN_POPUP_LOGIN_OOPS");
+		lInfos.Desc = LocalizationUtil.LocalizeString(ELocalizationSection.Online, "ERROR_DISCONNECT");
+		lInfos.OKCallback = aOnClosed;
+		lInfos.DisplayCamcelBtn = false;
+		MonoSingleton<Game>.Instance.ShowScreen(EScreen.GenericPopupScreen, lInfos);
+	}
+
+	private IEnumerator LoadAvatar(com.zenmerix.Player aPlayer)
+	{
+		WWW lWww = new WWW(aPlayer.avatar.image);
+		yield return lWww;
+		bool lLoaded = string.IsNullOrEmpty(lWww.error);
+		MonoSingleton<CDCore>.Instance.BroadcastReport(CDDispatchId.GET_AVATAR, lLoaded, aPlayer.w_w_w_id, lLoaded ? lWww.texture : null);
 	}
 
 	private void OnGetAvatarCommand(CDDispatch aDispatch)

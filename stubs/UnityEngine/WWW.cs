@@ -62,6 +62,14 @@ namespace UnityEngine
 			get { return Encoding.UTF8.GetString(bytes); }
 		}
 
+		/// <summary>
+		/// The image is not decoded: a blank texture, as art is a blank placeholder here.
+		/// </summary>
+		public Texture2D texture
+		{
+			get { return new Texture2D(); }
+		}
+
 		public override bool keepWaiting
 		{
 			get { return !isDone; }

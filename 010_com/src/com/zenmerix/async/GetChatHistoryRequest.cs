@@ -5,5 +5,7 @@ namespace com.zenmerix.@async
 	[ProtoContract]
 	public class GetChatHistoryRequest
 	{
+		[ProtoMember(1)]
+		public long? game_id;
 	}
 }

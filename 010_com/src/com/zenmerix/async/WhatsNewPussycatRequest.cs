@@ -5,5 +5,7 @@ namespace com.zenmerix.@async
 	[ProtoContract]
 	public class WhatsNewPussycatRequest
 	{
+		[ProtoMember(1)]
+		public long? game_id;
 	}
 }

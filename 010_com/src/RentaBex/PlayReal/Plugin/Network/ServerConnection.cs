@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 using com.zenmerix;
 using com.zenmerix.@async;
 using com.zenmerix.game.push;
+using RentaBex.Common.Plugin.Manager.Event;
 using RentaBex.PlayReal.Plugin.Domain.GameState;
 using RentaBex.PlayReal.Plugin.Domain.Message;
 
@@ -11,9 +15,23 @@ namespace RentaBex.PlayReal.Plugin.Network
 	/// <summary>
 	/// The client side of the game server protocol: requests go out as the com.zenmerix.async
 	/// request objects, and each request the server sends back is raised as the matching event.
+	/// A thread of its own connects and reads; the events are queued on the EventManager, so their
+	/// listeners run on the main loop.
 	/// </summary>
 	public class ServerConnection
 	{
+		private const int ReconnectAttempts = 3;
+		private const int ReconnectDelay = 1000;
+
+		private static readonly PlayRealSerializer s_Serializer = new PlayRealSerializer();
+
+		private readonly object m_Lock = new object();
+		private TcpClient m_Client;
+		private int m_Run;
+		private bool m_AutoReconnect;
+		private bool m_SessionTakenOver;
+		private AsyncAuthRequest m_SignIn;
+
 		#region Connection
 
 		public event Action ConnectedToServerEvent;
@@ -87,24 +105,80 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		#region Requests
 
+		/// <summary>
+		/// Connects on the connection's thread. With aAutoReconnect, a lost connection is opened again
+		/// and signed in again; after ReconnectAttempts failed tries, CantReconnectToServerEvent.
+		/// </summary>
 		public void Connect(bool aAutoReconnect)
 		{
-			throw new NotImplementedException();
+			lock (m_Lock)
+			{
+				if (ConnectionState != ConnectionState.Disconnected)
+				{
+					return;
+				}
+				m_AutoReconnect = aAutoReconnect;
+				ConnectionState = ConnectionState.Connecting;
+				int lRun = ++m_Run;
+				Thread lThread = new Thread(() => Run(lRun));
+				lThread.IsBackground = true;
+				lThread.Start();
+			}
 		}
 
+		/// <summary>
+		/// Signs out, closes the connection and stops reconnecting.
+		/// </summary>
 		public void Disconnect()
 		{
-			throw new NotImplementedException();
+			TcpClient lClient;
+			lock (m_Lock)
+			{
+				m_Run++;
+				m_SignIn = null;
+				lClient = m_Client;
+				m_Client = null;
+				ConnectionState = ConnectionState.Disconnected;
+			}
+			if (lClient != null)
+			{
+				Send(lClient, new AsyncDisconnectRequest());
+				lClient.Dispose();
+				Raise(DisconnectedFromServerEvent);
+			}
 		}
 
-		public void DuplicateSession(bool aKeepThisSession)
+		/// <summary>
+		/// Whether the account's session was taken over by a sign-in elsewhere: until the next sign-in,
+		/// a lost connection is not opened and signed in again, so the two places do not keep taking
+		/// the session from each other.
+		/// </summary>
+		public void DuplicateSession(bool aTakenOver)
 		{
-			throw new NotImplementedException();
+			m_SessionTakenOver = aTakenOver;
 		}
 
+		/// <summary>
+		/// Signs in now, or as soon as connected; the sign-in is sent again after a reconnection.
+		/// </summary>
 		public void AuthenticateUser(string aLogin, string aPassword, Session aSession, Devices.Type aDeviceType, PartnerToken aPartnerToken)
 		{
-			throw new NotImplementedException();
+			AsyncAuthRequest lRequest = new AsyncAuthRequest();
+			lRequest.login = aLogin;
+			lRequest.password = aPassword;
+			lRequest.session = aSession;
+			TcpClient lClient;
+			lock (m_Lock)
+			{
+				m_SignIn = lRequest;
+				lClient = m_Client;
+				if (lClient == null)
+				{
+					return;
+				}
+				ConnectionState = ConnectionState.LoggingIn;
+			}
+			Send(lClient, lRequest);
 		}
 
 		/// <summary>
@@ -117,7 +191,7 @@ namespace RentaBex.PlayReal.Plugin.Network
 			{
 				return;
 			}
-			throw new NotImplementedException();
+			Send(new EnterLobbyRequest());
 		}
 
 		public void ExitLobbyRequest()
@@ -127,7 +201,9 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void WhatsNewPussycat(long? aGameId = null)
 		{
-			throw new NotImplementedException();
+			WhatsNewPussycatRequest lRequest = new WhatsNewPussycatRequest();
+			lRequest.game_id = aGameId;
+			Send(lRequest);
 		}
 
 		public void AskPlayerInfoRequest(int aWwwId)
@@ -137,12 +213,12 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void AsyncBuddyListRequest()
 		{
-			throw new NotImplementedException();
+			Send(new AsyncBuddyListRequest());
 		}
 
 		public void AsyncIgnoreListRequest()
 		{
-			throw new NotImplementedException();
+			Send(new AsyncIgnoreListRequest());
 		}
 
 		public void AddBuddy(int aWwwId)
@@ -197,7 +273,9 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void GetChatHistoryRequest(long? aGameId)
 		{
-			throw new NotImplementedException();
+			GetChatHistoryRequest lRequest = new GetChatHistoryRequest();
+			lRequest.game_id = aGameId;
+			Send(lRequest);
 		}
 
 		public void MultiCastChatRequest(string aText, long? aGameId)
@@ -228,6 +306,187 @@ namespace RentaBex.PlayReal.Plugin.Network
 		public void GameAbortedConfirmationRequest(long aGameId, int aPlayerId)
 		{
 			throw new NotImplementedException();
+		}
+
+		#endregion
+
+		#region Connection thread
+
+		/// <summary>
+		/// Connects, reads until the connection is lost, and connects again while reconnecting is on;
+		/// a later Connect or a Disconnect ends this run.
+		/// </summary>
+		private void Run(int aRun)
+		{
+			int lFailures = 0;
+			while (lFailures <= ReconnectAttempts)
+			{
+				if (lFailures > 0)
+				{
+					Thread.Sleep(ReconnectDelay);
+				}
+				TcpClient lClient = Open();
+				AsyncAuthRequest lSignIn;
+				lock (m_Lock)
+				{
+					if (m_Run != aRun)
+					{
+						if (lClient != null)
+						{
+							lClient.Dispose();
+						}
+						return;
+					}
+					if (lClient == null)
+					{
+						lFailures++;
+						if (m_AutoReconnect)
+						{
+							continue;
+						}
+						break;
+					}
+					m_Client = lClient;
+					lSignIn = m_SignIn;
+					ConnectionState = lSignIn != null ? ConnectionState.LoggingIn : ConnectionState.Connected;
+				}
+				Raise(ConnectedToServerEvent);
+				if (lSignIn != null)
+				{
+					Send(lClient, lSignIn);
+				}
+				Read(lClient);
+				lock (m_Lock)
+				{
+					if (m_Run != aRun)
+					{
+						return;
+					}
+					m_Client = null;
+					ConnectionState = ConnectionState.Connecting;
+				}
+				lClient.Dispose();
+				Raise(DisconnectedFromServerEvent);
+				if (!m_AutoReconnect || m_SessionTakenOver)
+				{
+					break;
+				}
+				lFailures = 0;
+			}
+			lock (m_Lock)
+			{
+				if (m_Run != aRun)
+				{
+					return;
+				}
+				ConnectionState = ConnectionState.Disconnected;
+			}
+			Raise(CantReconnectToServerEvent);
+		}
+
+		private TcpClient Open()
+		{
+			TcpClient lClient = new TcpClient();
+			try
+			{
+				lClient.Connect(Host, Port);
+				return lClient;
+			}
+			catch (SocketException)
+			{
+				lClient.Dispose();
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Reads requests until the connection is lost or closed.
+		/// </summary>
+		private void Read(TcpClient aClient)
+		{
+			try
+			{
+				object lRequest;
+				while ((lRequest = s_Serializer.ReadRequest(aClient.GetStream())) != null)
+				{
+					Receive(lRequest);
+				}
+			}
+			catch (IOException)
+			{
+			}
+			catch (ObjectDisposedException)
+			{
+			}
+		}
+
+		private void Receive(object aRequest)
+		{
+			switch (aRequest)
+			{
+				case AsyncConnectedRequest lConnected:
+					lock (m_Lock)
+					{
+						if (m_SignIn != null)
+						{
+							m_SignIn.session = lConnected.session;
+						}
+						m_SessionTakenOver = false;
+						ConnectionState = ConnectionState.Authenticated;
+					}
+					Raise(AsyncConnectedEvent, lConnected);
+					break;
+				case AsyncConnectionErrorRequest lConnectionError:
+					lock (m_Lock)
+					{
+						m_SignIn = null;
+						ConnectionState = ConnectionState.Connected;
+					}
+					Raise(AsyncConnectionErrorEvent, lConnectionError);
+					break;
+				case ErrorRequest lError:
+					Raise(ErrorEvent, lError);
+					break;
+			}
+		}
+
+		private void Send(object aRequest)
+		{
+			TcpClient lClient = m_Client;
+			if (lClient != null)
+			{
+				Send(lClient, aRequest);
+			}
+		}
+
+		private static void Send(TcpClient aClient, object aRequest)
+		{
+			try
+			{
+				lock (aClient)
+				{
+					s_Serializer.WriteRequest(aClient.GetStream(), aRequest);
+				}
+			}
+			catch (IOException)
+			{
+			}
+			catch (ObjectDisposedException)
+			{
+			}
+		}
+
+		private static void Raise(Action aEvent)
+		{
+			EventManager.Instance.QueueEvent(aEvent);
+		}
+
+		private static void Raise<T>(Action<T> aEvent, T aRequest)
+		{
+			if (aEvent != null)
+			{
+				EventManager.Instance.QueueEvent(aEvent, aRequest);
+			}
 		}
 
 		#endregion
