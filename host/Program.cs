@@ -222,7 +222,7 @@ namespace Host
 			EngineLoop.Frame();
 		}
 
-		// type <input> <text>: the input's path may be quoted when it holds spaces.
+		// type <input> <text>: the input's path may be quoted when it holds spaces; a TextMesh Pro field then ends its edit (onEndEdit).
 		private static void TypeText(string aArguments)
 		{
 			string path;
@@ -253,6 +253,7 @@ namespace Host
 			else if (tmpInput != null)
 			{
 				tmpInput.text = text;
+				tmpInput.onEndEdit.Invoke(tmpInput.text);
 			}
 			else
 			{

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMPro.TMP_InputField: an editable text; keeps its text and settings, a change invokes onValueChanged.
+// Stand-in for TextMesh Pro's TMPro.TMP_InputField: an editable text; keeps its text and settings, a change invokes onValueChanged, leaving the field onEndEdit.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -13,10 +13,16 @@ namespace TMPro
 		{
 		}
 
+		[Serializable]
+		public class SubmitEvent : UnityEvent<string>
+		{
+		}
+
 		[SerializeField] protected TMP_Text m_TextComponent;
 		[SerializeField] protected int m_CharacterLimit;
 		[SerializeField] protected string m_Text = string.Empty;
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
 		public TMP_Text textComponent
 		{
@@ -28,6 +34,11 @@ namespace TMPro
 		{
 			get { return m_OnValueChanged; }
 			set { m_OnValueChanged = value; }
+		}
+
+		public SubmitEvent onEndEdit
+		{
+			get { return m_OnEndEdit; }
 		}
 
 		public int characterLimit

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.WWW (engine not rebuilt): fetches a file:// or http(s) address in the background.
+// Stand-in for Unity's UnityEngine.WWW (engine not rebuilt): fetches a file:// or http(s) address, or posts a form to it.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -17,12 +17,30 @@ namespace UnityEngine
 		/// overrides the default, the game-server stand-in on this machine.
 		/// </summary>
 		public static string ServerBase = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:4080";
+
+		/// <summary>
+		/// The game's clock is virtual: a request is awaited in real time when it is made (up to this
+		/// long), so its answer takes no game time.
+		/// </summary>
+		private static readonly TimeSpan s_RealTimeWait = TimeSpan.FromSeconds(10);
 		private readonly Task<byte[]> m_Task;
+		private string m_Status;
 
 		public WWW(string aUrl)
 		{
 			url = aUrl;
-			m_Task = Fetch(aUrl);
+			m_Task = Fetch(aUrl, null);
+			((IAsyncResult)m_Task).AsyncWaitHandle.WaitOne(s_RealTimeWait);
+		}
+
+		/// <summary>
+		/// Posts the form's fields url-encoded (a form without binary data, as Unity sends it).
+		/// </summary>
+		public WWW(string aUrl, WWWForm aForm)
+		{
+			url = aUrl;
+			m_Task = Fetch(aUrl, new FormUrlEncodedContent(aForm.m_Fields));
+			((IAsyncResult)m_Task).AsyncWaitHandle.WaitOne(s_RealTimeWait);
 		}
 
 		public static WWW LoadFromCacheOrDownload(string aUrl, int aVersion)
@@ -30,14 +48,23 @@ namespace UnityEngine
 			return new WWW(aUrl);
 		}
 
-		private static async Task<byte[]> Fetch(string aUrl)
+		// An answer with an error status keeps its body (text, bytes) and sets error, as Unity does.
+		private async Task<byte[]> Fetch(string aUrl, HttpContent aForm)
 		{
 			Uri uri = new Uri(aUrl);
 			if (uri.IsFile)
 			{
 				return await File.ReadAllBytesAsync(uri.LocalPath);
 			}
-			return await s_Client.GetByteArrayAsync(new Uri(new Uri(ServerBase), uri.PathAndQuery));
+			Uri target = new Uri(new Uri(ServerBase), uri.PathAndQuery);
+			using (HttpResponseMessage response = aForm == null ? await s_Client.GetAsync(target) : await s_Client.PostAsync(target, aForm))
+			{
+				if (!response.IsSuccessStatusCode)
+				{
+					m_Status = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+				return await response.Content.ReadAsByteArrayAsync();
+			}
 		}
 
 		public string url { get; private set; }
@@ -49,7 +76,7 @@ namespace UnityEngine
 
 		public string error
 		{
-			get { return m_Task.IsFaulted ? m_Task.Exception.GetBaseException().Message : null; }
+			get { return m_Task.IsFaulted ? m_Task.Exception.GetBaseException().Message : m_Task.IsCompleted ? m_Status : null; }
 		}
 
 		public byte[] bytes
