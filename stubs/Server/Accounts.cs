@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using com.garrarel.coltexpress;
 
 namespace Server
 {
@@ -13,6 +14,18 @@ namespace Server
 			public string Login;
 			public string Password;
 			public string Mail;
+
+			/// <summary>
+			/// The game data the client saves online, each key with its "type;saveType;value" string.
+			/// </summary>
+			public readonly Dictionary<string, string> GameData = new Dictionary<string, string>();
+
+			/// <summary>
+			/// Games won, best looters, gunslingers and games played as last sent; null before any.
+			/// </summary>
+			public int[] Scores;
+
+			public readonly HashSet<string> Achievements = new HashSet<string>();
 		}
 
 		private readonly Dictionary<string, Account> m_ByLogin = new Dictionary<string, Account>();
@@ -26,6 +39,41 @@ namespace Server
 			{
 				Account lAccount;
 				return aLogin != null && m_ByLogin.TryGetValue(aLogin, out lAccount) && lAccount.Password == aPassword ? lAccount : null;
+			}
+		}
+
+		/// <summary>
+		/// Creates the account (ids from 1), or names the check it fails: a field left empty (API001),
+		/// a mail that is no mail address (API003), a login already taken (API006).
+		/// </summary>
+		public ERegisterErrorCode Create(string aLogin, string aPassword, string aMail, out Account aAccount)
+		{
+			aAccount = null;
+			if (string.IsNullOrEmpty(aLogin) || string.IsNullOrEmpty(aPassword) || string.IsNullOrEmpty(aMail))
+			{
+				return ERegisterErrorCode.API001;
+			}
+			if (!StringUtil.IsValidMail(aMail))
+			{
+				return ERegisterErrorCode.API003;
+			}
+			lock (m_ByLogin)
+			{
+				if (m_ByLogin.ContainsKey(aLogin))
+				{
+					return ERegisterErrorCode.API006;
+				}
+				aAccount = new Account { Id = m_ByLogin.Count + 1, Login = aLogin, Password = aPassword, Mail = aMail };
+				m_ByLogin.Add(aLogin, aAccount);
+			}
+			return ERegisterErrorCode.None;
+		}
+
+		public List<Account> All()
+		{
+			lock (m_ByLogin)
+			{
+				return new List<Account>(m_ByLogin.Values);
 			}
 		}
 	}
