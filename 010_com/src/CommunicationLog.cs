@@ -13,6 +13,7 @@ using UnityEngine;
 public static class CommunicationLog
 {
 	private const string DefaultFileName = "CommunicationLog.txt";
+	private const string LogServerUrl = "https://logs.example/logs/";
 
 	private static readonly HashSet<string> s_SentFiles = new HashSet<string>();
 
@@ -69,9 +70,25 @@ public static class CommunicationLog
 		return s_SentFiles.Contains(aFilePath);
 	}
 
+	/// <summary>
+	/// Posts the file's name and text to the log server's folder (WWW sends every address to the
+	/// server of GAME_SERVER_URL); once received it counts as sent.
+	/// </summary>
 	public static IEnumerator PostFiles(string aFilePath, string aServerFolder)
 	{
-		throw new NotImplementedException();
+		WWWForm lForm = new WWWForm();
+		lForm.AddField("name", Path.GetFileName(aFilePath));
+		lForm.AddField("content", File.ReadAllText(aFilePath));
+		WWW lWww = new WWW(LogServerUrl + aServerFolder, lForm);
+		yield return lWww;
+		if (string.IsNullOrEmpty(lWww.error))
+		{
+			s_SentFiles.Add(aFilePath);
+		}
+		else
+		{
+			Debug.LogError("CommunicationLog: " + aFilePath + " not sent: " + lWww.error);
+		}
 	}
 
 	private static string Folder

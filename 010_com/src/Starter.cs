@@ -37,6 +37,8 @@ public class Starter : MonoBehaviour
 
 		Helpshift.HelpshiftSdk.getInstance().install();
 
+		MonoSingleton<NetworkChecker>.Instance.Initialize();
+
 		Game lGame = MonoSingleton<Game>.Instance;
 
 		lGame.ShowScreen(EScreen.SplashScreen);

@@ -12,6 +12,7 @@ namespace com.garrarel.coltexpress
     /// a network is available, and that the player has a valid array of credentials on file,
     /// it will automagically try to connect the player.
     /// </summary>
+    [FrimaManager]
     public class AutoConnect : MonoSingleton<AutoConnect>
     {
         public float TimeBetweenConnection = 30;
@@ -20,10 +21,10 @@ namespace com.garrarel.coltexpress
 
         private void Start()
         {
-            // Reconnection is only attempted after the server connection reports it cannot
-            // reconnect; nothing here starts the first attempt.
+            // The first attempt is made at launch (the launcher creates this manager); later ones
+            // after the server connection reports it cannot reconnect.
             MonoSingleton<DoWOnlineManager>.Instance.ServerConnection.CantReconnectToServerEvent += OnDisconnectFromServerEvent;
-
+            TryAutoConnect();
         }
 
 
@@ -90,9 +91,18 @@ namespace com.garrarel.coltexpress
                 // To avoid some boucle, let's use the ping loop to check if network is available
                 MonoSingleton<NetworkChecker>.Instance.AttachPingLoopListener(OnNetworkCheckLoop);
 
+                // Once connected, the saved login and password sign in
+                MonoSingleton<DoWOnlineManager>.Instance.Menu.ConnectedToServerEvent -= OnConnectedToServer;
+                MonoSingleton<DoWOnlineManager>.Instance.Menu.ConnectedToServerEvent += OnConnectedToServer;
                 MonoSingleton<DoWOnlineManager>.Instance.ServerConnection.Connect(true);
                 
             }
+        }
+
+        private void OnConnectedToServer()
+        {
+            MonoSingleton<DoWOnlineManager>.Instance.Menu.ConnectedToServerEvent -= OnConnectedToServer;
+            MonoSingleton<DoWOnlineManager>.Instance.Menu.AuthenticateUser(MonoSingleton<Savegame>.Instance.GetGameData<string>(SaveGameKey.ONLINE__LOGIN), MonoSingleton<Savegame>.Instance.GetGameData<string>(SaveGameKey.ONLINE__PASSWORD));
         }
 
         private void OnNetworkCheckLoop(bool aNetworkAvailable)

@@ -1,15 +1,23 @@
 using BelmeZa;
+using TMPro;
 using UnityEngine;
 
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
-	/// The bar at the top of the menus: profile, chat (online, after the login popup) with its
-	/// notification, and options.
+	/// The bar at the top of the menus: the signed-in player's name, profile, chat (online, after
+	/// the login popup) with its notification, and options.
 	/// </summary>
 	public class Screen_MenuTop : UIScreen
 	{
 		public GameObject m_ChatNotification;
+
+		public TextMeshProUGUI m_PlayerName;
+
+		private void Update()
+		{
+			m_PlayerName.text = DoWOnlineManager.Instance.PlayerIsConnected ? DoWOnlineManager.Instance.Persistence.ConnectedPlayer.name : string.Empty;
+		}
 
 		public void ActivateChatNotification(bool aActive)
 		{
