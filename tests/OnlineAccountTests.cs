@@ -25,17 +25,24 @@ namespace Tests
 			EngineLoop.Reset();
 			Application.persistentDataPath = m_Folder;
 			Console.SetOut(m_Captured);
+			int lPort = FreePort();
 			int lHttpPort = FreePort();
-			Server.Program.Start(FreePort(), lHttpPort);
+			Server.Program.Start(lPort, lHttpPort);
 			WWW.ServerBase = "http://127.0.0.1:" + lHttpPort;
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", lPort.ToString());
 		}
 
 		public void Dispose()
 		{
 			Console.SetOut(m_Output);
 			EngineLoop.Reset();
+			if (DoWOnlineManager.IsInstantiated)
+			{
+				DoWOnlineManager.Instance.ServerConnection.Disconnect();
+			}
 			Server.Program.Stop();
 			WWW.ServerBase = m_ServerBase;
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", null);
 			if (Directory.Exists(m_Folder))
 			{
 				Directory.Delete(m_Folder, true);
@@ -66,7 +73,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RegisteredPlayerLogsInToTheAccountService()
+		public void RegisteredPlayerLogsInAndIsSignedInAgainAfterARestart()
 		{
 			Host.Program.Boot();
 			Do("wait 5s", "click Buttons/Online");
@@ -74,9 +81,15 @@ namespace Tests
 			Assert.Contains("P_GenericPopupScreen(Clone)/Text \"Your account is created: you can now log in.\"", Do("wait 1s"));
 			Assert.DoesNotContain("P_RegisterPopup", Do("click P_GenericPopupScreen/Buttons/Ok", "wait 1s"));
 
-			DoWAccountManager.Instance.Connect("bob", "secret1");
-			EngineLoop.RunFrames(3);
+			Do("type Login bob", "type P_LoginPopup/Password secret1", "click P_LoginPopup/Buttons/Ok");
+			Assert.True(OnlineConnectionTests.WaitFor(() => UIDump.Dump().Contains("PlayerName \"bob\"")), "not signed in");
 			Assert.True(DoWAccountManager.Instance.IsAuthenticate);
+
+			// A restart of the program: the saved login signs in by itself.
+			DoWOnlineManager.Instance.ServerConnection.Disconnect();
+			EngineLoop.Reset();
+			Host.Program.Boot();
+			Assert.True(OnlineConnectionTests.WaitFor(() => UIDump.Dump().Contains("PlayerName \"bob\"")), "not signed in again");
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace Tests
 			Application.persistentDataPath = m_Folder;
 			Console.SetOut(m_Captured);
 			Server.Program.Start(m_Port, FreePort());
-			AddAccount(7, "belle", "secret");
+			AddAccount("belle", "secret");
 			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", m_Port.ToString());
 			Host.Program.Boot();
 			EngineLoop.RunSeconds(3f);
@@ -67,16 +67,16 @@ namespace Tests
 			return lPort;
 		}
 
-		// No account service in this half: the account goes straight into the server's store.
-		internal static void AddAccount(int aId, string aLogin, string aPassword)
+		// The account as the account service creates it, in the server's store.
+		internal static void AddAccount(string aLogin, string aPassword)
 		{
-			object lAccounts = typeof(Server.GameServer).GetField("m_Accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Server.Program.Game);
-			Dictionary<string, Server.Accounts.Account> lByLogin = (Dictionary<string, Server.Accounts.Account>)typeof(Server.Accounts).GetField("m_ByLogin", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lAccounts);
-			lByLogin[aLogin] = new Server.Accounts.Account { Id = aId, Login = aLogin, Password = aPassword };
+			Server.Accounts lAccounts = (Server.Accounts)typeof(Server.GameServer).GetField("m_Accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Server.Program.Game);
+			Server.Accounts.Account lAccount;
+			Assert.Equal(com.garrarel.coltexpress.ERegisterErrorCode.None, lAccounts.Create(aLogin, aPassword, aLogin + "@example.org", out lAccount));
 		}
 
 		// Replies come on real threads: runs frames and lets real time pass until the condition holds.
-		private static bool WaitFor(Func<bool> aCondition)
+		internal static bool WaitFor(Func<bool> aCondition)
 		{
 			Stopwatch lWatch = Stopwatch.StartNew();
 			while (!aCondition())
@@ -109,7 +109,7 @@ namespace Tests
 			SignIn("belle", "secret");
 			Assert.True(WaitFor(() => SignedIn), "not signed in");
 			Assert.Equal("belle", Online.Persistence.ConnectedPlayer.name);
-			Assert.Equal(7, Online.Persistence.ConnectedPlayer.w_w_w_id);
+			Assert.Equal(1, Online.Persistence.ConnectedPlayer.w_w_w_id);
 			Assert.False(string.IsNullOrEmpty(Online.Persistence.Session.id));
 			Assert.True(Online.PlayerIsConnected);
 		}
