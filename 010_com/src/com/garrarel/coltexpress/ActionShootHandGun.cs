@@ -534,8 +534,12 @@ namespace com.garrarel.coltexpress
             return info;
         }
 
+        /// <summary>
+        /// The shot bandit is kept by his character, as the action log and a replay read it.
+        /// </summary>
         private void TargetDesperado()
         {
+            Data.TargetCharacters = new List<ECharacter>() { Data.TargetControllers[0].Character };
         }
 
         private void TargetDeputy()

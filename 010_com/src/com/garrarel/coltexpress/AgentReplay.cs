@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using BelmeZa;
 
 namespace com.garrarel.coltexpress
 {
@@ -30,7 +32,11 @@ namespace com.garrarel.coltexpress
 			for (int i = 0; i < numberOfCards && m_CardsToPlay.Count > 0; i++)
 			{
 				ActionData lCard = m_CardsToPlay.Dequeue();
-				m_ActionsToSetup.Enqueue(lCard);
+				// The action phase asks no setup of a card draw (nor of a skipped turn).
+				if (lCard.ActionType != EActionType.None && lCard.ActionType != EActionType.DrawCards)
+				{
+					m_ActionsToSetup.Enqueue(lCard);
+				}
 				RaiseOnCardSelected(TakeCardFromHand(lCard));
 			}
 		}
@@ -60,7 +66,8 @@ namespace com.garrarel.coltexpress
 				lData.TargetLoot = lRecorded.TargetLoot;
 				lData.GiveAmulet = lRecorded.GiveAmulet;
 				lData.TargetCharacters = new List<ECharacter>(lRecorded.TargetCharacters);
-				lData.TargetControllers = new List<BaseController>(lRecorded.TargetControllers);
+				// The controllers are not saved: the bandits are found again by their characters.
+				lData.TargetControllers = lRecorded.TargetCharacters.Where(c => MonoSingleton<Game>.Instance.Logic.Desperados.ContainsKey(c)).Select(c => (BaseController)MonoSingleton<Game>.Instance.Logic.Desperados[c]).ToList();
 			}
 			callback();
 		}

@@ -489,6 +489,18 @@ namespace com.garrarel.coltexpress
 		public void StartGameReplaySetup(GameSnapshot snapshot)
 		{
 			m_isReplayMode = true;
+			// The saved game's own objects are counted from the start again, as CreateGame does,
+			// so that their random sources take the seeds they had.
+			RandomUtils.ResetObjCount();
+			Data = new GameData();
+			Characters = new List<BaseController>();
+			CardPlayed = new CommonDeck();
+			GameReplayer = new ReplayManager();
+			m_ReplaySnapshot.Data = Data;
+			MonoSingleton<Game>.Instance.Setup.GameMode = snapshot.GameData.GameMode;
+			MonoSingleton<Game>.Instance.Setup.NumberOfPlayers = snapshot.PlayersData.Count;
+			// The camera follows the selected bandit, who is the first one saved.
+			MonoSingleton<Game>.Instance.Setup.SelectedCharacter = snapshot.PlayersData[0].Character;
 
 			CreateManagers();
 			CreateRounds(GetRoundTemplatesFromIds(snapshot.GameData.RoundTemplates));
@@ -496,9 +508,48 @@ namespace com.garrarel.coltexpress
 			StartCoroutine(ReplaySetupCoroutine(snapshot));
 		}
 
+		/// <summary>
+		/// Sets the saved game up again as the classic setup did, then restores the snapshot (loot,
+		/// positions, decks, seed) and plays the recorded actions back through AgentReplay.
+		/// </summary>
 		private IEnumerator ReplaySetupCoroutine(GameSnapshot snapshot)
 		{
 			yield return null;
+			MonoSingleton<SoundManager>.Instance.StopMenuMusic();
+			yield return MonoSingleton<Game>.Instance.ShowScreen(EScreen.GameHudScreen, screen => HUDManager = (HUDManager)screen);
+			yield return HUDManager.Initialize();
+			HUDManager.HidePlayerCards();
+
+			List<CharacterSelectionInfo> infos = GetPlayerInfoFromSnapshot(snapshot);
+			SetLocalSkinSetup(infos);
+			// The players are created in the order the game created them (their decks' seeds
+			// follow it), then seated in the saved order.
+			CreateGamePlayers(infos.OrderBy(info => snapshot.PlayersData.Find(p => p.Character == info.Character).Deck.Seed).ToList());
+			AllPlayers = snapshot.PlayersData.Select(p => AllPlayers.Find(player => player.Data.Character == p.Character)).ToList();
+			yield return HUDManager.Portraits.CreateCharacterPortraits(AllPlayers);
+
+			BackgroundAnimator = Instantiate(m_BackgroundPrefab).GetComponent<BackgroundAnimator>();
+			BackgroundAnimator.OnTunnelEntryEnded += BackgroundAnimator_OnTunnelEntryEnded;
+			BackgroundAnimator.OnTunnelExitEnded += BackgroundAnimator_OnTunnelExitEnded;
+			yield return BackgroundAnimator.Initialize(MonoSingleton<Game>.Instance.Setup.CurrentGameEnvironment);
+
+			MonoSingleton<Game>.Instance.Setup.TrainWagonTemplates = snapshot.Train.Select(wagon => MonoSingleton<TemplateManager>.Instance.GetTemplate<TWagon>(wagon.TemplateID)).ToList();
+			Train = Instantiate<GameObject>(m_TrainPrefab).GetComponent<Train>();
+			yield return Train.Initialize();
+			yield return CameraUtils.GetCamera(ECameraCategoryType.Gameplay).GetComponent<CameraMovement>().Initialize();
+
+			Data.CharactersInvolved = MonoSingleton<TemplateManager>.Instance.GetTemplateListByType<TCharacter>().FindAll(t => snapshot.CharactersPosition.ContainsKey((ECharacter)t.character));
+			yield return InstantiateCharacters();
+			Marshal.TeleportDesperadoToPosition(snapshot.CharactersPosition[ECharacter.Marshal]);
+
+			yield return MonoSingleton<Game>.Instance.HideScreen(EScreen.GameLoadingScreen);
+			TriggerGameSounds();
+			List<PlayerEntity> playersToSpawn = new List<PlayerEntity>(Data.PlayersOnStanby);
+			Data.PlayersOnStanby.Clear();
+			yield return SpawnPlayersOnHorse(playersToSpawn);
+
+			m_ReplaySnapshot.RestoreFromGameSnapshot(snapshot);
+			GameReplayer.LaunchReplay();
 		}
 
 		public void SaveReplay()
@@ -609,6 +660,10 @@ namespace com.garrarel.coltexpress
 
 			#endregion
 			GameReplayer.Initialize();
+			// The seed is set again as the begin-of-game snapshot keeps it, so that the draws from
+			// here on are the ones a replay of this game makes.
+			RandomUtils.Seed = RandomUtils.Seed;
+			m_beginOfGameSnapshot = m_ReplaySnapshot.TakeGameSnapshot();
 			
 
 			Debug.Log("Start game");
@@ -1305,7 +1360,7 @@ namespace com.garrarel.coltexpress
 		{
 			List<CharacterSelectionInfo> info = new List<CharacterSelectionInfo>();
 			for (int i = 0; i < snapshot.PlayersData.Count; i++)
-				info.Add(new CharacterSelectionInfo(snapshot.PlayersData[i].Character, EPlayerIntelligenceLevel.Replay, -1));
+				info.Add(new CharacterSelectionInfo(snapshot.PlayersData[i].Character, EPlayerIntelligenceLevel.Replay, i + 1));
 
 			return info;
 		}

@@ -79,9 +79,10 @@ namespace com.garrarel.coltexpress
 				}
 				System.DateTime date = System.DateTime.Now;
 							// The name is built from the local time down to the second, plus the
-							// player id. Two saves in the same second by the same player target
-							// the same file, and File.Create overwrites it.
-							string fileName = folder + "Replay_" + date.Day + "-" + date.Month + "-" + date.Year + "_" + date.Hour + "h" + date.Minute + "." + date.Second + "." + MonoSingleton<DoWOnlineManager>.Instance.Persistence.ConnectedPlayer.w_w_w_id;
+							// connected player's id (0 offline). Two saves in the same second by
+							// the same player target the same file, and File.Create overwrites it.
+							var connectedPlayer = MonoSingleton<DoWOnlineManager>.Instance.Persistence.ConnectedPlayer;
+							string fileName = folder + "Replay_" + date.Day + "-" + date.Month + "-" + date.Year + "_" + date.Hour + "h" + date.Minute + "." + date.Second + "." + (connectedPlayer != null ? connectedPlayer.w_w_w_id : 0);
 
 				using (FileStream fs = File.Create(fileName))
 				{
@@ -242,10 +243,10 @@ namespace com.garrarel.coltexpress
 
 							CopyFrom(snapshot.PlayersData[i], player.Data, writer, reader);
 							
-							foreach (LootData lootData in snapshot.PlayersData[i].Loots)
+							foreach (LootData lootData in player.Data.Loots)
 							{
-								// Matching uses ==, so a loot is reused only when that comparison
-								// holds between the live LootData and the snapshot's.
+								// The objects carry the player's copied LootData, which the
+								// desperado's GetLootObject matches with ==, as does the pool.
 								Loot loot = tLoots.Find(x => x.LootData == lootData);
 								if (loot == null)
 								{
