@@ -133,6 +133,16 @@ namespace com.garrarel.coltexpress
 		}
 
 
+		/// <summary>
+		/// Loads the game logic without creating a game: a replay sets its game up from the saved
+		/// snapshot instead (GameLogic.LoadAndLaunchReplay).
+		/// </summary>
+		public void CreateReplayLogic()
+		{
+			m_GameLogic = Instantiate(RData.FromPath(GAMELOGIC_PREFAB_PATH, typeof(GameObject)).target) as GameObject;
+			Logic = m_GameLogic.GetComponent<GameLogic>();
+		}
+
 		public void DestroyGame(EEndGameReason aReason)
 		{
 			Debug.Log("Game::DestroyGame "+aReason.ToString());

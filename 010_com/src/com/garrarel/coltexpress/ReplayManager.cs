@@ -174,8 +174,7 @@ namespace com.garrarel.coltexpress
 		[Cheat("Replayer", "Launch replay", false)]
 		static private void LaunchGameReplayCheat(string name)
 		{
-			// The name parameter is ignored. The loaded Data is replayed.
-			MonoSingleton<Game>.Instance.Logic.GameReplayer.LaunchReplay();
+			new ReplayManager().LaunchReplay(name);
 		}
 
 		[Cheat("Replayer", "Launch replay", true)]
@@ -212,6 +211,7 @@ namespace com.garrarel.coltexpress
 		{
 			ScreenManager.OnLevelChanged -= OnGameplaySceneLoaded;
 
+			MonoSingleton<Game>.Instance.CreateReplayLogic();
 			MonoSingleton<Game>.Instance.Logic.LoadAndLaunchReplay(m_replayToLoad);
 		}
 
@@ -225,6 +225,8 @@ namespace com.garrarel.coltexpress
 				ScreenManager.OnScreenAnimationInDone -= OnTransitionInDone;
 
 				MonoSingleton<Game>.Instance.ShowScreen(EScreen.GameLoadingScreen);
+				MonoSingleton<Game>.Instance.HideScreen(EScreen.MenuTopScreen);
+				MonoSingleton<Game>.Instance.HideScreen(EScreen.MainMenuScreen);
 			}
 		}
 	}
