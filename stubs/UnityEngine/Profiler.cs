@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Profiler (engine not rebuilt): memory figures taken from the .NET runtime.
+// Stand-in for Unity's UnityEngine.Profiler (engine not rebuilt): memory figures taken from the .NET runtime (reserved: the process's working set).
 using System;
 
 namespace UnityEngine
@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		public static long GetTotalReservedMemory()
 		{
-			return GC.GetGCMemoryInfo().HeapSizeBytes;
+			return Environment.WorkingSet;
 		}
 	}
 }
