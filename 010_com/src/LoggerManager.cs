@@ -144,6 +144,18 @@ public class LoggerManager : MonoSingleton<LoggerManager>
 	#region Initialize
 	protected override void Init()
 	{
+		m_logger = new Logger();
+		m_appLogger = new Logger();
+		Application.logMessageReceived += OnLogMessageReceived;
+	}
+	
+	// Only the manager that is the instance made its loggers in Init; a second one (its object made twice) has none.
+	private void Start()
+	{
+		if(DestroyOnStart)
+			Destroy(gameObject);
+		else if(AutoLogOnStart && m_appLogger != null)
+			StartMainLog();
 	}
 	#endregion
 	
@@ -157,11 +169,17 @@ public class LoggerManager : MonoSingleton<LoggerManager>
 	
 	private void OnApplicationQuit()
 	{
-		// Both loggers are assumed to exist here; nothing in this class creates them.
 		m_logger.StopLogging();
 		m_appLogger.StopLogging();
 		
 		Application.logMessageReceived -= OnLogMessageReceived;
+	}
+	
+	protected new void OnDestroy()
+	{
+		if(m_logger != null)
+			OnApplicationQuit();
+		base.OnDestroy();
 	}
 	
 	public static string GetNewLoggerFileName()
