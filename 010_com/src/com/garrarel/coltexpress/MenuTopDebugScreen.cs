@@ -27,6 +27,7 @@ namespace com.garrarel.coltexpress
             string login    = Savegame.Instance.GetGameData<string>("login");
             string password = Savegame.Instance.GetGameData<string>("password");
             m_Login.text    = login;
+            m_userName      = m_Login.text;
             m_Password.text = password;
             
             if (DoWOnlineManager.Instance.PlayerIsConnected)

@@ -5,11 +5,17 @@ namespace com.garrarel.coltexpress
 {
 	/// <summary>
 	/// The bar at the top of the menus: profile, chat (online, after the login popup) with its
-	/// notification, and options.
+	/// notification, options, and in a debug build the debug top menu.
 	/// </summary>
 	public class Screen_MenuTop : UIScreen
 	{
 		public GameObject m_ChatNotification;
+		public GameObject m_DebugButton;
+
+		private void Awake()
+		{
+			m_DebugButton.SetActive(Debug.isDebugBuild);
+		}
 
 		public void ActivateChatNotification(bool aActive)
 		{
@@ -32,6 +38,11 @@ namespace com.garrarel.coltexpress
 			{
 				Game.Instance.ShowScreen(EScreen.OptionScreen);
 			}
+		}
+
+		public void OnClickDebug()
+		{
+			Game.Instance.ShowScreen(EScreen.MenuTopDebugScreen);
 		}
 	}
 }
