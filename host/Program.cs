@@ -14,7 +14,7 @@ namespace Host
 	/// <summary>
 	/// Does Unity's part of starting the game: creates the boot scene's objects, runs frames and feeds
 	/// the commands of a script (or of standard input), one a line:
-	/// wait 3s | wait 10 (frames) | click obj | tap obj | drag obj x y | key KeyCode | type obj text | toggle obj | dump | quit.
+	/// wait 3s | wait 10 (frames) | click obj | tap obj | drag obj x y [x y ...] | key KeyCode | type obj text | toggle obj | dump | quit.
 	/// An object is named by its path ("Root/Child/Leaf", the end of a path, or a unique name; "(Clone)" may be left out; "obj#2" takes the second of several objects alike).
 	/// </summary>
 	public static class Program
@@ -182,27 +182,38 @@ namespace Host
 			}
 		}
 
+		// drag obj x y [x y ...]: one touch moved by each x, y in turn (a closed path draws a circle).
 		private static void Drag(string aArguments)
 		{
 			string[] words = aArguments.Split(' ');
-			float x;
-			float y;
-			if (words.Length < 3 || !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+			int first = words.Length;
+			float number;
+			while (first > 1 && float.TryParse(words[first - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+			{
+				first--;
+			}
+			first += (words.Length - first) % 2;
+			if (words.Length - first < 2)
 			{
 				Console.WriteLine("host: drag needs an object and x y");
 				return;
 			}
-			GameObject target = FindPointable(string.Join(" ", words, 0, words.Length - 2));
+			GameObject target = FindPointable(string.Join(" ", words, 0, first));
 			if (target == null)
 			{
 				return;
 			}
 			int finger = Input.BeginTouch(target, ScreenPosition(target));
 			EngineLoop.Frame();
-			for (int i = 0; i < DragFrames; i++)
+			for (int pair = first; pair < words.Length; pair += 2)
 			{
-				Input.MoveTouch(finger, new Vector2(x / DragFrames, y / DragFrames));
-				EngineLoop.Frame();
+				float x = float.Parse(words[pair], NumberStyles.Float, CultureInfo.InvariantCulture);
+				float y = float.Parse(words[pair + 1], NumberStyles.Float, CultureInfo.InvariantCulture);
+				for (int i = 0; i < DragFrames; i++)
+				{
+					Input.MoveTouch(finger, new Vector2(x / DragFrames, y / DragFrames));
+					EngineLoop.Frame();
+				}
 			}
 			Input.EndTouch(finger);
 			EngineLoop.Frame();

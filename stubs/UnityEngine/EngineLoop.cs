@@ -57,6 +57,7 @@ namespace UnityEngine
 					}
 				}
 				RunUpdates("LateUpdate");
+				RunOnGUI();
 				s_InEndOfFrame = true;
 				RunCoroutines(true);
 				ProcessDestroys();
@@ -132,6 +133,21 @@ namespace UnityEngine
 			}
 		}
 
+		// The GUI pass: each OnGUI draws anew, and what it draws belongs to its object until the next pass.
+		private static void RunOnGUI()
+		{
+			GUI.s_Labels.Clear();
+			foreach (MonoBehaviour behaviour in s_Behaviours.ToArray())
+			{
+				if (behaviour.m_Started && behaviour.isActiveAndEnabled)
+				{
+					GUI.s_Drawing = behaviour.gameObject;
+					Call(behaviour, "OnGUI");
+				}
+			}
+			GUI.s_Drawing = null;
+		}
+
 		private static void RunCoroutines(bool aEndOfFrame)
 		{
 			foreach (Coroutine coroutine in s_Coroutines.ToArray())
@@ -178,6 +194,7 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_PendingDestroy.Clear();
 			s_Animated.Clear();
+			GUI.s_Labels.Clear();
 			Resources.ClearCache();
 			SceneManager.ResetState();
 			FrameCount = 0;

@@ -1,4 +1,5 @@
-// Stand-in only (no Unity counterpart): the "screen" as text; each active object carrying UI or a screen component, as an indented path line with its values.
+// Stand-in only (no Unity counterpart): the "screen" as text; each active object carrying UI or a screen component, as an indented path line with its values
+// (and the labels its OnGUI drew, a line each).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,6 +43,14 @@ namespace UnityEngine
 				aBuilder.Append(' ', aDepth * 2).Append(PathOf(aObject)).Append(values).Append('\n');
 				aDepth++;
 			}
+			List<string> labels;
+			if (GUI.s_Labels.TryGetValue(aObject, out labels))
+			{
+				foreach (string label in labels)
+				{
+					aBuilder.Append(' ', aDepth * 2).Append(Quote(label)).Append('\n');
+				}
+			}
 			foreach (Transform child in aObject.transform)
 			{
 				Append(aBuilder, child.gameObject, aDepth);
@@ -62,6 +71,10 @@ namespace UnityEngine
 				{
 					values.Append(' ').Append(value);
 				}
+			}
+			if (GUI.s_Labels.ContainsKey(aObject))
+			{
+				values.Append(" [OnGUI]");
 			}
 			CanvasGroup group = aObject.GetComponent<CanvasGroup>();
 			if (values.Length > 0 && group != null && group.enabled && group.alpha <= 0f)
