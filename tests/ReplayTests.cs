@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using BelmeZa;
 using com.garrarel.coltexpress;
@@ -52,10 +51,16 @@ namespace Tests
 			get { return StoryTests.Screen<ResultScreen>(EScreen.ResultScreen) != null; }
 		}
 
-		// A [Cheat] method of ReplayManager, run by its name as the cheat panel runs it.
-		private static void Cheat(string aMethod, params object[] aArguments)
+		// A "Replayer" cheat run from the cheat panel as a user runs it: found by its typed name, given
+		// its typed argument.
+		private static void Cheat(string aTitle, string aArgument = null)
 		{
-			typeof(ReplayManager).GetMethod(aMethod, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, aArguments);
+			HudTests.Do("key LeftControl+LeftShift+C");
+			HudTests.Do("type Search " + aTitle);
+			if (aArgument != null)
+				HudTests.Do("type InputField " + aArgument);
+			HudTests.Do("click CheatButton");
+			HudTests.Do("key LeftControl+LeftShift+C");
 		}
 
 		// Each bandit's hand when each round's scheming starts.
@@ -107,7 +112,7 @@ namespace Tests
 			{
 				if (Logic.IsLastRound)
 				{
-					Cheat("SaveReplayCheat");
+					Cheat("Save replay");
 				}
 			};
 			string lPlayed = PlayToTheResult();
@@ -119,7 +124,7 @@ namespace Tests
 			int lRestart = m_Captured.ToString().Length;
 			Host.Program.Boot();
 			HudTests.Do("wait 5s");
-			Cheat("LaunchGameReplayCheat", ReplaySnapshot.GetSavedReplayList()[0]);
+			Cheat("Launch replay", ReplaySnapshot.GetSavedReplayList()[0]);
 			Assert.True(EngineLoop.RunUntil(() => Game.Instance.GameIsRunning, 120f), "the replay did not start");
 			Assert.All(Logic.AllPlayers, aPlayer => Assert.IsType<AgentReplay>(aPlayer.Agent));
 			List<string> lHandsReplayed = WatchHands();
@@ -136,7 +141,7 @@ namespace Tests
 		{
 			Host.Program.Boot();
 			HudTests.Do("wait 5s");
-			Cheat("LaunchGameReplayCheat", string.Empty);
+			Cheat("Launch replay", string.Empty);
 			HudTests.Do("wait 5s");
 			Assert.Null(Logic);
 			Assert.NotNull(StoryTests.Screen<MainMenuScreen>(EScreen.MainMenuScreen));
