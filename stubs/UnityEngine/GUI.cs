@@ -9,8 +9,10 @@ namespace UnityEngine
 		internal static readonly Dictionary<GameObject, List<string>> s_Labels = new Dictionary<GameObject, List<string>>();
 		internal static GameObject s_Drawing;
 
+		// A drawn texture is kept as a label that names it.
 		public static void DrawTexture(Rect aPosition, Texture aImage)
 		{
+			Label(aPosition, "[Texture " + aImage.name + "]");
 		}
 
 		public static void Label(Rect aPosition, string aText)
