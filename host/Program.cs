@@ -6,6 +6,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -22,6 +23,8 @@ namespace Host
 		public const string LauncherType = "BelmeZa.Launcher, Game";
 		public const int FramesAfterCommand = 3;
 		public const int DragFrames = 5;
+		public const string ObbScene = "ObbDownload";
+		public const string LauncherScene = "ApplicationLauncher";
 
 		public static int Main(string[] aArgs)
 		{
@@ -72,8 +75,31 @@ namespace Host
 			Application.Quit();
 		}
 
-		// The boot scene: the launcher object, and the game and audio objects from their asset descriptions.
+		// The Android build starts on the expansion-file scene, which loads the boot scene (ApplicationLauncher) once the file is there.
 		public static void Boot()
+		{
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				// The game's scripts are loaded before the first scene, as Unity does.
+				Type.GetType(LauncherType);
+				SceneManager.sceneLoaded += LauncherSceneLoaded;
+				SceneManager.LoadScene(ObbScene);
+				return;
+			}
+			BootLauncher();
+		}
+
+		private static void LauncherSceneLoaded(Scene aScene, LoadSceneMode aMode)
+		{
+			if (aScene.name == LauncherScene)
+			{
+				SceneManager.sceneLoaded -= LauncherSceneLoaded;
+				BootLauncher();
+			}
+		}
+
+		// The boot scene: the launcher object, and the game and audio objects from their asset descriptions.
+		private static void BootLauncher()
 		{
 			GameObject launcher = new GameObject("Launcher");
 			Type launcherType = Type.GetType(LauncherType);

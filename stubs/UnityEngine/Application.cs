@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application (engine not rebuilt): paths (persistentDataPath settable, GAME_PERSISTENT_PATH), platform, language, log event, level loading.
+// Stand-in for Unity's UnityEngine.Application (engine not rebuilt): paths (persistentDataPath settable, GAME_PERSISTENT_PATH), platform (GAME_PLATFORM), language, log event, level loading.
 using System;
 using System.IO;
 
@@ -19,7 +19,8 @@ namespace UnityEngine
 			}
 		}
 
-		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
+		// Stand-in: settable; by default the GAME_PLATFORM variable (a RuntimePlatform name, e.g. Android), else LinuxPlayer.
+		public static RuntimePlatform platform { get; set; } = Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out RuntimePlatform parsed) ? parsed : RuntimePlatform.LinuxPlayer;
 
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
