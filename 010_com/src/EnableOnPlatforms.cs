@@ -13,4 +13,17 @@ public class EnableOnPlatforms : MonoBehaviour
     }
 
     public List<EPlatform> m_Platforms = new List<EPlatform>();
+
+    /// <summary>
+    /// Woken on a platform it does not list, the object hides itself.
+    /// </summary>
+    void Awake()
+    {
+        bool lListed = Application.platform == RuntimePlatform.Android ? m_Platforms.Contains(EPlatform.Android)
+            : Application.platform == RuntimePlatform.IPhonePlayer && m_Platforms.Contains(EPlatform.IOS);
+        if (!lListed)
+        {
+            gameObject.SetActive(false);
+        }
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the OneSignal push SDK (static OneSignal API): no push service here, so no notification ever opens.
+// Stand-in for the OneSignal push SDK (static OneSignal API): no push service here, so no notification ever opens; the set-up is logged.
 public static class OneSignal
 {
 	public delegate void NotificationOpened(OSNotificationOpenedResult aResult);
@@ -17,6 +17,7 @@ public static class OneSignal
 
 		public void EndInit()
 		{
+			UnityEngine.Debug.Log("OneSignal: push set up for app " + appID + " (Google project " + googleProjectNumber + "), an opened notification goes to " + (notificationOpenedDelegate == null ? "nothing" : notificationOpenedDelegate.Method.Name));
 		}
 	}
 

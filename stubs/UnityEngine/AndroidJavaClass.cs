@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AndroidJavaClass (engine not rebuilt): no Java VM here, so calls return default values.
+// Stand-in for Unity's UnityEngine.AndroidJavaClass (engine not rebuilt): a Java class, answering as AndroidJavaObject does.
 namespace UnityEngine
 {
 	public class AndroidJavaClass : AndroidJavaObject

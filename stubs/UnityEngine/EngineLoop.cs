@@ -299,6 +299,11 @@ namespace UnityEngine
 					}
 					if (nowActive)
 					{
+						// An object that one of its components' Awake deactivates wakes no more of them.
+						if (!gameObject.activeInHierarchy)
+						{
+							break;
+						}
 						Enable(behaviour);
 					}
 					else

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Screen (engine not rebuilt): a fixed virtual screen.
+// Stand-in for Unity's UnityEngine.Screen (engine not rebuilt): a fixed virtual screen; its orientation logged when set to another.
 namespace UnityEngine
 {
 	public static class Screen
@@ -11,6 +11,19 @@ namespace UnityEngine
 			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
 		}
 
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		private static ScreenOrientation s_Orientation = ScreenOrientation.LandscapeLeft;
+
+		public static ScreenOrientation orientation
+		{
+			get { return s_Orientation; }
+			set
+			{
+				if (value != s_Orientation)
+				{
+					s_Orientation = value;
+					Debug.Log("Screen.orientation: " + value);
+				}
+			}
+		}
 	}
 }
