@@ -58,7 +58,7 @@ namespace Tests
 			get { return DoWOnlineManager.Instance; }
 		}
 
-		private static int FreePort()
+		internal static int FreePort()
 		{
 			TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
 			lListener.Start();

@@ -111,6 +111,10 @@ namespace Server
 				case "/account/login":
 					return Login(aFields);
 			}
+			if (aPath == "/products" || aPath.StartsWith("/media/"))
+			{
+				return CrossPromo.Route(aPath);
+			}
 			if (aPath.StartsWith("/logs/"))
 			{
 				string lName = aPath.Substring("/logs/".Length).Trim('/') + "/" + aFields["name"];

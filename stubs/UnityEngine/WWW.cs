@@ -90,11 +90,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// The image is not decoded: a blank texture, as art is a blank placeholder here.
+		/// The image is not decoded: a blank texture named after its file, as art is a blank placeholder here.
 		/// </summary>
 		public Texture2D texture
 		{
-			get { return new Texture2D(); }
+			get { return new Texture2D { name = Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath) }; }
 		}
 
 		public override bool keepWaiting
