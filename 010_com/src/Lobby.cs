@@ -26,6 +26,7 @@ public class Lobby : IDisposable
 	public LobbyGameLogic Game { get; private set; }
 	public ChatLogic Chat { get; private set; }
 	public DistantGameplayLogic Gameplay { get; private set; }
+	public InviteManager Invites { get; private set; }
 
 	public Dictionary<int, LobbyProfileData> Profiles = new Dictionary<int, LobbyProfileData>();
 	public List<ChatEntry> ChatMessageList = new List<ChatEntry>();
@@ -42,6 +43,7 @@ public class Lobby : IDisposable
 		Game = new LobbyGameLogic(aServerConnection, aPersistence);
 		Chat = new ChatLogic(aServerConnection, aPersistence);
 		Gameplay = new DistantGameplayLogic(aServerConnection, aPersistence);
+		Invites = new InviteManager();
 	}
 
 	public void Init()
@@ -61,6 +63,11 @@ public class Lobby : IDisposable
 		Game.LobbyJoinDeniedEvent += Game_LobbyJoinDeniedEvent;
 		Game.LobbyPlayerLeftGameEvent += Game_LobbyPlayerLeftGameEvent;
 		Chat.ClientChatEvent += Chat_ClientChatEvent;
+		Chat.ClientSendCommandChatEvent += Chat_ClientSendCommandChatEvent;
+		Chat.ClientResponseCommandChatEvent += Chat_ClientResponseCommandChatEvent;
+		Chat.ClientLeaveLobbyCommandChatEvent += Chat_ClientLeaveLobbyCommandChatEvent;
+		Invites.SendAcceptInvitation += Invites_SendAcceptInvitation;
+		Invites.SendRejectInvitation += Invites_SendRejectInvitation;
 	}
 
 	public void Dispose()
@@ -76,6 +83,11 @@ public class Lobby : IDisposable
 		Game.LobbyJoinDeniedEvent -= Game_LobbyJoinDeniedEvent;
 		Game.LobbyPlayerLeftGameEvent -= Game_LobbyPlayerLeftGameEvent;
 		Chat.ClientChatEvent -= Chat_ClientChatEvent;
+		Chat.ClientSendCommandChatEvent -= Chat_ClientSendCommandChatEvent;
+		Chat.ClientResponseCommandChatEvent -= Chat_ClientResponseCommandChatEvent;
+		Chat.ClientLeaveLobbyCommandChatEvent -= Chat_ClientLeaveLobbyCommandChatEvent;
+		Invites.SendAcceptInvitation -= Invites_SendAcceptInvitation;
+		Invites.SendRejectInvitation -= Invites_SendRejectInvitation;
 		Players.Dispose();
 		Game.Dispose();
 		Chat.Dispose();
@@ -205,12 +217,24 @@ public class Lobby : IDisposable
 		Game.LeaveCurrentWaitingGame();
 	}
 
+	/// <summary>
+	/// The player's profile is made again from his info (status, ranking, karma), keeping what was
+	/// loaded for it; what shows him is told.
+	/// </summary>
 	private void Players_LobbyPlayerInfoEvent(LobbyPlayerInfoRequest aRequest)
 	{
-		if (aRequest.player != null && !Profiles.ContainsKey(aRequest.player.w_w_w_id))
+		LobbyProfileData known;
+		Profiles.TryGetValue(aRequest.player.w_w_w_id, out known);
+		AddPlayerProfile(aRequest.player);
+		if (known != null)
 		{
-			AddPlayerProfile(aRequest.player);
+			LobbyProfileData profile = Profiles[aRequest.player.w_w_w_id];
+			profile.ProfileIcon = known.ProfileIcon;
+			profile.PlayerSaveData = known.PlayerSaveData;
+			profile.Trophy = known.Trophy;
+			profile.TrophyCompletion = known.TrophyCompletion;
 		}
+		BelmeZa.MonoSingleton<CDCore>.Instance.BroadcastReport(CDDispatchId.PLAYER_INFO_UPDATE, aRequest.player);
 		if (OnPlayerInfoRequested != null)
 		{
 			OnPlayerInfoRequested(aRequest);
@@ -257,5 +281,61 @@ public class Lobby : IDisposable
 		{
 			OnMessageRecieved(aEntry);
 		}
+	}
+
+	/// <summary>
+	/// An invitation to this player, once the players' infos are in: queued and shown, its game
+	/// named with its inviter.
+	/// </summary>
+	private void Chat_ClientSendCommandChatEvent(ChatLogic.ChatSendCommandEvent aEvent)
+	{
+		GameDetails details = new GameDetails();
+		details.game_id = aEvent.gameId;
+		details.players.Add((com.zenmerix.Player)aEvent.players[aEvent.host]);
+		Invites.AddInvitation(aEvent.players[aEvent.host], details, new List<IPlayer>(aEvent.players.Values), Players.GetIgnoredPlayers());
+		Invites.ShowInvitation();
+	}
+
+	private void Chat_ClientResponseCommandChatEvent(ChatLogic.ChatResponseCommandEvent aEvent)
+	{
+		if (!aEvent.Accepted)
+		{
+			ShowInvitationRejected(aEvent, InviteManager.EInvitationRejectReason.Decline);
+		}
+	}
+
+	private void Chat_ClientLeaveLobbyCommandChatEvent(ChatLogic.ChatInviteLeaveLobbyCommandEvent aEvent)
+	{
+		ShowInvitationRejected(aEvent, InviteManager.EInvitationRejectReason.LeaveLobby);
+	}
+
+	/// <summary>
+	/// The others of the invitation are told that a player declined or left; he is not told himself.
+	/// </summary>
+	private void ShowInvitationRejected(ChatLogic.ChatInviteLeaveLobbyCommandEvent aEvent, InviteManager.EInvitationRejectReason aReason)
+	{
+		if (aEvent.player != m_Persistence.ConnectedPlayer.w_w_w_id)
+		{
+			Invites.ShowInvitationRejectedPopup(aEvent.players[aEvent.player], aEvent.gameId, aReason);
+		}
+	}
+
+	/// <summary>
+	/// Takes the seat the invitation offers and tells the invitation's players.
+	/// </summary>
+	private void Invites_SendAcceptInvitation(IGameDetails aDetails, List<IPlayer> aInvitedPlayers)
+	{
+		m_Persistence.CurrentGameDetails = aDetails;
+		Game.AcceptInvitation();
+		Chat.SendInvitationResponseCommand(aDetails.game_id, aInvitedPlayers.ConvertAll(p => p.w_w_w_id), m_Persistence.ConnectedPlayer.w_w_w_id, true);
+	}
+
+	/// <summary>
+	/// Declines without leaving the game the player may be in.
+	/// </summary>
+	private void Invites_SendRejectInvitation(IGameDetails aDetails, List<IPlayer> aInvitedPlayers)
+	{
+		Game.ServerConnection.DeclineInvitation(aDetails.game_id);
+		Chat.SendInvitationResponseCommand(aDetails.game_id, aInvitedPlayers.ConvertAll(p => p.w_w_w_id), m_Persistence.ConnectedPlayer.w_w_w_id, false);
 	}
 }

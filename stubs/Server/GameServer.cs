@@ -13,7 +13,7 @@ namespace Server
 	/// The game server: the client's TCP protocol. It keeps the sessions (session id to account)
 	/// and the players online (account to its connection).
 	/// </summary>
-	public class GameServer
+	public partial class GameServer
 	{
 		private readonly Accounts m_Accounts;
 		private readonly int m_Port;
@@ -114,6 +114,39 @@ namespace Server
 						Leave(aConnection, true);
 					}
 					break;
+				case EnterLobbyRequest _:
+					EnterLobby(aConnection);
+					break;
+				case ExitLobbyRequest _:
+					ExitLobby(aConnection);
+					break;
+				case AskPlayerInfoRequest lAsk:
+					AskPlayerInfo(aConnection, lAsk);
+					break;
+				case AsyncBuddyListRequest _:
+					SendBuddies(aConnection);
+					break;
+				case AsyncBuddyManagementRequest lBuddy:
+					ManageBuddy(aConnection, lBuddy);
+					break;
+				case AsyncIgnoreListRequest _:
+					SendIgnores(aConnection);
+					break;
+				case AsyncIgnoreManagementRequest lIgnore:
+					ManageIgnore(aConnection, lIgnore);
+					break;
+				case MulticastChatRequest lChat:
+					Chat(aConnection, lChat);
+					break;
+				case GetChatHistoryRequest lHistory:
+					SendChatHistory(aConnection, lHistory);
+					break;
+				case WhatsNewPussycatRequest lWhatsNew:
+					SendStatusReports(aConnection, lWhatsNew);
+					break;
+				case AnswerInvitationRequest lAnswer:
+					AnswerInvitation(aConnection, lAnswer);
+					break;
 				default:
 					Console.WriteLine("Server: " + aRequest.GetType().Name + " not handled");
 					break;
@@ -150,6 +183,7 @@ namespace Server
 				m_Online[lAccount.Id] = aConnection;
 				aConnection.Account = lAccount;
 				aConnection.Session = lSession;
+				PresenceChanged(lAccount.Id, false);
 				lConnected.session = new Session();
 				lConnected.session.id = lSession;
 			}
@@ -182,6 +216,7 @@ namespace Server
 				m_Sessions.Remove(aConnection.Session);
 			}
 			m_Online.Remove(aConnection.Account.Id);
+			PresenceChanged(aConnection.Account.Id, aEndSession);
 			aConnection.Account = null;
 		}
 	}

@@ -4,6 +4,7 @@ using com.zenmerix.@async;
 using BelmeZa;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace com.garrarel.coltexpress
 {
@@ -17,6 +18,7 @@ namespace com.garrarel.coltexpress
 
 		public InviteFavoriteElementData m_Data = new InviteFavoriteElementData();
 		public TextMeshProUGUI m_PlayerName;
+		public RawImage m_Avatar;
 
 		private bool m_IsInvited;
 
@@ -26,14 +28,20 @@ namespace com.garrarel.coltexpress
 			m_PlayerName.text = aPlayer.name;
 		}
 
+		/// <summary>
+		/// Shows the friend's avatar, once loaded.
+		/// </summary>
 		public void SetIcon(LobbyProfileData aProfile)
 		{
-			throw new NotImplementedException();
+			m_Avatar.texture = aProfile.ProfileIcon;
+			m_Avatar.enabled = aProfile.ProfileIcon != null;
 		}
 
+		/// <summary>
+		/// The invite screen follows the reports and hands each row its avatar through SetIcon.
+		/// </summary>
 		public void OnReport(CDDispatch aDispatch)
 		{
-			throw new NotImplementedException();
 		}
 
 		public void OnClick()

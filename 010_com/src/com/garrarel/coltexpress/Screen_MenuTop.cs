@@ -14,6 +14,20 @@ namespace com.garrarel.coltexpress
 
 		public TextMeshProUGUI m_PlayerName;
 
+		private void Awake()
+		{
+			DoWOnlineManager.Instance.Lobby.OnMessageRecieved += Lobby_OnMessageRecieved;
+		}
+
+		private new void OnDestroy()
+		{
+			if (DoWOnlineManager.IsInstantiated)
+			{
+				DoWOnlineManager.Instance.Lobby.OnMessageRecieved -= Lobby_OnMessageRecieved;
+			}
+			base.OnDestroy();
+		}
+
 		private void Update()
 		{
 			m_PlayerName.text = DoWOnlineManager.Instance.PlayerIsConnected ? DoWOnlineManager.Instance.Persistence.ConnectedPlayer.name : string.Empty;
@@ -22,6 +36,18 @@ namespace com.garrarel.coltexpress
 		public void ActivateChatNotification(bool aActive)
 		{
 			m_ChatNotification.SetActive(aActive);
+		}
+
+		/// <summary>
+		/// A chat line newer than the last one the lobby showed lights the notification while the
+		/// lobby is closed.
+		/// </summary>
+		private void Lobby_OnMessageRecieved(ChatEntry aEntry)
+		{
+			if (!ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.LobbyScreen].m_Screen) && aEntry.DateTime.Ticks > Savegame.Instance.GetGameData<long>("LastChatNotification"))
+			{
+				ActivateChatNotification(true);
+			}
 		}
 
 		public void OnClickProfile()

@@ -5,6 +5,10 @@ namespace com.zenmerix.@async
 	[ProtoContract]
 	public class AsyncBuddyManagementRequest
 	{
+		[ProtoMember(1)]
+		public Operation operation;
+		[ProtoMember(2)]
+		public int player_id;
 		public enum Operation
 		{
 			Add,

@@ -196,7 +196,7 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void ExitLobbyRequest()
 		{
-			throw new NotImplementedException();
+			Send(new ExitLobbyRequest());
 		}
 
 		public void WhatsNewPussycat(long? aGameId = null)
@@ -208,7 +208,9 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void AskPlayerInfoRequest(int aWwwId)
 		{
-			throw new NotImplementedException();
+			AskPlayerInfoRequest lRequest = new AskPlayerInfoRequest();
+			lRequest.w_w_w_id = aWwwId;
+			Send(lRequest);
 		}
 
 		public void AsyncBuddyListRequest()
@@ -223,22 +225,34 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void AddBuddy(int aWwwId)
 		{
-			throw new NotImplementedException();
+			AsyncBuddyManagementRequest lRequest = new AsyncBuddyManagementRequest();
+			lRequest.operation = AsyncBuddyManagementRequest.Operation.Add;
+			lRequest.player_id = aWwwId;
+			Send(lRequest);
 		}
 
 		public void RemoveBuddy(int aWwwId)
 		{
-			throw new NotImplementedException();
+			AsyncBuddyManagementRequest lRequest = new AsyncBuddyManagementRequest();
+			lRequest.operation = AsyncBuddyManagementRequest.Operation.Remove;
+			lRequest.player_id = aWwwId;
+			Send(lRequest);
 		}
 
 		public void AddToIgnore(int aWwwId)
 		{
-			throw new NotImplementedException();
+			AsyncIgnoreManagementRequest lRequest = new AsyncIgnoreManagementRequest();
+			lRequest.operation = AsyncIgnoreManagementRequest.Operation.Add;
+			lRequest.player_id = aWwwId;
+			Send(lRequest);
 		}
 
 		public void RemoveFromIgnore(int aWwwId)
 		{
-			throw new NotImplementedException();
+			AsyncIgnoreManagementRequest lRequest = new AsyncIgnoreManagementRequest();
+			lRequest.operation = AsyncIgnoreManagementRequest.Operation.Remove;
+			lRequest.player_id = aWwwId;
+			Send(lRequest);
 		}
 
 		public void CreateOnlineGame(GameConfiguration aConfiguration, string aPassword)
@@ -263,12 +277,18 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void AcceptInvitation(long aGameId)
 		{
-			throw new NotImplementedException();
+			AnswerInvitationRequest lRequest = new AnswerInvitationRequest();
+			lRequest.game_id = aGameId;
+			lRequest.accept = true;
+			Send(lRequest);
 		}
 
 		public void DeclineInvitation(long aGameId)
 		{
-			throw new NotImplementedException();
+			AnswerInvitationRequest lRequest = new AnswerInvitationRequest();
+			lRequest.game_id = aGameId;
+			lRequest.accept = false;
+			Send(lRequest);
 		}
 
 		public void GetChatHistoryRequest(long? aGameId)
@@ -280,7 +300,10 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void MultiCastChatRequest(string aText, long? aGameId)
 		{
-			throw new NotImplementedException();
+			MulticastChatRequest lRequest = new MulticastChatRequest();
+			lRequest.text = aText;
+			lRequest.game_id = aGameId;
+			Send(lRequest);
 		}
 
 		public void MultiCastDataRequest(long aGameId, List<int> aPlayerIds, IMessage aMessage)
@@ -446,6 +469,48 @@ namespace RentaBex.PlayReal.Plugin.Network
 					break;
 				case ErrorRequest lError:
 					Raise(ErrorEvent, lError);
+					break;
+				case LobbyEnteredRequest lEntered:
+					Raise(LobbyEnteredEvent, lEntered);
+					break;
+				case LobbyPlayerListRequest lPlayerList:
+					Raise(LobbyPlayerListEvent, lPlayerList.players);
+					break;
+				case LobbyPlayerInfoRequest lPlayerInfo:
+					Raise(LobbyPlayerInfoEvent, lPlayerInfo);
+					break;
+				case AsyncBuddyListContentRequest lBuddies:
+					Raise(AsyncBuddyListContentEvent, lBuddies);
+					break;
+				case AsyncBuddyAddedRequest lBuddyAdded:
+					Raise(AsyncBuddyAddedEvent, lBuddyAdded);
+					break;
+				case AsyncBuddyRemovedRequest lBuddyRemoved:
+					Raise(AsyncBuddyRemovedEvent, lBuddyRemoved);
+					break;
+				case AsyncIgnoreListContentRequest lIgnores:
+					Raise(AsyncIgnoreListContentEvent, lIgnores);
+					break;
+				case AsyncIgnoreAddedRequest lIgnoreAdded:
+					Raise(AsyncIgnoreAddedEvent, lIgnoreAdded);
+					break;
+				case AsyncIgnoreRemovedRequest lIgnoreRemoved:
+					Raise(AsyncIgnoreRemovedEvent, lIgnoreRemoved);
+					break;
+				case ClientChatRequest lChat:
+					Raise(ClientChatEvent, lChat);
+					break;
+				case ClientChatBlockedRequest lChatBlocked:
+					Raise(ClientChatBlockedEvent, lChatBlocked);
+					break;
+				case ClientChatHistoryRequest lChatHistory:
+					Raise(ClientChatHistoryEvent, lChatHistory);
+					break;
+				case GameStatusReportRequest lReports:
+					Raise(GameStatusReportAllEvent, lReports.reports);
+					break;
+				case InvitationAnsweredRequest lAnswered:
+					Raise(InvitationAnsweredEvent, lAnswered);
 					break;
 			}
 		}

@@ -4,6 +4,9 @@ namespace RentaBex.PlayReal.Plugin.Domain.GameConfiguration
 	{
 		None,
 		Distant,
-		Demo
+		/// <summary>
+		/// Out of any online game, as the chat reads it: the lobby's lines are shown, a game's are not.
+		/// </summary>
+		Demo = None
 	}
 }
