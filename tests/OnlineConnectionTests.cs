@@ -53,12 +53,12 @@ namespace Tests
 			}
 		}
 
-		private static DoWOnlineManager Online
+		internal static DoWOnlineManager Online
 		{
 			get { return DoWOnlineManager.Instance; }
 		}
 
-		private static int FreePort()
+		internal static int FreePort()
 		{
 			TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
 			lListener.Start();
@@ -91,12 +91,12 @@ namespace Tests
 			return true;
 		}
 
-		private static bool SignedIn
+		internal static bool SignedIn
 		{
 			get { return Online.ServerConnection.ConnectionState == ConnectionState.Authenticated && Online.Persistence.ConnectedPlayer != null; }
 		}
 
-		private static void SignIn(string aLogin, string aPassword)
+		internal static void SignIn(string aLogin, string aPassword)
 		{
 			Online.Menu.Connect();
 			Assert.True(WaitFor(() => Online.ServerConnection.ConnectionState == ConnectionState.Connected), "not connected");

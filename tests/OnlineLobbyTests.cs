@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using com.garrarel.coltexpress;
+using com.zenmerix.@async;
+using com.zenmerix.game.push;
+using RentaBex.PlayReal.Plugin.Manager.Persistence;
+using RentaBex.PlayReal.Plugin.Network;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The lobby against the server stand-in started in-process: the program signed in as belle
+	/// (account 1) with the lobby screen open, and doc (account 2) on a raw connection of his own.
+	/// </summary>
+	[Collection("Engine")]
+	public class OnlineLobbyTests : IDisposable
+	{
+		private const int Belle = 1;
+		private const int Doc = 2;
+
+		private readonly TextWriter m_Output = Console.Out;
+		private readonly StringWriter m_Captured = new StringWriter();
+		private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "lobby-tests-" + Guid.NewGuid().ToString("N"));
+		private readonly string m_ServerBase = WWW.ServerBase;
+		private readonly int m_Port = OnlineConnectionTests.FreePort();
+		private readonly ServerConnection m_Doc;
+		private readonly List<ClientChatRequest> m_DocChat = new List<ClientChatRequest>();
+		private readonly List<InvitationAnsweredRequest> m_DocAnswers = new List<InvitationAnsweredRequest>();
+
+		public OnlineLobbyTests()
+		{
+			EngineLoop.Reset();
+			Application.persistentDataPath = m_Folder;
+			Console.SetOut(m_Captured);
+			int lHttpPort = OnlineConnectionTests.FreePort();
+			Server.Program.Start(m_Port, lHttpPort);
+			WWW.ServerBase = "http://127.0.0.1:" + lHttpPort;
+			OnlineConnectionTests.AddAccount("belle", "secret");
+			OnlineConnectionTests.AddAccount("doc", "secret");
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", m_Port.ToString());
+			Host.Program.Boot();
+			EngineLoop.RunSeconds(3f);
+			OnlineConnectionTests.SignIn("belle", "secret");
+			Assert.True(OnlineConnectionTests.WaitFor(() => OnlineConnectionTests.SignedIn), "belle not signed in");
+			HudTests.Do("click P_MenuTopScreen/Chat");
+
+			m_Doc = new ServerConnection("127.0.0.1", m_Port);
+			m_Doc.ClientChatEvent += aChat => m_DocChat.Add(aChat);
+			m_Doc.InvitationAnsweredEvent += aAnswer => m_DocAnswers.Add(aAnswer);
+			m_Doc.Connect(false);
+			m_Doc.AuthenticateUser("doc", "secret", null, Devices.Type.mobileGeneric, null);
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_Doc.ConnectionState == ConnectionState.Authenticated), "doc not signed in");
+			m_Doc.EnterLobbyRequest();
+			Assert.True(OnlineConnectionTests.WaitFor(() => Lobby.Players.isPlayerOnline(Doc)), "doc not seen in the lobby");
+		}
+
+		public void Dispose()
+		{
+			m_Doc.Disconnect();
+			OnlineConnectionTests.Online.ServerConnection.Disconnect();
+			EngineLoop.RunFrames(2);
+			Server.Program.Stop();
+			WWW.ServerBase = m_ServerBase;
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", null);
+			Console.SetOut(m_Output);
+			EngineLoop.Reset();
+			if (Directory.Exists(m_Folder))
+			{
+				Directory.Delete(m_Folder, true);
+			}
+		}
+
+		private static Lobby Lobby
+		{
+			get { return OnlineConnectionTests.Online.Lobby; }
+		}
+
+		private static bool Shows(string aText)
+		{
+			return OnlineConnectionTests.WaitFor(() => EngineLoop.DumpUI().Contains(aText));
+		}
+
+		// Doc says a line and the program shows it; the row is clicked to show doc's profile.
+		private void DocSays(string aText)
+		{
+			m_Doc.MultiCastChatRequest(aText, null);
+			Assert.True(Shows("Message \"" + aText + "\""), "doc's line not shown");
+		}
+
+		// The game doc created, as the lobby's game requests seat its creator.
+		private static void SeatDocAt(long aGameId)
+		{
+			typeof(Server.GameServer).GetMethod("Seat", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Server.Program.Game, new object[] { aGameId, Doc });
+		}
+
+		// Doc invites belle to his game, as the program's chat sends an invitation.
+		private void DocInvitesBelle(long aGameId)
+		{
+			new ChatLogic(m_Doc, new Persistence()).SendInviteCommand(new List<int> { Doc, Belle }, aGameId);
+			Assert.True(Shows("Text \"doc invites you to a game.\""), "no invitation popup");
+		}
+
+		private bool DocIsTold(long aGameId, bool aAccept)
+		{
+			return OnlineConnectionTests.WaitFor(() => m_DocAnswers.Exists(aAnswer => aAnswer.game_id == aGameId && aAnswer.accept == aAccept && aAnswer.invitee.w_w_w_id == Belle));
+		}
+
+		[Fact]
+		public void ChatIsRelayedBothWaysAndAnIgnoredSenderIsHidden()
+		{
+			DocSays("hello belle");
+			HudTests.Do("type Content/WritingBar/Input hi doc");
+			HudTests.Do("click Content/WritingBar/Send");
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_DocChat.Exists(aChat => aChat.text == "hi doc" && aChat.sender.name == "belle")), "doc did not hear belle");
+
+			HudTests.Do("click P_ChatMessageElement#1");
+			Assert.Contains("Profile/Name \"doc\"", EngineLoop.DumpUI());
+			HudTests.Do("click Profile/Buttons/Ignore");
+			Assert.True(OnlineConnectionTests.WaitFor(() => Lobby.Players.GetIgnoredPlayers().Exists(aPlayer => aPlayer.w_w_w_id == Doc)), "doc not ignored");
+			m_Doc.MultiCastChatRequest("still there?", null);
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_DocChat.Exists(aChat => aChat.text == "still there?")), "doc's line not relayed");
+			Thread.Sleep(300);
+			EngineLoop.RunSeconds(1f);
+			Assert.DoesNotContain("still there?", EngineLoop.DumpUI());
+
+			m_Doc.Disconnect();
+			Assert.True(OnlineConnectionTests.WaitFor(() => !Lobby.Players.isPlayerOnline(Doc)), "doc still seen in the lobby");
+		}
+
+		[Fact]
+		public void LineSaidWhileTheLobbyIsClosedLightsTheChat()
+		{
+			HudTests.Do("click P_LobbyScreen/Back");
+			Screen_MenuTop lTop = StoryTests.Screen<Screen_MenuTop>(EScreen.MenuTopScreen);
+			m_Doc.MultiCastChatRequest("anyone?", null);
+			Assert.True(OnlineConnectionTests.WaitFor(() => lTop.m_ChatNotification.activeSelf), "no notification");
+			HudTests.Do("click P_MenuTopScreen/Chat");
+			Assert.False(lTop.m_ChatNotification.activeSelf);
+			Assert.Contains("Message \"anyone?\"", EngineLoop.DumpUI());
+		}
+
+		[Fact]
+		public void FloodingSenderIsMutedAndTold()
+		{
+			for (int i = 1; i <= 6; i++)
+			{
+				HudTests.Do("type Content/WritingBar/Input line " + i);
+				HudTests.Do("click Content/WritingBar/Send");
+			}
+			Assert.True(Shows("PlayerName \"Big brother\""), "no mute told");
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_DocChat.Count == 5));
+			Assert.DoesNotContain(m_DocChat, aChat => aChat.text == "line 6");
+		}
+
+		[Fact]
+		public void FriendIsAddedAndRemovedFromTheProfile()
+		{
+			DocSays("hi");
+			HudTests.Do("click P_ChatMessageElement#1");
+			HudTests.Do("click Profile/Buttons/Favorite");
+			Assert.True(OnlineConnectionTests.WaitFor(() => Lobby.Players.GetFriendsPlayers().Exists(aPlayer => aPlayer.w_w_w_id == Doc)), "doc not a friend");
+			HudTests.Do("click Tabs/Favorites");
+			Assert.Contains("P_ChatMessageElement(Clone)/PlayerName \"doc\"", EngineLoop.DumpUI());
+
+			HudTests.Do("click Profile/Buttons/Favorite");
+			Assert.True(OnlineConnectionTests.WaitFor(() => Lobby.Players.GetFriendsPlayers().Count == 0), "doc still a friend");
+			Assert.DoesNotContain("PlayerName \"doc\"", EngineLoop.DumpUI());
+		}
+
+		[Fact]
+		public void FriendIsPickedOnTheInviteScreen()
+		{
+			Lobby.Players.AddToBuddyList(Doc);
+			Assert.True(OnlineConnectionTests.WaitFor(() => Lobby.Players.GetFriendsPlayers().Count == 1), "doc not a friend");
+			Game.Instance.Setup.NumberOfPlayers = 2;
+			Game.Instance.MatchMaking.JoinInvitationGame(-1);
+			Assert.True(Shows("P_InviteFavoriteElement(Clone)/Name \"doc\""), "doc not listed");
+			Assert.Contains("Invite [Button disabled] \"Invite\"", EngineLoop.DumpUI());
+			HudTests.Do("click P_InviteFavoriteElement");
+			Assert.Contains("Invite [Button] \"Invite\"", EngineLoop.DumpUI());
+			Assert.Contains("Invite/Count \"1/1\"", EngineLoop.DumpUI());
+		}
+
+		[Fact]
+		public void AcceptedInvitationSeatsTheGuestAndTellsTheInviter()
+		{
+			SeatDocAt(7);
+			DocInvitesBelle(7);
+			HudTests.Do("click P_InvitationPopup/Buttons/Ok");
+			Assert.True(DocIsTold(7, true), "doc not told of the accept");
+			Assert.Equal(7, OnlineConnectionTests.Online.Persistence.CurrentGameDetails.game_id);
+
+			List<StatusReport> lReports = null;
+			m_Doc.GameStatusReportAllEvent += aReports => lReports = aReports;
+			m_Doc.WhatsNewPussycat(7);
+			Assert.True(OnlineConnectionTests.WaitFor(() => lReports != null), "no status report");
+			Assert.Equal(new[] { Doc, Belle }, lReports[0].players.ConvertAll(aPlayer => aPlayer.w_w_w_id));
+		}
+
+		[Fact]
+		public void DeclinedAndExpiredInvitationsAreToldToTheInviter()
+		{
+			SeatDocAt(7);
+			DocInvitesBelle(7);
+			HudTests.Do("click P_InvitationPopup/Buttons/Cancel");
+			Assert.True(DocIsTold(7, false), "doc not told of the decline");
+
+			SeatDocAt(8);
+			DocInvitesBelle(8);
+			EngineLoop.RunSeconds(16f);
+			Assert.DoesNotContain("P_InvitationPopup", EngineLoop.DumpUI());
+			Assert.True(DocIsTold(8, false), "doc not told of the expiry");
+		}
+
+		[Fact]
+		public void InviterIsShownTheDecline()
+		{
+			// Belle's own invitation game, as the lobby's game requests create it.
+			OnlineConnectionTests.Online.Persistence.CurrentGameDetails = new GameDetails { game_id = 9 };
+			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(9, new List<int> { Belle, Doc }, Doc, false);
+			Assert.True(Shows("Text \"doc declined your invitation.\""), "decline not shown");
+		}
+	}
+}
