@@ -13,15 +13,11 @@ namespace com.garrarel.coltexpress
 		public GameObject m_ChatNotification;
 		public GameObject m_DebugButton;
 
-		private void Awake()
-		{
-			m_DebugButton.SetActive(Debug.isDebugBuild);
-		}
-
 		public TextMeshProUGUI m_PlayerName;
 
 		private void Awake()
 		{
+			m_DebugButton.SetActive(Debug.isDebugBuild);
 			DoWOnlineManager.Instance.Lobby.OnMessageRecieved += Lobby_OnMessageRecieved;
 		}
 
