@@ -100,6 +100,44 @@ public sealed partial class PlayRealSerializer
 		}
 	}
 
+	private static bool IsPolymorphic(Type aType)
+	{
+		return (aType.IsInterface || aType.IsAbstract) && knownTypes.ContainsKey(aType);
+	}
+
+	/// <summary>
+	/// The classes that share a polymorphic type's key, in the order knownTypes lists them.
+	/// </summary>
+	private static List<Type> Subtypes(Type aDeclared)
+	{
+		int lKey = knownTypes[aDeclared];
+		List<Type> lTypes = new List<Type>();
+		foreach (KeyValuePair<Type, int> lKnown in knownTypes)
+		{
+			if (lKnown.Value == lKey && !lKnown.Key.IsAbstract && aDeclared.IsAssignableFrom(lKnown.Key))
+			{
+				lTypes.Add(lKnown.Key);
+			}
+		}
+		return lTypes;
+	}
+
+	private static int SubtypeNumber(Type aDeclared, Type aConcrete)
+	{
+		int lIndex = Subtypes(aDeclared).IndexOf(aConcrete);
+		if (lIndex < 0)
+		{
+			throw new InvalidOperationException(aConcrete + " is not a known " + aDeclared);
+		}
+		return lIndex + 1;
+	}
+
+	private static Type SubtypeOf(Type aDeclared, int aNumber)
+	{
+		List<Type> lTypes = Subtypes(aDeclared);
+		return aNumber >= 1 && aNumber <= lTypes.Count ? lTypes[aNumber - 1] : null;
+	}
+
 	private static Type TypeOf(MemberInfo aMember)
 	{
 		FieldInfo lField = aMember as FieldInfo;
@@ -133,22 +171,37 @@ public sealed partial class PlayRealSerializer
 		foreach (KeyValuePair<int, MemberInfo> lMember in Members(aValue.GetType()))
 		{
 			object lValue = Get(lMember.Value, aValue);
+			Type lType = TypeOf(lMember.Value);
 			if (lValue is IList && !(lValue is byte[]))
 			{
+				Type lItemType = lType.IsGenericType ? lType.GetGenericArguments()[0] : typeof(object);
 				foreach (object lItem in (IList)lValue)
 				{
-					WriteField(lMember.Key, lItem, aWriter);
+					WriteField(lMember.Key, lItem, lItemType, aWriter);
 				}
 			}
 			else if (lValue != null)
 			{
-				WriteField(lMember.Key, lValue, aWriter);
+				WriteField(lMember.Key, lValue, lType, aWriter);
 			}
 		}
 	}
 
-	private static void WriteField(int aNumber, object aValue, ProtoWriter aWriter)
+	/// <summary>
+	/// A value declared as an interface or an abstract class (an IEvent, an IPlayerSeat) is written
+	/// as a message holding one field: the value itself, numbered by its class's place among the
+	/// classes that share the declared type's key (for IEvent: GameInitialized 1, NextPlayerTurn 2…).
+	/// </summary>
+	private static void WriteField(int aNumber, object aValue, Type aDeclared, ProtoWriter aWriter)
 	{
+		if (IsPolymorphic(aDeclared))
+		{
+			ProtoWriter.WriteFieldHeader(aNumber, WireType.String, aWriter);
+			SubItemToken lToken = ProtoWriter.StartSubItem(aValue, aWriter);
+			WriteField(SubtypeNumber(aDeclared, aValue.GetType()), aValue, aValue.GetType(), aWriter);
+			ProtoWriter.EndSubItem(lToken, aWriter);
+			return;
+		}
 		switch (aValue)
 		{
 			case string lString:
@@ -221,6 +274,24 @@ public sealed partial class PlayRealSerializer
 
 	private static object ReadField(Type aType, ProtoReader aReader)
 	{
+		if (IsPolymorphic(aType))
+		{
+			object lItem = null;
+			SubItemToken lWrapper = ProtoReader.StartSubItem(aReader);
+			int lNumber;
+			while ((lNumber = aReader.ReadFieldHeader()) > 0)
+			{
+				Type lConcrete = SubtypeOf(aType, lNumber);
+				if (lConcrete == null)
+				{
+					aReader.SkipField();
+					continue;
+				}
+				lItem = ReadField(lConcrete, aReader);
+			}
+			ProtoReader.EndSubItem(lWrapper, aReader);
+			return lItem;
+		}
 		if (aType == typeof(string))
 		{
 			return aReader.ReadString();

@@ -38,6 +38,7 @@ public class MatchMakingManager : MonoBehaviour {
     public EMatchMakingState m_State { get; private set; }
 
     private int m_MaxPlayers;
+    private string m_Password;
 
     private Action<EMatchMakingState, System.Object> m_CallbackEndState;
     private Action<EMatchMakingState, System.Object> m_CallbackStartState;
@@ -171,9 +172,13 @@ public class MatchMakingManager : MonoBehaviour {
     #endregion
     #region action
 
-    public void JoinGame()
+    /// <summary>
+    /// A custom game with a password is created at once, to be joined with that password.
+    /// </summary>
+    public void JoinGame(string aPassword = null)
     {
         Debug.Log("MatchMakingManager::JoinGame");
+        m_Password = aPassword;
         if (Game.Instance.Setup.IsQuickPlay)
         {
             SetupQuickMatchMaking();
@@ -184,14 +189,14 @@ public class MatchMakingManager : MonoBehaviour {
         }
     }
 
-    public void JoinGame(long aGameId)
+    public void JoinGame(long aGameId, string aPassword = "")
     {
         Debug.Log("MatchMakingManager::JoinGame " + aGameId);
         GameDetails gameDetails = FindGameById(aGameId);
         if (gameDetails != null)
         {
             SetupGameOptions(gameDetails);
-            SetupGameToJoin(gameDetails);
+            SetupGameToJoin(gameDetails, aPassword);
         }
         else
         {
@@ -237,6 +242,15 @@ public class MatchMakingManager : MonoBehaviour {
 		return listGamesWithoutPrivateGames;
 	}
 	
+	/// <summary>
+	/// Every game but the invitation games: a game with a password is private too, but it is
+	/// listed, and its password asked.
+	/// </summary>
+	public List<GameDetails> GetGamesWithoutInvitationGames(List<GameDetails> aGames)
+	{
+		return aGames.FindAll(g => !IsPrivateGame(GetGameConfiguration(g)));
+	}
+
 	public List<GameDetails> GetPrivateGames(List<GameDetails> aGames){
 		List<GameDetails> listPrivateGames = new List<GameDetails> ();
 
@@ -654,6 +668,7 @@ public class MatchMakingManager : MonoBehaviour {
     public void SetupQuickMatchMaking(long aGameToavoid = 0)
     {
         Debug.Log("MatchMakingManager.SetupQuickMatchMaking()");
+        m_Password = null;
         Game.Instance.Setup.IsQuickPlay = true;
         Game.Instance.Setup.NumberOfPlayers = 4;
 
@@ -705,6 +720,14 @@ public class MatchMakingManager : MonoBehaviour {
     public void SetupCustomMatchMaking(long aGameToavoid = 0)
     {
         Debug.Log("MatchMakingManager:;SetupCustomMatchMaking");
+
+        if (!string.IsNullOrEmpty(m_Password))
+        {
+            ChangeStateSimple(EMatchMakingState.CreatePublicGame);
+            RandomUtils.Seed = DateTime.Now.Millisecond;
+            CreateNewGame(null, Game.Instance.Setup.Options, Game.Instance.Setup.Variant);
+            return;
+        }
 
         List<GameDetails> listGameFounded = FindCustomGameToJoin();
 
@@ -858,7 +881,7 @@ public class MatchMakingManager : MonoBehaviour {
         SelectAllRandomCharacters();
         UnityEngine.Debug.Log("MatchMakingManager::CreateNewGame ------- firstPlayer == " + Game.Instance.Setup.OnlineStartingPlayerId);
 
-        MonoSingleton<DoWOnlineManager>.Instance.Lobby.CreateGame(AppName, Game.Instance.Setup.NumberOfPlayers, Game.Instance.Setup.OnlineStartingPlayerId, aPlayerList, 3600, variantList, optionList, Game.Instance.Setup.GetUnlockedWagon(), Game.Instance.Setup.Characters, (int)Game.Instance.Setup.SelectedEnvironment, null);
+        MonoSingleton<DoWOnlineManager>.Instance.Lobby.CreateGame(AppName, Game.Instance.Setup.NumberOfPlayers, Game.Instance.Setup.OnlineStartingPlayerId, aPlayerList, 3600, variantList, optionList, Game.Instance.Setup.GetUnlockedWagon(), Game.Instance.Setup.Characters, (int)Game.Instance.Setup.SelectedEnvironment, m_Password);
     }
 
     public void LeaveMatchMaking()

@@ -23,6 +23,7 @@ public class ServerBrowserElement : MonoBehaviour
     public GameObject       m_RankedGame;
     public List<GameObject> m_KarmaBarrel;  
     public GameObject       m_RandomCharactere;  
+    public GameObject       m_Password;
 	[Header("Variants")]
     public GameObject       m_Varaint1;  
     public GameObject       m_Varaint2;
@@ -88,6 +89,7 @@ public class ServerBrowserElement : MonoBehaviour
         }
         
         m_RankedGame.SetActive(m_GameData.Details.configuration.rated);
+        m_Password.SetActive(m_GameData.Details.configuration.@private);
 
         m_RankedGame.transform.FindChildByNameExt("IMG_Ranked").gameObject.SetActive(m_GameData.Details.configuration.rated);
         m_RankLevel.gameObject.SetActive(m_GameData.Details.configuration.min_rankscore > 0);

@@ -7,11 +7,15 @@ using System;
 using System.Linq;
 using com.garrarel.coltexpress;
 using PlayRealDTO;
+using TMPro;
 
 public class ServerBrowserScreen : UIScreen
 {
 	public BasicScrollList m_GamesScrollList;
 	public AutoLocalization m_NoGameLabel;
+	public GameObject m_PasswordPanel;
+	public TMP_InputField m_PasswordInput;
+    private GameDetails m_GameAskingPassword;
     private List<GameDetails> m_GamesAvaible;
     private bool m_UpdateGameList = true;
     private float m_DelayUpdateGameList;
@@ -54,9 +58,9 @@ public class ServerBrowserScreen : UIScreen
     private void UpdateGameList()
     {
         Debug.Log("ServerBrowserScreen::UpdateGameList");
-        // Private matches are removed before sorting and display, so the empty label reflects
-        // public matches only.
-        m_GamesAvaible = Game.Instance.MatchMaking.GetGameWithoutPrivateGames(Game.Instance.MatchMaking.GetAllGames());
+        // Invitation matches are removed before sorting and display, so the empty label reflects
+        // the matches open to everyone and those with a password only.
+        m_GamesAvaible = Game.Instance.MatchMaking.GetGamesWithoutInvitationGames(Game.Instance.MatchMaking.GetAllGames());
         Debug.Log("ServerBrowserScreen::UpdateGameList find " + m_GamesAvaible.Count +" Game open"); 
         m_GamesAvaible = SortServers(m_GamesAvaible);
         // The "no game" label follows the public count, so it can stay hidden even when every
@@ -75,6 +79,7 @@ public class ServerBrowserScreen : UIScreen
                 GameObject temp = m_GamesScrollList.AddElement(false);
                 ServerBrowserElement.ServerBrowserElementData data = new ServerBrowserElement.ServerBrowserElementData();
                 data.Details = game;
+                data.ListPosition = m_GamesScrollList.Items.Count - 1;
                 data.ClickAction += OnJoinGameClick;
                 data.HasIgnore = ignoreStatus > 0;
                 data.HasFriends = HasFriendInGame(game) > 0;
@@ -189,7 +194,39 @@ public class ServerBrowserScreen : UIScreen
         }
     }
 
+    /// <summary>
+    /// A match with a password asks for it first.
+    /// </summary>
     private void JoinGame(GameDetails aGameToJoin)
+    {
+        if (aGameToJoin.configuration.@private)
+        {
+            m_GameAskingPassword = aGameToJoin;
+            m_PasswordInput.text = string.Empty;
+            m_PasswordPanel.SetActive(true);
+            return;
+        }
+        JoinGame(aGameToJoin, string.Empty);
+    }
+
+    public void OnPasswordOkClick()
+    {
+        GameDetails lGame = m_GameAskingPassword;
+        m_GameAskingPassword = null;
+        m_PasswordPanel.SetActive(false);
+        if (lGame != null)
+        {
+            JoinGame(lGame, m_PasswordInput.text);
+        }
+    }
+
+    public void OnPasswordCancelClick()
+    {
+        m_GameAskingPassword = null;
+        m_PasswordPanel.SetActive(false);
+    }
+
+    private void JoinGame(GameDetails aGameToJoin, string aPassword)
     {
         // Work runs only after the login popup completes, so the screen stays visible until the
         // player is logged in.
@@ -201,6 +238,7 @@ public class ServerBrowserScreen : UIScreen
             ScreenMatchMakingInfos infos = new ScreenMatchMakingInfos();
             infos.PrivateGame = false;
             infos.Details = aGameToJoin;
+            infos.Password = aPassword;
 
             Game.Instance.ChangeScreen(EScreen.MatchMakingScreen, infos);
         });
@@ -234,7 +272,7 @@ public class ServerBrowserScreen : UIScreen
         }
         else
         {
-            ScreenManager.Instance.ShowScreen(EScreenMap.Value[EScreen.GenericPopupScreen].m_Screen, delegate(UIScreen screen)
+            ScreenManager.Instance.ShowScreen(EScreenMap.Value[EScreen.ErrorPopupScreen].m_Screen, delegate(UIScreen screen)
             {
                 ErrorPopup errorPopup = screen as ErrorPopup;
 

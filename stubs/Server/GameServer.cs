@@ -13,7 +13,7 @@ namespace Server
 	/// The game server: the client's TCP protocol. It keeps the sessions (session id to account)
 	/// and the players online (account to its connection).
 	/// </summary>
-	public class GameServer
+	public partial class GameServer
 	{
 		private readonly Accounts m_Accounts;
 		private readonly int m_Port;
@@ -93,6 +93,10 @@ namespace Server
 			catch (ObjectDisposedException)
 			{
 			}
+			catch (InvalidOperationException)
+			{
+				// A send to the client failed and left the socket disconnected.
+			}
 			lock (m_Online)
 			{
 				m_Connections.Remove(aConnection);
@@ -107,6 +111,24 @@ namespace Server
 			{
 				case AsyncAuthRequest lAuth:
 					SignIn(aConnection, lAuth);
+					break;
+				case LobbyCreateGameRequest lCreateGame:
+					CreateGame(aConnection, lCreateGame);
+					break;
+				case LobbyJoinGameRequest lJoinGame:
+					JoinGame(aConnection, lJoinGame);
+					break;
+				case LobbyLeaveGameRequest lLeaveGame:
+					LeaveGame(aConnection, lLeaveGame.game_id);
+					break;
+				case WhatsNewPussycatRequest lWhatsNew:
+					WhatsNew(aConnection, lWhatsNew);
+					break;
+				case MulticastDataRequest lMulticast:
+					Multicast(aConnection, lMulticast);
+					break;
+				case CommitActionRequest lCommit:
+					Commit(aConnection, lCommit);
 					break;
 				case AsyncDisconnectRequest _:
 					lock (m_Online)
@@ -182,6 +204,10 @@ namespace Server
 				m_Sessions.Remove(aConnection.Session);
 			}
 			m_Online.Remove(aConnection.Account.Id);
+			if (LeaveWaitingGames(aConnection.Account))
+			{
+				SendGameList();
+			}
 			aConnection.Account = null;
 		}
 	}

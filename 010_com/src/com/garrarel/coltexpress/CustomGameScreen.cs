@@ -7,17 +7,20 @@ namespace com.garrarel.coltexpress
 {
 	/// <summary>
 	/// Setup of a classic game: number of players, variants, local or online play, then on to the
-	/// character selection. m_VariantToggles holds one toggle per variant, in EGameVariantType order
-	/// from the first variant after None.
+	/// character selection, or online to the waiting room of a game (with a password, only players
+	/// who give it can join). m_VariantToggles holds one toggle per variant, in EGameVariantType
+	/// order from the first variant after None.
 	/// </summary>
 	public class CustomGameScreen : UIScreen
 	{
 		public const int MAX_PLAYER_COUNT = 6;
+		public const int MIN_ONLINE_PLAYER_COUNT = 2;
 		public const string ONLINE_SELECTED_CUSTOM_PLAY = "OnlineSelectedCustumPlay";
 
 		public TextMeshProUGUI m_NbPlayerText;
 		public AutoLocalization m_ModeLabel;
 		public List<Toggle> m_VariantToggles = new List<Toggle>();
+		public TMP_InputField m_PasswordInput;
 
 		private int m_NbPlayer = 4;
 		private bool m_IsOnline;
@@ -30,6 +33,14 @@ namespace com.garrarel.coltexpress
 		public bool IsOnline
 		{
 			get { return m_IsOnline; }
+		}
+
+		/// <summary>
+		/// Two players can meet online; a local game has AI opponents enough for the classic minimum.
+		/// </summary>
+		private int MinPlayers
+		{
+			get { return m_IsOnline ? MIN_ONLINE_PLAYER_COUNT : Game.MIN_PLAYER_COUNT; }
 		}
 
 		private void Awake()
@@ -59,8 +70,8 @@ namespace com.garrarel.coltexpress
 			CustomGameScreenInfos lInfos = aInfos as CustomGameScreenInfos;
 			if (lInfos != null)
 			{
-				m_NbPlayer = UnityEngine.Mathf.Clamp(lInfos.nbPlayer, Game.MIN_PLAYER_COUNT, MAX_PLAYER_COUNT);
 				m_IsOnline = lInfos.isOnline;
+				m_NbPlayer = UnityEngine.Mathf.Clamp(lInfos.nbPlayer, MinPlayers, MAX_PLAYER_COUNT);
 			}
 			base.InitInfos(aInfos);
 		}
@@ -87,7 +98,7 @@ namespace com.garrarel.coltexpress
 
 		public void SetNbPlayer(int aNbPlayer)
 		{
-			m_NbPlayer = UnityEngine.Mathf.Clamp(aNbPlayer, Game.MIN_PLAYER_COUNT, MAX_PLAYER_COUNT);
+			m_NbPlayer = UnityEngine.Mathf.Clamp(aNbPlayer, MinPlayers, MAX_PLAYER_COUNT);
 			Refresh();
 		}
 
@@ -108,7 +119,7 @@ namespace com.garrarel.coltexpress
 		{
 			m_IsOnline = aOnline;
 			Savegame.Instance.SetSetting(ONLINE_SELECTED_CUSTOM_PLAY, aOnline ? 1 : 0);
-			Refresh();
+			SetNbPlayer(m_NbPlayer);
 		}
 
 		private void OnVariantValueChanged(EGameVariantType aVariant, bool aIsOn)
@@ -122,7 +133,8 @@ namespace com.garrarel.coltexpress
 		}
 
 		/// <summary>
-		/// Fills Game.Setup with this screen's choices; a local game goes on to the character selection.
+		/// Fills Game.Setup with this screen's choices; a local game goes on to the character
+		/// selection, an online one, once signed in and the version checked, to the waiting room.
 		/// </summary>
 		public void OnClickPlay()
 		{
@@ -135,11 +147,35 @@ namespace com.garrarel.coltexpress
 
 			if (m_IsOnline)
 			{
-				UnityEngine.Debug.Log("CustomGameScreen::OnClickPlay an online game is created by the online lobby");
+				lSetup.Options.Remove(EGameOption.InvitationGame);
+				string lPassword = m_PasswordInput != null ? m_PasswordInput.text : string.Empty;
+				Game.Instance.ShowLoginPopup(() => Game.Instance.OnlineVersionChecker.HasLatestVersion((aSuccess, aHasLatestVersion) =>
+				{
+					if (aSuccess && !aHasLatestVersion)
+					{
+						Game.Instance.ShowNeedToUpdatePopup();
+					}
+					else
+					{
+						ShowMatchmaking(lPassword);
+					}
+				}));
 				return;
 			}
 			Game.Instance.HideScreen(EScreen.MenuTopScreen);
 			Game.Instance.ChangeScreen(EScreen.CharacterSelectionScreen, EScreen.CustomGameScreen);
+		}
+
+		private void ShowMatchmaking(string aPassword)
+		{
+			Game.Instance.HideScreen(EScreen.MenuTopScreen);
+			ScreenMatchMakingInfos lInfos = new ScreenMatchMakingInfos();
+			lInfos.PrivateGame = false;
+			lInfos.Details = new com.zenmerix.@async.GameDetails() { game_id = -1 };
+			lInfos.Password = aPassword;
+			Game.Instance.ShowScreen(EScreen.MatchMakingScreen, lInfos, 10, false);
+			Game.Instance.HideScreen(EScreen.CustomGameScreen);
+			Game.Instance.HideScreen(EScreen.ClassicModeScreen);
 		}
 
 		public void OnClickBack()
@@ -157,6 +193,10 @@ namespace com.garrarel.coltexpress
 			if (m_ModeLabel != null)
 			{
 				m_ModeLabel.SetNewKey(m_IsOnline ? "LABEL_CUSTOM_MODE_ONLINE" : "LABEL_CUSTOM_MODE_LOCAL");
+			}
+			if (m_PasswordInput != null)
+			{
+				m_PasswordInput.gameObject.SetActive(m_IsOnline);
 			}
 			for (int i = 0; i < m_VariantToggles.Count; i++)
 			{

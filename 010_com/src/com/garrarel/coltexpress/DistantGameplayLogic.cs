@@ -1011,6 +1011,10 @@ namespace com.garrarel.coltexpress
 
 				Game.Instance.Setup.CurrentGameEnvironment = (EEnvironment)lConfig.Environment;
 
+				// No bandit is taken before the selection: the creator's random draw belongs to the
+				// random-characters option only.
+				UnavailableCharacters.Clear();
+
 				// Online: Storing information related to turn phases
 				Game.Instance.Setup.OnlineStartingPlayerId                 = lConfig.OnlineStartingPlayer;
 				Game.Instance.Setup.OnlineFirstPlayerToChooseCharacterId = Game.Instance.Setup.OnlineStartingPlayerId;

@@ -182,7 +182,10 @@ namespace com.garrarel.coltexpress
             {
                 UnityEngine.Debug.Log("LobbyGameLogic::LeaveCurrentWaitingGame() - L224");
                 // The UI is told before the leave request is sent and the current game is cleared.
-                LobbyLeaveWaitingGame.Invoke();
+                if (LobbyLeaveWaitingGame != null)
+                {
+                    LobbyLeaveWaitingGame.Invoke();
+                }
                 ServerConnection.LobbyLeaveGameRequest(Persistence.CurrentGameDetails.game_id);
                 Persistence.CurrentGameDetails = null;
                 Persistence.InvitationAcceptedByPlayers = new System.Collections.Generic.List<int>();
@@ -224,6 +227,7 @@ namespace com.garrarel.coltexpress
             // An arriving invitation replaces the current game and restarts the accepted list with
             // the inviter alone.
             Persistence.CurrentGameDetails = gameCreatedRequest.details;
+            TakeSeat(gameCreatedRequest.details);
             Persistence.InvitationAcceptedByPlayers = new System.Collections.Generic.List<int>();
             Persistence.GameType = RentaBex.PlayReal.Plugin.Domain.GameConfiguration.GameType.Distant;
 
@@ -244,6 +248,7 @@ namespace com.garrarel.coltexpress
         private void ServerConnection_LobbyGameCreatedEvent(LobbyGameCreatedRequest lobbyGameCreatedRequest)
         {
             Persistence.CurrentGameDetails = lobbyGameCreatedRequest.game;
+            TakeSeat(lobbyGameCreatedRequest.game);
             Persistence.InvitationAcceptedByPlayers = new System.Collections.Generic.List<int>();
             Persistence.GameType = RentaBex.PlayReal.Plugin.Domain.GameConfiguration.GameType.Distant;
 
@@ -340,6 +345,7 @@ namespace com.garrarel.coltexpress
         /// <param name="lobbyNewPlayerRequest"></param>
         private void ServerConnection_LobbyNewPlayerEvent(LobbyNewPlayerRequest lobbyNewPlayerRequest)
         {
+            TakeSeat(lobbyNewPlayerRequest.game);
             if (LobbyNewPlayerEvent != null)
             {
                 RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<LobbyNewPlayerRequest>(LobbyNewPlayerEvent, lobbyNewPlayerRequest);
@@ -352,6 +358,23 @@ namespace com.garrarel.coltexpress
             if (LobbyPlayerLeftGameEvent != null && Persistence.CurrentGameDetails != null && lobbyPlayerLeftGameRequest.game.game_id == Persistence.CurrentGameDetails.game_id)
             {
                 RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<com.zenmerix.Player>(LobbyPlayerLeftGameEvent, lobbyPlayerLeftGameRequest.leaving_player);
+            }
+        }
+
+        /// <summary>
+        /// In a game, the connected player's id is his seat (1 to the number of seats), as the
+        /// game's players name it; the seat and online logic read it from there.
+        /// </summary>
+        private void TakeSeat(IGameDetails gameDetails)
+        {
+            if (gameDetails == null || Persistence.ConnectedPlayer == null)
+            {
+                return;
+            }
+            com.zenmerix.Player seat = gameDetails.players.Find(p => p.w_w_w_id == Persistence.ConnectedPlayer.w_w_w_id);
+            if (seat != null)
+            {
+                Persistence.ConnectedPlayer.id = seat.id;
             }
         }
 

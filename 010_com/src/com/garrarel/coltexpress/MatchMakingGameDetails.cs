@@ -1,21 +1,26 @@
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 
 namespace com.garrarel.coltexpress
 {
 	/// <summary>
 	/// Matchmaking panel showing the variants and options of the game being joined. A game's
-	/// configuration carries them as their enum names.
+	/// configuration carries them as their enum names, and the panel shows them by name.
 	/// </summary>
 	public class MatchMakingGameDetails : MonoBehaviour
 	{
+		public TextMeshProUGUI m_VariantsText;
+		public TextMeshProUGUI m_OptionsText;
+
 		private List<EGameVariantType> m_Variants = new List<EGameVariantType>();
 		private List<EGameOption> m_Options = new List<EGameOption>();
 
 		public void SetVariants(List<EGameVariantType> aVariants)
 		{
 			m_Variants = aVariants;
+			Show(m_VariantsText, m_Variants);
 		}
 
 		public void SetVariants(string[] aVariants)
@@ -26,6 +31,15 @@ namespace com.garrarel.coltexpress
 		public void SetOptions(List<EGameOption> aOptions)
 		{
 			m_Options = aOptions;
+			Show(m_OptionsText, m_Options);
+		}
+
+		private static void Show<T>(TextMeshProUGUI aText, List<T> aValues)
+		{
+			if (aText != null)
+			{
+				aText.text = string.Join(", ", aValues.ConvertAll(v => v.ToString()).ToArray());
+			}
 		}
 
 		public void SetOptions(string[] aOptions)

@@ -560,5 +560,6 @@ namespace com.garrarel.coltexpress
     {
         public com.zenmerix.IGameDetails Details;
         public bool PrivateGame;
+        public string Password;
     }
 }

@@ -174,11 +174,11 @@ namespace com.garrarel.coltexpress
 			}
 			else if(DoWOnlineManager.Instance.Persistence.CurrentGameDetails.game_id > 0L && !Game.Instance.Setup.Options.Contains(EGameOption.InvitationGame))
 			{
-				Game.Instance.MatchMaking.JoinGame(DoWOnlineManager.Instance.Persistence.CurrentGameDetails.game_id);
+				Game.Instance.MatchMaking.JoinGame(DoWOnlineManager.Instance.Persistence.CurrentGameDetails.game_id, ((ScreenMatchMakingInfos)aInfos).Password ?? string.Empty);
 			}
 			else
 			{
-				Game.Instance.MatchMaking.JoinGame();
+				Game.Instance.MatchMaking.JoinGame(((ScreenMatchMakingInfos)aInfos).Password);
 			}
 
 			base.InitInfos(aInfos);

@@ -8,5 +8,7 @@ namespace com.zenmerix.@async
 	{
 		[ProtoMember(1)]
 		public List<StatusReport> reports = new List<StatusReport>();
+		[ProtoMember(2)]
+		public long? game_id;
 	}
 }

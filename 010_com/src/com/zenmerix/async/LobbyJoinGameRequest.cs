@@ -5,5 +5,9 @@ namespace com.zenmerix.@async
 	[ProtoContract]
 	public class LobbyJoinGameRequest
 	{
+		[ProtoMember(1)]
+		public long game_id;
+		[ProtoMember(2)]
+		public string password;
 	}
 }

@@ -241,19 +241,31 @@ namespace RentaBex.PlayReal.Plugin.Network
 			throw new NotImplementedException();
 		}
 
+		/// <summary>
+		/// Opens a game in the lobby, seating this player first; with a password, only players who
+		/// give it can join.
+		/// </summary>
 		public void CreateOnlineGame(GameConfiguration aConfiguration, string aPassword)
 		{
-			throw new NotImplementedException();
+			LobbyCreateGameRequest lRequest = new LobbyCreateGameRequest();
+			lRequest.configuration = aConfiguration;
+			lRequest.password = aPassword;
+			Send(lRequest);
 		}
 
 		public void LobbyJoinGameRequest(long aGameId, string aPassword)
 		{
-			throw new NotImplementedException();
+			LobbyJoinGameRequest lRequest = new LobbyJoinGameRequest();
+			lRequest.game_id = aGameId;
+			lRequest.password = aPassword;
+			Send(lRequest);
 		}
 
 		public void LobbyLeaveGameRequest(long aGameId)
 		{
-			throw new NotImplementedException();
+			LobbyLeaveGameRequest lRequest = new LobbyLeaveGameRequest();
+			lRequest.game_id = aGameId;
+			Send(lRequest);
 		}
 
 		public void ResumeSyncGameRequest(long aGameId)
@@ -283,14 +295,31 @@ namespace RentaBex.PlayReal.Plugin.Network
 			throw new NotImplementedException();
 		}
 
+		/// <summary>
+		/// Sends the message to the players of the game with these seat ids (the sender too, if
+		/// listed); each gets it as a ClientDataRequest.
+		/// </summary>
 		public void MultiCastDataRequest(long aGameId, List<int> aPlayerIds, IMessage aMessage)
 		{
-			throw new NotImplementedException();
+			MulticastDataRequest lRequest = new MulticastDataRequest();
+			lRequest.game_id = aGameId;
+			lRequest.player_ids = new List<int>(aPlayerIds);
+			lRequest.data = Serialize(aMessage);
+			Send(lRequest);
 		}
 
+		/// <summary>
+		/// Ends the turn of the seat aPlayerId: the server keeps the state and the order of the next
+		/// players, and tells the first of them that an action is required.
+		/// </summary>
 		public void CommitAction(long aGameId, int aPlayerId, List<int> aNextPlayerIds, GameStateBase aGameState)
 		{
-			throw new NotImplementedException();
+			CommitActionRequest lRequest = new CommitActionRequest();
+			lRequest.game_id = aGameId;
+			lRequest.player_id = aPlayerId;
+			lRequest.next_player_ids = new List<int>(aNextPlayerIds);
+			lRequest.data = Serialize(aGameState);
+			Send(lRequest);
 		}
 
 		public void GameOverRequest(long aGameId, List<Tuple<int, int>> aOrderedPlayersAndScore, GameStateBase aGameState, bool aRated)
@@ -444,9 +473,55 @@ namespace RentaBex.PlayReal.Plugin.Network
 					}
 					Raise(AsyncConnectionErrorEvent, lConnectionError);
 					break;
+				case LobbyGameListRequest lGameList:
+					Raise(LobbyGameListEvent, lGameList.list ?? new GameList());
+					break;
+				case LobbyGameCreatedRequest lLobbyGameCreated:
+					Raise(LobbyGameCreatedEvent, lLobbyGameCreated);
+					break;
+				case LobbyNewPlayerRequest lNewPlayer:
+					Raise(LobbyNewPlayerEvent, lNewPlayer);
+					break;
+				case LobbyJoinDeniedRequest lJoinDenied:
+					Raise(LobbyJoinDeniedEvent, lJoinDenied);
+					break;
+				case LobbyPlayerLeftGameRequest lPlayerLeft:
+					Raise(LobbyPlayerLeftGameEvent, lPlayerLeft);
+					break;
+				case GameCreatedRequest lGameCreated:
+					Raise(GameCreatedEvent, lGameCreated);
+					break;
+				case GameStatusReportRequest lStatusReports:
+					if (lStatusReports.game_id.HasValue)
+					{
+						foreach (StatusReport lReport in lStatusReports.reports)
+						{
+							Raise(GameStatusReportEvent, lReport);
+						}
+					}
+					else
+					{
+						Raise(GameStatusReportAllEvent, lStatusReports.reports);
+					}
+					break;
+				case ClientDataRequest lClientData:
+					Raise(ClientDataEvent, lClientData);
+					break;
+				case ActionRequiredRequest lActionRequired:
+					Raise(ActionRequiredEvent, lActionRequired);
+					break;
 				case ErrorRequest lError:
 					Raise(ErrorEvent, lError);
 					break;
+			}
+		}
+
+		private static byte[] Serialize(object aValue)
+		{
+			using (MemoryStream lStream = new MemoryStream())
+			{
+				s_Serializer.Serialize(lStream, aValue);
+				return lStream.ToArray();
 			}
 		}
 
