@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using com.garrarel.coltexpress;
 using com.zenmerix.@async;
@@ -92,10 +91,14 @@ namespace Tests
 			Assert.True(Shows("Message \"" + aText + "\""), "doc's line not shown");
 		}
 
-		// The game doc created, as the lobby's game requests seat its creator.
-		private static void SeatDocAt(long aGameId)
+		// Doc creates a game of three seats in the lobby; its id.
+		private long DocCreatesAGame()
 		{
-			typeof(Server.GameServer).GetMethod("Seat", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Server.Program.Game, new object[] { aGameId, Doc });
+			LobbyGameCreatedRequest lCreated = null;
+			m_Doc.LobbyGameCreatedEvent += aCreated => lCreated = aCreated;
+			m_Doc.CreateOnlineGame(OnlineGameTests.Configuration(3, 1), null);
+			Assert.True(OnlineConnectionTests.WaitFor(() => lCreated != null), "no game created");
+			return lCreated.game.game_id;
 		}
 
 		// Doc invites belle to his game, as the program's chat sends an invitation.
@@ -189,32 +192,32 @@ namespace Tests
 		[Fact]
 		public void AcceptedInvitationSeatsTheGuestAndTellsTheInviter()
 		{
-			SeatDocAt(7);
-			DocInvitesBelle(7);
+			long lGame = DocCreatesAGame();
+			DocInvitesBelle(lGame);
 			HudTests.Do("click P_InvitationPopup/Buttons/Ok");
-			Assert.True(DocIsTold(7, true), "doc not told of the accept");
-			Assert.Equal(7, OnlineConnectionTests.Online.Persistence.CurrentGameDetails.game_id);
+			Assert.True(DocIsTold(lGame, true), "doc not told of the accept");
+			Assert.Equal(lGame, OnlineConnectionTests.Online.Persistence.CurrentGameDetails.game_id);
 
-			List<StatusReport> lReports = null;
-			m_Doc.GameStatusReportAllEvent += aReports => lReports = aReports;
-			m_Doc.WhatsNewPussycat(7);
-			Assert.True(OnlineConnectionTests.WaitFor(() => lReports != null), "no status report");
-			Assert.Equal(new[] { Doc, Belle }, lReports[0].players.ConvertAll(aPlayer => aPlayer.w_w_w_id));
+			StatusReport lReport = null;
+			m_Doc.GameStatusReportEvent += aReport => lReport = aReport;
+			m_Doc.WhatsNewPussycat(lGame);
+			Assert.True(OnlineConnectionTests.WaitFor(() => lReport != null), "no status report");
+			Assert.Equal(new[] { Doc, Belle }, lReport.players.ConvertAll(aPlayer => aPlayer.w_w_w_id));
 		}
 
 		[Fact]
 		public void DeclinedAndExpiredInvitationsAreToldToTheInviter()
 		{
-			SeatDocAt(7);
-			DocInvitesBelle(7);
+			long lGame = DocCreatesAGame();
+			DocInvitesBelle(lGame);
 			HudTests.Do("click P_InvitationPopup/Buttons/Cancel");
-			Assert.True(DocIsTold(7, false), "doc not told of the decline");
+			Assert.True(DocIsTold(lGame, false), "doc not told of the decline");
 
-			SeatDocAt(8);
-			DocInvitesBelle(8);
+			lGame = DocCreatesAGame();
+			DocInvitesBelle(lGame);
 			EngineLoop.RunSeconds(16f);
 			Assert.DoesNotContain("P_InvitationPopup", EngineLoop.DumpUI());
-			Assert.True(DocIsTold(8, false), "doc not told of the expiry");
+			Assert.True(DocIsTold(lGame, false), "doc not told of the expiry");
 		}
 
 		[Fact]

@@ -93,6 +93,10 @@ namespace Server
 			catch (ObjectDisposedException)
 			{
 			}
+			catch (InvalidOperationException)
+			{
+				// A send to the client failed and left the socket disconnected.
+			}
 			lock (m_Online)
 			{
 				m_Connections.Remove(aConnection);
@@ -107,6 +111,24 @@ namespace Server
 			{
 				case AsyncAuthRequest lAuth:
 					SignIn(aConnection, lAuth);
+					break;
+				case LobbyCreateGameRequest lCreateGame:
+					CreateGame(aConnection, lCreateGame);
+					break;
+				case LobbyJoinGameRequest lJoinGame:
+					JoinGame(aConnection, lJoinGame);
+					break;
+				case LobbyLeaveGameRequest lLeaveGame:
+					LeaveGame(aConnection, lLeaveGame.game_id);
+					break;
+				case WhatsNewPussycatRequest lWhatsNew:
+					WhatsNew(aConnection, lWhatsNew);
+					break;
+				case MulticastDataRequest lMulticast:
+					Multicast(aConnection, lMulticast);
+					break;
+				case CommitActionRequest lCommit:
+					Commit(aConnection, lCommit);
 					break;
 				case AsyncDisconnectRequest _:
 					lock (m_Online)
@@ -140,9 +162,6 @@ namespace Server
 					break;
 				case GetChatHistoryRequest lHistory:
 					SendChatHistory(aConnection, lHistory);
-					break;
-				case WhatsNewPussycatRequest lWhatsNew:
-					SendStatusReports(aConnection, lWhatsNew);
 					break;
 				case AnswerInvitationRequest lAnswer:
 					AnswerInvitation(aConnection, lAnswer);
@@ -217,6 +236,10 @@ namespace Server
 			}
 			m_Online.Remove(aConnection.Account.Id);
 			PresenceChanged(aConnection.Account.Id, aEndSession);
+			if (LeaveWaitingGames(aConnection.Account))
+			{
+				SendGameList();
+			}
 			aConnection.Account = null;
 		}
 	}

@@ -28,11 +28,6 @@ namespace Server
 		private readonly Dictionary<long, List<ChatHistoryEntry>> m_ChatHistory = new Dictionary<long, List<ChatHistoryEntry>>();
 		private readonly Dictionary<int, Queue<DateTime>> m_ChatTimes = new Dictionary<int, Queue<DateTime>>();
 
-		/// <summary>
-		/// The accounts seated at each game, by game id.
-		/// </summary>
-		private readonly Dictionary<long, List<int>> m_Seats = new Dictionary<long, List<int>>();
-
 		private void EnterLobby(Connection aConnection)
 		{
 			lock (m_Online)
@@ -292,33 +287,6 @@ namespace Server
 		}
 
 		/// <summary>
-		/// The status of each game the player is seated at, or of the one game asked for.
-		/// </summary>
-		private void SendStatusReports(Connection aConnection, WhatsNewPussycatRequest aRequest)
-		{
-			GameStatusReportRequest lReports = new GameStatusReportRequest();
-			lock (m_Online)
-			{
-				if (aConnection.Account == null)
-				{
-					return;
-				}
-				List<Accounts.Account> lAccounts = m_Accounts.All();
-				foreach (KeyValuePair<long, List<int>> lSeats in m_Seats)
-				{
-					if (lSeats.Value.Contains(aConnection.Account.Id) && (aRequest.game_id == null || aRequest.game_id == lSeats.Key))
-					{
-						StatusReport lReport = new StatusReport();
-						lReport.game_id = lSeats.Key;
-						lReport.players = lSeats.Value.ConvertAll(aId => PlayerOf(lAccounts.Find(aAccount => aAccount.Id == aId)));
-						lReports.reports.Add(lReport);
-					}
-				}
-			}
-			aConnection.Send(lReports);
-		}
-
-		/// <summary>
 		/// An invited player's answer: accepting seats him at the game; the game's other players are
 		/// told either way.
 		/// </summary>
@@ -349,15 +317,22 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Adds the account to the game's seats, once.
+		/// Seats the account in the lowest free seat of the game while it waits for players, once.
 		/// </summary>
 		private void Seat(long aGameId, int aAccountId)
 		{
-			List<int> lSeats = ListOf(m_Seats, aGameId);
-			if (!lSeats.Contains(aAccountId))
+			OnlineGame lGame;
+			Accounts.Account lAccount = m_Accounts.All().Find(aAccount => aAccount.Id == aAccountId);
+			if (!m_Games.TryGetValue(aGameId, out lGame) || lGame.Status != GameStatus.WaitingForPlayers || lGame.IsFull || lGame.SeatOf(lAccount) != 0)
 			{
-				lSeats.Add(aAccountId);
+				return;
 			}
+			int lSeat = 1;
+			while (lGame.Seats.ContainsKey(lSeat))
+			{
+				lSeat++;
+			}
+			lGame.Seats[lSeat] = lAccount;
 		}
 
 		/// <summary>
@@ -366,12 +341,16 @@ namespace Server
 		private List<Connection> Seated(long aGameId)
 		{
 			List<Connection> lConnections = new List<Connection>();
-			foreach (int lId in ListOf(m_Seats, aGameId))
+			OnlineGame lGame;
+			if (m_Games.TryGetValue(aGameId, out lGame))
 			{
-				Connection lConnection;
-				if (m_Online.TryGetValue(lId, out lConnection))
+				foreach (Accounts.Account lAccount in lGame.Seats.Values)
 				{
-					lConnections.Add(lConnection);
+					Connection lConnection;
+					if (m_Online.TryGetValue(lAccount.Id, out lConnection))
+					{
+						lConnections.Add(lConnection);
+					}
 				}
 			}
 			return lConnections;
