@@ -197,6 +197,8 @@ namespace Tests
 			HudTests.Do("click P_InvitationPopup/Buttons/Ok");
 			Assert.True(DocIsTold(lGame, true), "doc not told of the accept");
 			Assert.Equal(lGame, OnlineConnectionTests.Online.Persistence.CurrentGameDetails.game_id);
+			Assert.True(Shows("Slot1/Joining/Name \"doc\""), "doc not in the waiting room");
+			Assert.True(Shows("Slot2/You/Name \"belle\""), "belle not in the waiting room");
 
 			StatusReport lReport = null;
 			m_Doc.GameStatusReportEvent += aReport => lReport = aReport;

@@ -321,13 +321,18 @@ public class Lobby : IDisposable
 	}
 
 	/// <summary>
-	/// Takes the seat the invitation offers and tells the invitation's players.
+	/// Takes the seat the invitation offers, tells the invitation's players and shows the waiting room.
 	/// </summary>
 	private void Invites_SendAcceptInvitation(IGameDetails aDetails, List<IPlayer> aInvitedPlayers)
 	{
 		m_Persistence.CurrentGameDetails = aDetails;
 		Game.AcceptInvitation();
 		Chat.SendInvitationResponseCommand(aDetails.game_id, aInvitedPlayers.ConvertAll(p => p.w_w_w_id), m_Persistence.ConnectedPlayer.w_w_w_id, true);
+		ScreenMatchMakingInfos lInfos = new ScreenMatchMakingInfos();
+		lInfos.PrivateGame = true;
+		lInfos.Details = aDetails;
+		com.garrarel.coltexpress.Game.Instance.HideScreen(EScreen.MenuTopScreen);
+		com.garrarel.coltexpress.Game.Instance.ShowScreen(EScreen.MatchMakingScreen, lInfos, 10, false);
 	}
 
 	/// <summary>
