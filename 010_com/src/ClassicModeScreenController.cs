@@ -115,6 +115,16 @@ public class ClassicModeScreenController : UIScreen
         Game.Instance.ShowScreen(EScreen.ServerBrowser);
     }
 
+    public void OnLeaderboardClick()
+    {
+        Game.Instance.ShowLoginPopup(ShowLeaderboard);
+    }
+
+    private void ShowLeaderboard()
+    {
+        Game.Instance.ShowScreen(EScreen.LeaderboardScreen);
+    }
+
     public void OnClickCustomGame()
     {
         // Saves the toggle here and on back so the choice is remembered even when quick play is

@@ -58,6 +58,7 @@ public class DoWOnlineManager : MonoSingleton<DoWOnlineManager>
 		Menu.AuthenticatedEvent += Menu_AuthenticatedEvent;
 		Menu.DisconnectedFromServerEvent += Menu_DisconnectedFromServerEvent;
 		MonoSingleton<CDCore>.Instance.SetCommandHandler(CDDispatchId.GET_AVATAR, OnGetAvatarCommand);
+		MonoSingleton<CDCore>.Instance.SetCommandHandler(CDDispatchId.GET_SAVEDATA, OnGetSaveDataCommand);
 	}
 
 	private void Update()
@@ -102,6 +103,32 @@ public class DoWOnlineManager : MonoSingleton<DoWOnlineManager>
 	private void OnGetAvatarCommand(CDDispatch aDispatch)
 	{
 		FetchPlayerAvatar((com.zenmerix.Player)aDispatch.m_Params[0]);
+	}
+
+	/// <summary>
+	/// Loads the player's profile game data into his lobby profile and answers with a GET_SAVEDATA
+	/// report: whether it came and the player's id.
+	/// </summary>
+	private void OnGetSaveDataCommand(CDDispatch aDispatch)
+	{
+		com.zenmerix.Player lPlayer = (com.zenmerix.Player)aDispatch.m_Params[0];
+		if (!Lobby.Profiles.ContainsKey(lPlayer.w_w_w_id))
+		{
+			Lobby.AddPlayerProfile(lPlayer);
+		}
+		Action<bool, SaveData, int> lOnData = null;
+		lOnData = (aSuccess, aData, aWwwId) =>
+		{
+			if (aWwwId != lPlayer.w_w_w_id)
+			{
+				return;
+			}
+			MonoSingleton<DoWAccountManager>.Instance.OnGetPublicProfileGameData -= lOnData;
+			Lobby.DoWAccountManager_OnGetProfileGameData(aSuccess, aData, aWwwId);
+			MonoSingleton<CDCore>.Instance.BroadcastReport(CDDispatchId.GET_SAVEDATA, aSuccess, aWwwId);
+		};
+		MonoSingleton<DoWAccountManager>.Instance.OnGetPublicProfileGameData += lOnData;
+		MonoSingleton<DoWAccountManager>.Instance.GetPlayerGameData(lPlayer.w_w_w_id);
 	}
 
 	private void Menu_AuthenticatedEvent(AsyncConnectedRequest aRequest)
