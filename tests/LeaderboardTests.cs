@@ -58,11 +58,17 @@ namespace Tests
 			}
 		}
 
-		// Another player signs in to the account service and sends his games won; his token.
-		private string SendScore(string aLogin, int aGamesWon)
+		// Another player's account, signed in to the account service; his token.
+		private string SignIn(string aLogin)
 		{
 			OnlineConnectionTests.AddAccount(aLogin, "secret");
-			string lToken = Post("account/login", new Dictionary<string, string> { { "login", aLogin }, { "password", "secret" } }).GetProperty("token").GetString();
+			return Post("account/login", new Dictionary<string, string> { { "login", aLogin }, { "password", "secret" } }).GetProperty("token").GetString();
+		}
+
+		// Another player sends his games won; his token.
+		private string SendScore(string aLogin, int aGamesWon)
+		{
+			string lToken = SignIn(aLogin);
 			Post("account/leaderboard/save", new Dictionary<string, string> { { "token", lToken }, { "games_won", aGamesWon.ToString() }, { "best_looters", "0" }, { "gunslingers", "0" }, { "games_played", "1" } });
 			return lToken;
 		}
@@ -106,6 +112,73 @@ namespace Tests
 
 			HudTests.Do("click P_LeaderboardElement#2");
 			Assert.Contains("Profile/Name \"belle\"", EngineLoop.DumpUI());
+		}
+		[Fact]
+		public void FriendIsRankedOnTheFavoritesPanel()
+		{
+			string lDocToken = SendScore("doc", 5);
+			BelleSendsScore(3, lDocToken);
+			OpenLeaderboard();
+			HudTests.Do("click Profile/Buttons/Favorite");
+			Assert.True(OnlineConnectionTests.WaitFor(() => OnlineConnectionTests.Online.Lobby.Players.GetFriendsPlayers().Count == 1), "doc not a friend");
+			HudTests.Do("click Tabs/Favorites");
+			string lDump = EngineLoop.DumpUI();
+			Assert.Contains("P_LeaderboardElement(Clone)/Name \"doc\"", lDump);
+			Assert.DoesNotContain("P_LeaderboardElement(Clone)/Name \"belle\"", lDump);
+
+			HudTests.Do("click Tabs/All");
+			Assert.Contains("P_LeaderboardElement(Clone)/Name \"belle\"", EngineLoop.DumpUI());
+		}
+
+		[Fact]
+		public void FavoritesPanelWithoutFriendsSaysSo()
+		{
+			BelleSendsScore(3, SendScore("doc", 5));
+			OpenLeaderboard();
+			HudTests.Do("click Tabs/Favorites");
+			Assert.Contains("Text \"Add friends first: open a player's profile in the chat.\"", EngineLoop.DumpUI());
+			HudTests.Do("click P_GenericPopupScreen/Buttons/Ok");
+			Assert.Contains("P_LeaderboardElement(Clone)/Name \"belle\"", EngineLoop.DumpUI());
+		}
+
+		// Six scored players: 10/20/30 percent give one gold, two silver and two copper ranks; a
+		// player with no games won is not listed.
+		[Fact]
+		public void MedalsFollowTheConfiguredPercentages()
+		{
+			string lToken = null;
+			string[] lNames = { "al", "bo", "cy", "di", "ed" };
+			for (int i = 0; i < lNames.Length; i++)
+			{
+				lToken = SendScore(lNames[i], 10 - i);
+			}
+			SendScore("zed", 0);
+			BelleSendsScore(1, lToken);
+			string lDump = OpenLeaderboard();
+			string[] lMedals = { "Gold", "Silver", "Silver", "Copper", "Copper" };
+			string[] lRows = lDump.Split("P_LeaderboardElement(Clone) [Button]");
+			Assert.Equal(7, lRows.Length);
+			for (int i = 0; i < lMedals.Length; i++)
+			{
+				Assert.Contains("Name \"" + lNames[i] + "\"", lRows[i + 1]);
+				Assert.Contains("Medal [Image Medal_" + lMedals[i] + "]", lRows[i + 1]);
+			}
+			Assert.DoesNotContain("Medal [Image", lRows[6]);
+			Assert.DoesNotContain("\"zed\"", lDump);
+			Assert.Contains("User/NextMedalScore \"6 points to the next medal\"", lDump);
+		}
+		[Fact]
+		public void ProfileStatsShowTheSignedInPlayersOnlineGameData()
+		{
+			string lDocToken = SignIn("doc");
+			Savegame.Instance.SetGameData<int>("GamesWon", 4, SaveData.ESaveType.Both);
+			Savegame.Instance.Save();
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_Client.GetStringAsync("account/profile?w_w_w_id=1&token=" + lDocToken).Result.Contains("GamesWon")), "belle's game data not kept");
+			HudTests.Do("click P_MenuTopScreen/Profile");
+			HudTests.Do("wait 1s");
+			HudTests.Do("click Tabs/Stats");
+			Assert.True(OnlineConnectionTests.WaitFor(() => EngineLoop.DumpUI().Contains("PlayerDetails/GamesWon \"4\"")), "no stats");
+			Assert.Contains("PlayerDetails/Name \"belle\"", EngineLoop.DumpUI());
 		}
 	}
 }
