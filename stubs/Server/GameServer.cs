@@ -44,6 +44,10 @@ namespace Server
 		public void Stop()
 		{
 			m_Listener.Stop();
+			if (m_TurnTimer != null)
+			{
+				m_TurnTimer.Dispose();
+			}
 			lock (m_Online)
 			{
 				foreach (Connection lConnection in m_Connections)
@@ -129,6 +133,18 @@ namespace Server
 					break;
 				case CommitActionRequest lCommit:
 					Commit(aConnection, lCommit);
+					break;
+				case GameOverRequest lGameOver:
+					GameOver(aConnection, lGameOver);
+					break;
+				case GameForfeitRequest lForfeit:
+					Forfeit(aConnection, lForfeit);
+					break;
+				case GameAbortedConfirmationRequest lConfirmation:
+					ConfirmAbort(aConnection, lConfirmation);
+					break;
+				case ResumeSyncGameRequest lResume:
+					Resume(aConnection, lResume);
 					break;
 				case AsyncDisconnectRequest _:
 					lock (m_Online)

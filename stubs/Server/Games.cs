@@ -22,6 +22,9 @@ namespace Server
 			public readonly SortedDictionary<int, Accounts.Account> Seats = new SortedDictionary<int, Accounts.Account>();
 			public List<int> NextPlayerIds = new List<int>();
 			public byte[] State;
+			public DateTime ActionRequiredAt;
+			public readonly HashSet<int> Robots = new HashSet<int>();
+			public readonly HashSet<int> Forfeited = new HashSet<int>();
 
 			public bool IsFull
 			{
@@ -213,6 +216,7 @@ namespace Server
 			lCreated.details = Details(aGame);
 			SendToSeats(aGame, lCreated);
 			RequireAction(aGame);
+			WatchTurns();
 		}
 
 		/// <summary>
@@ -293,6 +297,7 @@ namespace Server
 
 		private void RequireAction(OnlineGame aGame)
 		{
+			aGame.ActionRequiredAt = DateTime.UtcNow;
 			Connection lNext = aGame.NextPlayerIds.Count > 0 ? SeatConnection(aGame, aGame.NextPlayerIds[0]) : null;
 			if (lNext == null)
 			{

@@ -5,5 +5,7 @@ namespace com.zenmerix.@async
 	[ProtoContract]
 	public class ResumeSyncGameRequest
 	{
+		[ProtoMember(1)]
+		public long game_id;
 	}
 }

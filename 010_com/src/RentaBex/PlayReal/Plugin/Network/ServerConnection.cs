@@ -284,7 +284,9 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void ResumeSyncGameRequest(long aGameId)
 		{
-			throw new NotImplementedException();
+			ResumeSyncGameRequest lRequest = new ResumeSyncGameRequest();
+			lRequest.game_id = aGameId;
+			Send(lRequest);
 		}
 
 		public void AcceptInvitation(long aGameId)
@@ -347,17 +349,31 @@ namespace RentaBex.PlayReal.Plugin.Network
 
 		public void GameOverRequest(long aGameId, List<Tuple<int, int>> aOrderedPlayersAndScore, GameStateBase aGameState, bool aRated)
 		{
-			throw new NotImplementedException();
+			GameOverRequest lRequest = new GameOverRequest();
+			lRequest.game_id = aGameId;
+			foreach (Tuple<int, int> lPlayerAndScore in aOrderedPlayersAndScore)
+			{
+				lRequest.ordered_player_ids.Add(lPlayerAndScore.Item1);
+				lRequest.scores.Add(lPlayerAndScore.Item2);
+			}
+			lRequest.data = Serialize(aGameState);
+			lRequest.rated = aRated;
+			Send(lRequest);
 		}
 
 		public void GameForfeitRequest(long aGameId)
 		{
-			throw new NotImplementedException();
+			GameForfeitRequest lRequest = new GameForfeitRequest();
+			lRequest.game_id = aGameId;
+			Send(lRequest);
 		}
 
 		public void GameAbortedConfirmationRequest(long aGameId, int aPlayerId)
 		{
-			throw new NotImplementedException();
+			GameAbortedConfirmationRequest lRequest = new GameAbortedConfirmationRequest();
+			lRequest.game_id = aGameId;
+			lRequest.player_id = aPlayerId;
+			Send(lRequest);
 		}
 
 		#endregion
@@ -532,6 +548,18 @@ namespace RentaBex.PlayReal.Plugin.Network
 					break;
 				case ActionRequiredRequest lActionRequired:
 					Raise(ActionRequiredEvent, lActionRequired);
+					break;
+				case PlayerTimeoutRequest lTimeout:
+					Raise(PlayerTimeoutEvent, lTimeout);
+					break;
+				case PlayerReplacedRequest lReplaced:
+					Raise(PlayerReplacedEvent, lReplaced);
+					break;
+				case PlayerPresenceUpdateRequest lPresence:
+					Raise(PlayerPresenceUpdateEvent, lPresence);
+					break;
+				case GameAbortedRequest lAborted:
+					Raise(GameAbortedEvent, lAborted);
 					break;
 				case ErrorRequest lError:
 					Raise(ErrorEvent, lError);

@@ -33,6 +33,7 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 			m_ServerConnection.PlayerTimeoutEvent += m_Logic.PlayerTimeOutRequest;
 			m_ServerConnection.ClientDataEvent += OnClientData;
 			m_ServerConnection.PlayerPresenceUpdateEvent += OnPlayerPresenceUpdate;
+			m_ServerConnection.PlayerReplacedEvent += OnPlayerReplaced;
 			m_ServerConnection.GameAbortedEvent += m_Logic.GameAborted;
 		}
 
@@ -42,6 +43,7 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 			m_ServerConnection.PlayerTimeoutEvent -= m_Logic.PlayerTimeOutRequest;
 			m_ServerConnection.ClientDataEvent -= OnClientData;
 			m_ServerConnection.PlayerPresenceUpdateEvent -= OnPlayerPresenceUpdate;
+			m_ServerConnection.PlayerReplacedEvent -= OnPlayerReplaced;
 			m_ServerConnection.GameAbortedEvent -= m_Logic.GameAborted;
 		}
 
@@ -95,6 +97,32 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 			using (MemoryStream stream = new MemoryStream(aRequest.data))
 			{
 				m_Logic.MessageReceived((U)new PlayRealSerializer().Deserialize(stream, null, typeof(U)));
+			}
+		}
+
+		/// <summary>
+		/// A seat taken over by a robot is played as a robot seat; a player who comes back has his
+		/// distant seat again.
+		/// </summary>
+		private void OnPlayerReplaced(PlayerReplacedRequest aRequest)
+		{
+			int index = m_Logic.PlayersSeats.FindIndex(seat => seat.LocalId == aRequest.player_id);
+			if (m_Persistence.CurrentGameDetails == null || aRequest.game_id != m_Persistence.CurrentGameDetails.game_id || index < 0)
+			{
+				return;
+			}
+			IPlayerSeat replaced = m_Logic.PlayersSeats[index];
+			if (aRequest.become_robot)
+			{
+				m_Logic.PlayersSeats[index] = new RobotPlayerSeat(replaced.LocalId, replaced.Name);
+			}
+			else if (replaced.LocalId == m_Persistence.ConnectedPlayer.id)
+			{
+				m_Logic.PlayersSeats[index] = new LocalPlayerSeat(replaced.LocalId, replaced.Name);
+			}
+			else
+			{
+				m_Logic.PlayersSeats[index] = new DistantPlayerSeat(replaced.LocalId, replaced.Name);
 			}
 		}
 
