@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -64,6 +65,10 @@ namespace Tests
 			WWW.ServerBase = m_ServerBase;
 			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", null);
 			Console.SetOut(m_Output);
+			if (Environment.GetEnvironmentVariable("ONLINE_LOG") != null)
+			{
+				File.WriteAllText(Environment.GetEnvironmentVariable("ONLINE_LOG"), m_Captured.ToString());
+			}
 			EngineLoop.Reset();
 			if (Directory.Exists(m_Folder))
 			{
@@ -261,6 +266,61 @@ namespace Tests
 			lDump = UIDump.Dump();
 			Assert.Contains("Container/Name \"belle\"", lDump);
 			Assert.Contains("Container/Name \"doc\"", lDump);
+			Assert.DoesNotContain("Exception", m_Captured.ToString());
+		}
+
+		/// <summary>
+		/// doc opens a game of two with a turn timeout and belle joins it; doc starts it, belle picks
+		/// Django and doc Tuco: the program is at the first round's card.
+		/// </summary>
+		private long ToFirstRound(Other aDoc, int aTurnTimeout)
+		{
+			GameConfiguration lConfiguration = Configuration(2, 2);
+			lConfiguration.turn_timeout = aTurnTimeout;
+			aDoc.Connection.CreateOnlineGame(lConfiguration, null);
+			Assert.True(OnlineConnectionTests.WaitFor(() => aDoc.Created != null), "game not created");
+			long lGameId = aDoc.Created.game.game_id;
+			Do("click Buttons/Classic", "wait 1s", "click Buttons/ServerBrowser");
+			Assert.True(OnlineConnectionTests.WaitFor(() => UIDump.Dump().Contains("P_ServerBrowserElement(Clone)/Title \"doc\"")), "game not in the browser");
+			Do("click P_ServerBrowserElement");
+			Assert.True(OnlineConnectionTests.WaitFor(() => aDoc.Started != null), "game not started");
+			GameStateBase lState = new GameStateBase();
+			lState.Events.Add(new GameInitialized(1, aDoc.Started.details.configuration.data, 2));
+			Send(aDoc, lGameId, lState, MessageType.GameInitialized);
+			lState.NextPlayers = new List<int> { 2, 1 };
+			lState.Events.Add(new NextPlayerTurn(1, (int)TurnType.ChooseCharacter, "doc", new List<int> { 2, 1 }));
+			Send(aDoc, lGameId, lState, MessageType.NextPlayerTurn);
+			Assert.True(OnlineConnectionTests.WaitFor(() => UIDump.Dump().Contains("Slots/Django/Select [Button]")), "no turn to select");
+			Do("click Slots/Django/Portrait", "click Slots/Django/Select");
+			Assert.True(OnlineConnectionTests.WaitFor(() => aDoc.Messages.Exists(m => m.MessageType == MessageType.NextPlayerTurn && m.GameState.Events.Count == 4)), "no pick");
+			lState = aDoc.Messages.FindLast(m => m.MessageType == MessageType.NextPlayerTurn).GameState;
+			lState.NextPlayers = new List<int> { 1, 2 };
+			lState.Events.Add(new CharacterSelectionEvent(1, (int)ECharacter.Tuco, 0, lState.NextPlayers));
+			aDoc.Connection.CommitAction(lGameId, 1, lState.NextPlayers, lState);
+			Send(aDoc, lGameId, lState, MessageType.SelectCharacter);
+			Assert.True(OnlineConnectionTests.WaitFor(() => HudTests.PopupShown), "first round not reached");
+			return lGameId;
+		}
+
+		[Fact]
+		public void ASilentPlayerIsPlayedByARobotAndTheGameEnds()
+		{
+			Other lDoc = SignInOther("doc");
+			PlayerReplacedRequest lReplaced = null;
+			lDoc.Connection.PlayerReplacedEvent += aReplaced => lReplaced = aReplaced;
+			ToFirstRound(lDoc, 5);
+			Stopwatch lWatch = Stopwatch.StartNew();
+			while (!Shown(EScreen.ResultScreen) && lWatch.Elapsed.TotalMinutes < 4)
+			{
+				OnlineConnectionTests.WaitFor(() => HudTests.PopupShown || HudTests.HumanMayPlay || HudTests.ShownActionButton != null || Shown(EScreen.ResultScreen));
+				if (!Shown(EScreen.ResultScreen))
+				{
+					HudTests.PlayOneStep(() => Shown(EScreen.ResultScreen), EActionType.Move);
+				}
+			}
+			Assert.True(Shown(EScreen.ResultScreen), "the game did not end");
+			Assert.Equal(1, lReplaced.player_id);
+			Assert.True(lReplaced.become_robot);
 			Assert.DoesNotContain("Exception", m_Captured.ToString());
 		}
 

@@ -115,7 +115,7 @@ public class DoWAccountManager : MonoSingleton<DoWAccountManager>
 		{
 			Hashtable lReply = (Hashtable)JSON.JsonDecode(aWww.bytes);
 			RaiseProfileGameData(OnGetProfileGameData, true, new SaveData(lReply), (int)lReply["w_w_w_id"]);
-		}, aError => RaiseProfileGameData(OnGetProfileGameData, false, null, -1)));
+		}, aError => RaiseProfileGameData(OnGetProfileGameData, false, new SaveData(), -1)));
 	}
 
 	/// <summary>
@@ -125,7 +125,7 @@ public class DoWAccountManager : MonoSingleton<DoWAccountManager>
 	{
 		StartCoroutine(Request("profile?token=" + m_UserToken + "&w_w_w_id=" + aWwwId, null,
 			aWww => RaiseProfileGameData(OnGetPublicProfileGameData, true, new SaveData((Hashtable)JSON.JsonDecode(aWww.bytes)), aWwwId),
-			aError => RaiseProfileGameData(OnGetPublicProfileGameData, false, null, aWwwId)));
+			aError => RaiseProfileGameData(OnGetPublicProfileGameData, false, new SaveData(), aWwwId)));
 	}
 
 	public void SendPlayerGameData(SaveData aData)

@@ -17,6 +17,19 @@ namespace com.garrarel.coltexpress
 		private GameAction m_CurrentAction;
 		private Action m_SetupCallback;
 
+		/// <summary>
+		/// The action still waiting for its choice from the network, and its callback.
+		/// </summary>
+		public GameAction PendingAction
+		{
+			get { return m_CurrentAction; }
+		}
+
+		public Action PendingCallback
+		{
+			get { return m_SetupCallback; }
+		}
+
 		public AgentOnline(Player player) : base(player)
 		{
 			MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.OnPlayedCard += OnPlayedCard;

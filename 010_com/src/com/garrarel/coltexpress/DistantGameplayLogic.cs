@@ -770,6 +770,7 @@ namespace com.garrarel.coltexpress
 				if (allCharactersSelection)
 				{
 					UnavailableCharacters.Clear();
+					mCurrentPhase = TurnType.PlayedCard;
 
 					(CharacterSelectionScreenWeakReference.Target as CharacterSelection).WaitingBeforeCreateGame();
 

@@ -51,12 +51,15 @@ namespace com.garrarel.coltexpress
 		}
 
 		/// <summary>
-		/// Replaces the agent by one of aLevel. With isChangingLogic, a card selection still
-		/// waiting is handed to the new agent.
+		/// Replaces the agent by one of aLevel. With isChangingLogic, a card selection or an action
+		/// setup still waiting is handed to the new agent.
 		/// </summary>
 		public void SwapAgent(EPlayerIntelligenceLevel aLevel, bool isChangingLogic = false)
 		{
 			Debug.Log("PlayerEntity::SwapAgent " + aLevel + " " + isChangingLogic);
+			AgentOnline lOnline = Agent as AgentOnline;
+			GameAction lPendingAction = lOnline != null ? lOnline.PendingAction : null;
+			Action lPendingCallback = lOnline != null ? lOnline.PendingCallback : null;
 			ReleaseAgent();
 			m_IntelligenceLevel = aLevel;
 			Agent = CreateAgent(aLevel);
@@ -71,6 +74,10 @@ namespace com.garrarel.coltexpress
 			if (isChangingLogic && m_IsSelectingCards && m_NumCardsToPlay > m_cardsAnimating)
 			{
 				Agent.SelectCardToPlay(m_NumCardsToPlay - m_cardsAnimating);
+			}
+			else if (isChangingLogic && lPendingAction != null)
+			{
+				Agent.SetupAction(lPendingAction, lPendingCallback);
 			}
 		}
 
