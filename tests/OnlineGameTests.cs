@@ -319,9 +319,24 @@ namespace Tests
 				}
 			}
 			Assert.True(Shown(EScreen.ResultScreen), "the game did not end");
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_Captured.ToString().Contains("Server: game 1 over")), "no game over");
 			Assert.Equal(1, lReplaced.player_id);
 			Assert.True(lReplaced.become_robot);
 			Assert.DoesNotContain("Exception", m_Captured.ToString());
+		}
+
+		[Fact]
+		public void QuittingAGameForfeitsItsSeatToARobot()
+		{
+			Other lDoc = SignInOther("doc");
+			PlayerReplacedRequest lReplaced = null;
+			lDoc.Connection.PlayerReplacedEvent += aReplaced => lReplaced = aReplaced;
+			ToFirstRound(lDoc, 0);
+			Do("click Buttons/Pause", "wait 1s", "click Quit");
+			Assert.True(OnlineConnectionTests.WaitFor(() => lReplaced != null), "the seat was not given to a robot");
+			Assert.Equal(2, lReplaced.player_id);
+			Assert.True(lReplaced.become_robot);
+			Assert.Contains("Server: seat 2 of game 1 Left", m_Captured.ToString());
 		}
 
 		[Fact]

@@ -30,6 +30,11 @@ namespace Tests
 
 		public void Dispose()
 		{
+			// A step left midway keeps its handler on the action buttons' static event.
+			if (MonoSingleton<TutorialManager>.IsInstantiated)
+			{
+				Tutorials.ClearAllTutorials();
+			}
 			Console.SetOut(m_Output);
 			EngineLoop.Reset();
 			Time.timeScale = 1f;

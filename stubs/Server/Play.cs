@@ -73,9 +73,14 @@ namespace Server
 			lPlayer.Send(lTimeout);
 		}
 
+		/// <summary>
+		/// The first player still there in turn order, then in seat order.
+		/// </summary>
 		private Connection RobotPlayer(OnlineGame aGame)
 		{
-			foreach (int lSeat in aGame.NextPlayerIds)
+			List<int> lOrder = new List<int>(aGame.NextPlayerIds);
+			lOrder.AddRange(aGame.Seats.Keys);
+			foreach (int lSeat in lOrder)
 			{
 				Connection lConnection = aGame.Robots.Contains(lSeat) ? null : SeatConnection(aGame, lSeat);
 				if (lConnection != null)

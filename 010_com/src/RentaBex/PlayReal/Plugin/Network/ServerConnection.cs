@@ -359,6 +359,7 @@ namespace RentaBex.PlayReal.Plugin.Network
 			lRequest.data = Serialize(aGameState);
 			lRequest.rated = aRated;
 			Send(lRequest);
+			SetInGame(false);
 		}
 
 		public void GameForfeitRequest(long aGameId)
@@ -366,6 +367,7 @@ namespace RentaBex.PlayReal.Plugin.Network
 			GameForfeitRequest lRequest = new GameForfeitRequest();
 			lRequest.game_id = aGameId;
 			Send(lRequest);
+			SetInGame(false);
 		}
 
 		public void GameAbortedConfirmationRequest(long aGameId, int aPlayerId)
@@ -528,6 +530,7 @@ namespace RentaBex.PlayReal.Plugin.Network
 					Raise(LobbyPlayerLeftGameEvent, lPlayerLeft);
 					break;
 				case GameCreatedRequest lGameCreated:
+					SetInGame(true);
 					Raise(GameCreatedEvent, lGameCreated);
 					break;
 				case GameStatusReportRequest lStatusReports:
@@ -559,6 +562,7 @@ namespace RentaBex.PlayReal.Plugin.Network
 					Raise(PlayerPresenceUpdateEvent, lPresence);
 					break;
 				case GameAbortedRequest lAborted:
+					SetInGame(false);
 					Raise(GameAbortedEvent, lAborted);
 					break;
 				case ErrorRequest lError:
@@ -603,6 +607,21 @@ namespace RentaBex.PlayReal.Plugin.Network
 				case InvitationAnsweredRequest lAnswered:
 					Raise(InvitationAnsweredEvent, lAnswered);
 					break;
+			}
+		}
+
+		/// <summary>
+		/// A started game holds the signed-in connection InGame until it is over, forfeited or
+		/// aborted.
+		/// </summary>
+		private void SetInGame(bool aInGame)
+		{
+			lock (m_Lock)
+			{
+				if (ConnectionState == (aInGame ? ConnectionState.Authenticated : ConnectionState.InGame))
+				{
+					ConnectionState = aInGame ? ConnectionState.InGame : ConnectionState.Authenticated;
+				}
 			}
 		}
 

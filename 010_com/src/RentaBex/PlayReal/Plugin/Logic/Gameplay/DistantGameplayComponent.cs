@@ -83,8 +83,15 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 			m_Logic.UpdateNextPlayer();
 		}
 
+		/// <summary>
+		/// Leaving a game being played forfeits it: the server gives the seat to a robot.
+		/// </summary>
 		public void LeaveGame()
 		{
+			if (m_Persistence.CurrentGameDetails != null)
+			{
+				m_ServerConnection.GameForfeitRequest(m_Persistence.CurrentGameDetails.game_id);
+			}
 			Dispose();
 		}
 
