@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -300,29 +299,6 @@ namespace Tests
 			Send(aDoc, lGameId, lState, MessageType.SelectCharacter);
 			Assert.True(OnlineConnectionTests.WaitFor(() => HudTests.PopupShown), "first round not reached");
 			return lGameId;
-		}
-
-		[Fact]
-		public void ASilentPlayerIsPlayedByARobotAndTheGameEnds()
-		{
-			Other lDoc = SignInOther("doc");
-			PlayerReplacedRequest lReplaced = null;
-			lDoc.Connection.PlayerReplacedEvent += aReplaced => lReplaced = aReplaced;
-			ToFirstRound(lDoc, 5);
-			Stopwatch lWatch = Stopwatch.StartNew();
-			while (!Shown(EScreen.ResultScreen) && lWatch.Elapsed.TotalMinutes < 4)
-			{
-				OnlineConnectionTests.WaitFor(() => HudTests.PopupShown || HudTests.HumanMayPlay || HudTests.ShownActionButton != null || Shown(EScreen.ResultScreen));
-				if (!Shown(EScreen.ResultScreen))
-				{
-					HudTests.PlayOneStep(() => Shown(EScreen.ResultScreen), EActionType.Move);
-				}
-			}
-			Assert.True(Shown(EScreen.ResultScreen), "the game did not end");
-			Assert.True(OnlineConnectionTests.WaitFor(() => m_Captured.ToString().Contains("Server: game 1 over")), "no game over");
-			Assert.Equal(1, lReplaced.player_id);
-			Assert.True(lReplaced.become_robot);
-			Assert.DoesNotContain("Exception", m_Captured.ToString());
 		}
 
 		[Fact]

@@ -34,7 +34,7 @@ namespace Server
 						continue;
 					}
 					int lSeat = lGame.NextPlayerIds[0];
-					if (lGame.Robots.Contains(lSeat) || (DateTime.UtcNow - lGame.ActionRequiredAt).TotalSeconds >= lGame.Configuration.turn_timeout)
+					if (lGame.Robots.Contains(lSeat) || SeatConnection(lGame, lSeat) == null || (DateTime.UtcNow - lGame.ActionRequiredAt).TotalSeconds >= lGame.Configuration.turn_timeout)
 					{
 						TimeOut(lGame, lSeat, PlayerTimeoutRequest.PlayerStatus.TimedOut);
 					}

@@ -44,9 +44,13 @@ namespace com.garrarel.coltexpress
 			MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.OnPlayedAction -= OnPlayedAction;
 		}
 
+		/// <summary>
+		/// The event queue is opened so the player's card can come in.
+		/// </summary>
 		public override void SelectCardToPlay(int numberOfCards)
 		{
 			m_IsSelectingCard = true;
+			MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.SetEventQueueAvailable();
 			PlayReceivedCard();
 		}
 
