@@ -31,6 +31,20 @@ namespace Server
 				get { return Seats.Count >= Configuration.max_players; }
 			}
 
+			/// <summary>
+			/// Seats the account in the lowest free seat; that seat.
+			/// </summary>
+			public int TakeFreeSeat(Accounts.Account aAccount)
+			{
+				int lSeat = 1;
+				while (Seats.ContainsKey(lSeat))
+				{
+					lSeat++;
+				}
+				Seats[lSeat] = aAccount;
+				return lSeat;
+			}
+
 			public int SeatOf(Accounts.Account aAccount)
 			{
 				foreach (KeyValuePair<int, Accounts.Account> lSeat in Seats)
@@ -128,12 +142,7 @@ namespace Server
 				if (lSeat == 0)
 				{
 					LeaveWaitingGames(lAccount);
-					lSeat = 1;
-					while (lGame.Seats.ContainsKey(lSeat))
-					{
-						lSeat++;
-					}
-					lGame.Seats[lSeat] = lAccount;
+					lSeat = lGame.TakeFreeSeat(lAccount);
 					Console.WriteLine("Server: " + lAccount.Login + " joined game " + lGame.Id + " in seat " + lSeat);
 				}
 				LobbyNewPlayerRequest lNewPlayer = new LobbyNewPlayerRequest();

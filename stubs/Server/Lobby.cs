@@ -300,7 +300,7 @@ namespace Server
 				}
 				if (aRequest.accept)
 				{
-					Seat(aRequest.game_id, aConnection.Account.Id);
+					Seat(aRequest.game_id, aConnection.Account);
 				}
 				InvitationAnsweredRequest lAnswered = new InvitationAnsweredRequest();
 				lAnswered.game_id = aRequest.game_id;
@@ -319,20 +319,13 @@ namespace Server
 		/// <summary>
 		/// Seats the account in the lowest free seat of the game while it waits for players, once.
 		/// </summary>
-		private void Seat(long aGameId, int aAccountId)
+		private void Seat(long aGameId, Accounts.Account aAccount)
 		{
 			OnlineGame lGame;
-			Accounts.Account lAccount = m_Accounts.All().Find(aAccount => aAccount.Id == aAccountId);
-			if (!m_Games.TryGetValue(aGameId, out lGame) || lGame.Status != GameStatus.WaitingForPlayers || lGame.IsFull || lGame.SeatOf(lAccount) != 0)
+			if (m_Games.TryGetValue(aGameId, out lGame) && lGame.Status == GameStatus.WaitingForPlayers && !lGame.IsFull && lGame.SeatOf(aAccount) == 0)
 			{
-				return;
+				lGame.TakeFreeSeat(aAccount);
 			}
-			int lSeat = 1;
-			while (lGame.Seats.ContainsKey(lSeat))
-			{
-				lSeat++;
-			}
-			lGame.Seats[lSeat] = lAccount;
 		}
 
 		/// <summary>
