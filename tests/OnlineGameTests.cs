@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -299,6 +300,31 @@ namespace Tests
 			Send(aDoc, lGameId, lState, MessageType.SelectCharacter);
 			Assert.True(OnlineConnectionTests.WaitFor(() => HudTests.PopupShown), "first round not reached");
 			return lGameId;
+		}
+
+		[Fact]
+		public void AGoneSeatIsPlayedByARobotInItsTurnsToTheResults()
+		{
+			Other lDoc = SignInOther("doc");
+			ToFirstRound(lDoc, 60);
+			Do("tap RoundScreen/Popup");
+			Assert.True(OnlineConnectionTests.WaitFor(() => Game.Instance.Logic.State == States.WaitingPlayerCard && Game.Instance.Logic.CurrentPlayer.PlayerLocalId == 1), "no turn of doc");
+			Assert.Contains("Container/Name \"doc\"", UIDump.Dump());
+			lDoc.Connection.Disconnect();
+			Assert.True(OnlineConnectionTests.WaitFor(() => !UIDump.Dump().Contains("Container/Name \"doc\"")), "the robot's portrait is not greyed");
+			Stopwatch lWatch = Stopwatch.StartNew();
+			while (!Shown(EScreen.ResultScreen) && lWatch.Elapsed.TotalMinutes < 4)
+			{
+				OnlineConnectionTests.WaitFor(() => HudTests.PopupShown || HudTests.HumanMayPlay || HudTests.ShownActionButton != null || Shown(EScreen.ResultScreen));
+				if (!Shown(EScreen.ResultScreen))
+				{
+					HudTests.PlayOneStep(() => Shown(EScreen.ResultScreen), EActionType.Move);
+				}
+			}
+			Assert.True(Shown(EScreen.ResultScreen), "the game did not end");
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_Captured.ToString().Contains("Server: game 1 over")), "no game over");
+			Assert.DoesNotContain("instead of", m_Captured.ToString());
+			Assert.DoesNotContain("Exception", m_Captured.ToString());
 		}
 
 		[Fact]

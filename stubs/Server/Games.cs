@@ -23,6 +23,7 @@ namespace Server
 			public List<int> NextPlayerIds = new List<int>();
 			public byte[] State;
 			public DateTime ActionRequiredAt;
+			public bool TurnAsked;
 			public readonly HashSet<int> Robots = new HashSet<int>();
 			public readonly HashSet<int> Forfeited = new HashSet<int>();
 
@@ -307,6 +308,7 @@ namespace Server
 		private void RequireAction(OnlineGame aGame)
 		{
 			aGame.ActionRequiredAt = DateTime.UtcNow;
+			aGame.TurnAsked = false;
 			Connection lNext = aGame.NextPlayerIds.Count > 0 ? SeatConnection(aGame, aGame.NextPlayerIds[0]) : null;
 			if (lNext == null)
 			{

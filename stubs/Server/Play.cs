@@ -34,8 +34,9 @@ namespace Server
 						continue;
 					}
 					int lSeat = lGame.NextPlayerIds[0];
-					if (lGame.Robots.Contains(lSeat) || SeatConnection(lGame, lSeat) == null || (DateTime.UtcNow - lGame.ActionRequiredAt).TotalSeconds >= lGame.Configuration.turn_timeout)
+					if (!lGame.TurnAsked && (lGame.Robots.Contains(lSeat) || SeatConnection(lGame, lSeat) == null || (DateTime.UtcNow - lGame.ActionRequiredAt).TotalSeconds >= lGame.Configuration.turn_timeout))
 					{
+						lGame.TurnAsked = true;
 						TimeOut(lGame, lSeat, PlayerTimeoutRequest.PlayerStatus.TimedOut);
 					}
 				}

@@ -50,6 +50,8 @@ namespace com.garrarel.coltexpress
 		public override void SelectCardToPlay(int numberOfCards)
 		{
 			m_IsSelectingCard = true;
+			if (HandToRobot())
+				return;
 			MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.SetEventQueueAvailable();
 			PlayReceivedCard();
 		}
@@ -67,7 +69,21 @@ namespace com.garrarel.coltexpress
 			}
 			m_CurrentAction = action;
 			m_SetupCallback = callback;
+			if (HandToRobot())
+				return;
 			SetupReceivedAction();
+		}
+
+		/// <summary>
+		/// A seat that this client plays for since its player timed out is handed to the robot,
+		/// even when its turn had begun as a distant player's.
+		/// </summary>
+		private bool HandToRobot()
+		{
+			if (!MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.PlaysFor(m_player.PlayerLocalId))
+				return false;
+			((PlayerEntity)m_player).SwapToAI();
+			return true;
 		}
 
 		public override void DiscardCards(int cardsToKeep, Action<List<ActionData>> callback)

@@ -245,10 +245,11 @@ namespace com.garrarel.coltexpress
 				return;
 			}
 
-			// When the current player of a running game timed out, that seat gets an AI agent and
-			// nothing else changes.
+			// When the current player of a running game timed out, that seat gets an AI agent, and
+			// this client plays the offender's turns from then on.
 			if (SwapAgentIfNeeded(request.offender_id, true))
 			{
+				mTimedOutPlayerIdsWeShouldPlayFor.Add(request.offender_id);
 				return;
 			}
 
@@ -1221,6 +1222,12 @@ namespace com.garrarel.coltexpress
 		public void TimeOutReceived(int aPlayerId)
 		{
 			mTimedOutPlayerIdsWeShouldPlayFor.Add(aPlayerId);
+		}
+
+
+		public bool PlaysFor(int aPlayerId)
+		{
+			return mTimedOutPlayerIdsWeShouldPlayFor.Contains(aPlayerId);
 		}
 
 		#endregion

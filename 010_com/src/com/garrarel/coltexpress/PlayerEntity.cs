@@ -52,11 +52,16 @@ namespace com.garrarel.coltexpress
 
 		/// <summary>
 		/// Replaces the agent by one of aLevel. With isChangingLogic, a card selection or an action
-		/// setup still waiting is handed to the new agent.
+		/// setup still waiting is handed to the new agent; an agent of that level already playing
+		/// keeps its choice.
 		/// </summary>
 		public void SwapAgent(EPlayerIntelligenceLevel aLevel, bool isChangingLogic = false)
 		{
 			Debug.Log("PlayerEntity::SwapAgent " + aLevel + " " + isChangingLogic);
+			if (isChangingLogic && Agent != null && aLevel == m_IntelligenceLevel)
+			{
+				return;
+			}
 			AgentOnline lOnline = Agent as AgentOnline;
 			GameAction lPendingAction = lOnline != null ? lOnline.PendingAction : null;
 			Action lPendingCallback = lOnline != null ? lOnline.PendingCallback : null;

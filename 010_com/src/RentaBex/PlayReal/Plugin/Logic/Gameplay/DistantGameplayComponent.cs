@@ -109,7 +109,7 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 
 		/// <summary>
 		/// A seat taken over by a robot is played as a robot seat; a player who comes back has his
-		/// distant seat again.
+		/// distant seat again. The screens showing the seat are told.
 		/// </summary>
 		private void OnPlayerReplaced(PlayerReplacedRequest aRequest)
 		{
@@ -131,6 +131,7 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 			{
 				m_Logic.PlayersSeats[index] = new DistantPlayerSeat(replaced.LocalId, replaced.Name);
 			}
+			BelmeZa.MonoSingleton<CDCore>.Instance.BroadcastReport(CDDispatchId.PLAYER_REPLACED, aRequest);
 		}
 
 		private void OnPlayerPresenceUpdate(PlayerPresenceUpdateRequest aRequest)
