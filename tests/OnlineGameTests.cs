@@ -271,9 +271,9 @@ namespace Tests
 
 		/// <summary>
 		/// doc opens a game of two with a turn timeout and belle joins it; doc starts it, belle picks
-		/// Django and doc Tuco: the program is at the first round's card.
+		/// Django and doc Tuco: the program is at the first round's card. The state doc sent last.
 		/// </summary>
-		private long ToFirstRound(Other aDoc, int aTurnTimeout)
+		private GameStateBase ToFirstRound(Other aDoc, int aTurnTimeout)
 		{
 			GameConfiguration lConfiguration = Configuration(2, 2);
 			lConfiguration.turn_timeout = aTurnTimeout;
@@ -299,7 +299,29 @@ namespace Tests
 			aDoc.Connection.CommitAction(lGameId, 1, lState.NextPlayers, lState);
 			Send(aDoc, lGameId, lState, MessageType.SelectCharacter);
 			Assert.True(OnlineConnectionTests.WaitFor(() => HudTests.PopupShown), "first round not reached");
-			return lGameId;
+			return lState;
+		}
+
+		[Fact]
+		public void ADistantCardComingBeforeItsTurnIsPlayedBeforeTheNextTurnBegins()
+		{
+			Other lDoc = SignInOther("doc");
+			GameStateBase lState = ToFirstRound(lDoc, 0);
+			long lGameId = lDoc.Created.game.game_id;
+			int lReceived = m_Captured.ToString().Split("receive a message").Length;
+
+			// doc, first to play, draws and hands the turn on before the program begins his turn.
+			List<int> lNext = new List<int> { 2, 1 };
+			lState.Events.Add(new PlayedCard(1, (int)ECharacter.Tuco, new List<int> { (int)EActionType.DrawCards }, lNext));
+			Send(lDoc, lGameId, lState, MessageType.PlayedCard);
+			lState.Events.Add(new NextPlayerTurn(1, (int)TurnType.PlayedCard, "doc", lNext));
+			Send(lDoc, lGameId, lState, MessageType.NextPlayerTurn);
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_Captured.ToString().Split("receive a message").Length == lReceived + 2), "doc's messages not received");
+
+			Do("tap RoundScreen/Popup");
+			Assert.True(OnlineConnectionTests.WaitFor(() => HudTests.HumanMayPlay), "no turn of belle");
+			Assert.Equal(9, Game.Instance.Logic.GetPlayerWithId(1).Hand.CardCount);
+			Assert.DoesNotContain("instead of", m_Captured.ToString());
 		}
 
 		[Fact]

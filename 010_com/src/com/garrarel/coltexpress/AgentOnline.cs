@@ -45,14 +45,16 @@ namespace com.garrarel.coltexpress
 		}
 
 		/// <summary>
-		/// The event queue is opened so the player's card can come in.
+		/// The event queue is opened so the player's card can come in; a card already here is
+		/// played with the queue kept closed, so the events after it wait for the step to take it.
 		/// </summary>
 		public override void SelectCardToPlay(int numberOfCards)
 		{
 			m_IsSelectingCard = true;
 			if (HandToRobot())
 				return;
-			MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.SetEventQueueAvailable();
+			if (m_PlayedCard == null)
+				MonoSingleton<DoWOnlineManager>.Instance.Lobby.Gameplay.SetEventQueueAvailable();
 			PlayReceivedCard();
 		}
 
