@@ -488,6 +488,10 @@ namespace RentaBex.PlayReal.Plugin.Network
 			catch (ObjectDisposedException)
 			{
 			}
+			catch (ArgumentException) when (!aClient.Connected)
+			{
+				// The stream of a connection closed by Disconnect can no longer be read.
+			}
 		}
 
 		private void Receive(object aRequest)
