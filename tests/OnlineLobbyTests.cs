@@ -175,18 +175,38 @@ namespace Tests
 			Assert.DoesNotContain("PlayerName \"doc\"", EngineLoop.DumpUI());
 		}
 
-		[Fact]
-		public void FriendIsPickedOnTheInviteScreen()
+		// Belle opens a private online game of two from the custom game screen and invites her
+		// friend doc from the invite screen; the game's id.
+		private long BelleInvitesDoc()
 		{
 			Lobby.Players.AddToBuddyList(Doc);
 			Assert.True(OnlineConnectionTests.WaitFor(() => Lobby.Players.GetFriendsPlayers().Count == 1), "doc not a friend");
-			Game.Instance.Setup.NumberOfPlayers = 2;
-			Game.Instance.MatchMaking.JoinInvitationGame(-1);
+			foreach (string lCommand in new[] { "click P_LobbyScreen/Back", "click Buttons/Classic", "wait 1s", "click Buttons/CustomGame", "wait 1s",
+				"click Mode/Online", "click Players/Less", "click Players/Less", "toggle Mode/Private", "click P_CustomGameScreen/Play" })
+			{
+				HudTests.Do(lCommand);
+			}
 			Assert.True(Shows("P_InviteFavoriteElement(Clone)/Name \"doc\""), "doc not listed");
 			Assert.Contains("Invite [Button disabled] \"Invite\"", EngineLoop.DumpUI());
 			HudTests.Do("click P_InviteFavoriteElement");
-			Assert.Contains("Invite [Button] \"Invite\"", EngineLoop.DumpUI());
 			Assert.Contains("Invite/Count \"1/1\"", EngineLoop.DumpUI());
+			HudTests.Do("click Invite");
+			Assert.True(OnlineConnectionTests.WaitFor(() => m_DocChat.Exists(aChat => aChat.sender.name == "belle")), "no invitation to doc");
+			Assert.True(OnlineConnectionTests.Online.Persistence.CurrentGameDetails.configuration.@private);
+			return OnlineConnectionTests.Online.Persistence.CurrentGameDetails.game_id;
+		}
+
+		[Fact]
+		public void FriendInvitedToAPrivateGameAcceptsAndTheGameStarts()
+		{
+			long lGame = BelleInvitesDoc();
+			// doc accepts as the program does: the answer, the response to the players, the join.
+			m_Doc.AcceptInvitation(lGame);
+			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(lGame, new List<int> { Belle, Doc }, Doc, true);
+			Assert.True(Shows("Slot2/Player/Name \"doc\""), "doc not in the waiting room with his check");
+			m_Doc.LobbyJoinGameRequest(lGame, Belle.ToString());
+			Assert.True(Shows("P_CharacterSelectionScreen"), "the game did not start");
+			Assert.DoesNotContain("Exception", m_Captured.ToString());
 		}
 
 		[Fact]
@@ -225,10 +245,11 @@ namespace Tests
 		[Fact]
 		public void InviterIsShownTheDecline()
 		{
-			// Belle's own invitation game, as the lobby's game requests create it.
-			OnlineConnectionTests.Online.Persistence.CurrentGameDetails = new GameDetails { game_id = 9 };
-			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(9, new List<int> { Belle, Doc }, Doc, false);
+			long lGame = BelleInvitesDoc();
+			m_Doc.DeclineInvitation(lGame);
+			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(lGame, new List<int> { Belle, Doc }, Doc, false);
 			Assert.True(Shows("Text \"doc declined your invitation.\""), "decline not shown");
+			Assert.DoesNotContain("Exception", m_Captured.ToString());
 		}
 	}
 }

@@ -146,13 +146,21 @@ namespace Server
 					lSeat = lGame.TakeFreeSeat(lAccount);
 					Console.WriteLine("Server: " + lAccount.Login + " joined game " + lGame.Id + " in seat " + lSeat);
 				}
-				LobbyNewPlayerRequest lNewPlayer = new LobbyNewPlayerRequest();
-				lNewPlayer.game = Details(lGame);
-				lNewPlayer.player = SeatPlayer(lSeat, lAccount);
-				SendToSeats(lGame, lNewPlayer);
+				AnnounceSeat(lGame, lSeat, lAccount);
 				StartIfFull(lGame);
 				SendGameList();
 			}
+		}
+
+		/// <summary>
+		/// Tells the game's seats who sits in aSeat.
+		/// </summary>
+		private void AnnounceSeat(OnlineGame aGame, int aSeat, Accounts.Account aAccount)
+		{
+			LobbyNewPlayerRequest lNewPlayer = new LobbyNewPlayerRequest();
+			lNewPlayer.game = Details(aGame);
+			lNewPlayer.player = SeatPlayer(aSeat, aAccount);
+			SendToSeats(aGame, lNewPlayer);
 		}
 
 		/// <summary>

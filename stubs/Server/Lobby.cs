@@ -317,14 +317,15 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Seats the account in the lowest free seat of the game while it waits for players, once.
+		/// Seats the account in the lowest free seat of the game while it waits for players, once,
+		/// and tells the game's seats.
 		/// </summary>
 		private void Seat(long aGameId, Accounts.Account aAccount)
 		{
 			OnlineGame lGame;
 			if (m_Games.TryGetValue(aGameId, out lGame) && lGame.Status == GameStatus.WaitingForPlayers && !lGame.IsFull && lGame.SeatOf(aAccount) == 0)
 			{
-				lGame.TakeFreeSeat(aAccount);
+				AnnounceSeat(lGame, lGame.TakeFreeSeat(aAccount), aAccount);
 			}
 		}
 

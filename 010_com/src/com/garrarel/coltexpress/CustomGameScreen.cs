@@ -8,7 +8,7 @@ namespace com.garrarel.coltexpress
 	/// <summary>
 	/// Setup of a classic game: number of players, variants, local or online play, then on to the
 	/// character selection, or online to the waiting room of a game (with a password, only players
-	/// who give it can join). m_VariantToggles holds one toggle per variant, in EGameVariantType
+	/// who give it can join; a private game's seats are filled by invited friends). m_VariantToggles holds one toggle per variant, in EGameVariantType
 	/// order from the first variant after None.
 	/// </summary>
 	public class CustomGameScreen : UIScreen
@@ -21,6 +21,7 @@ namespace com.garrarel.coltexpress
 		public AutoLocalization m_ModeLabel;
 		public List<Toggle> m_VariantToggles = new List<Toggle>();
 		public TMP_InputField m_PasswordInput;
+		public Toggle m_PrivateToggle;
 
 		private int m_NbPlayer = 4;
 		private bool m_IsOnline;
@@ -170,7 +171,7 @@ namespace com.garrarel.coltexpress
 		{
 			Game.Instance.HideScreen(EScreen.MenuTopScreen);
 			ScreenMatchMakingInfos lInfos = new ScreenMatchMakingInfos();
-			lInfos.PrivateGame = false;
+			lInfos.PrivateGame = m_PrivateToggle != null && m_PrivateToggle.isOn;
 			lInfos.Details = new com.zenmerix.@async.GameDetails() { game_id = -1 };
 			lInfos.Password = aPassword;
 			Game.Instance.ShowScreen(EScreen.MatchMakingScreen, lInfos, 10, false);
@@ -197,6 +198,10 @@ namespace com.garrarel.coltexpress
 			if (m_PasswordInput != null)
 			{
 				m_PasswordInput.gameObject.SetActive(m_IsOnline);
+			}
+			if (m_PrivateToggle != null)
+			{
+				m_PrivateToggle.gameObject.SetActive(m_IsOnline);
 			}
 			for (int i = 0; i < m_VariantToggles.Count; i++)
 			{

@@ -194,6 +194,7 @@ namespace com.garrarel.coltexpress
 
 			Screen_Matchmaking sm = (Screen_Matchmaking)ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.MatchMakingScreen].m_Screen);
 			sm.SendInvitation(m_PlayerToInvite);
+			MonoSingleton<Game>.Instance.HideScreen(EScreen.InviteScreen);
 		}
 
 		public void Cancel()

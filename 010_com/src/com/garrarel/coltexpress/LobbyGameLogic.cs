@@ -346,6 +346,11 @@ namespace com.garrarel.coltexpress
         private void ServerConnection_LobbyNewPlayerEvent(LobbyNewPlayerRequest lobbyNewPlayerRequest)
         {
             TakeSeat(lobbyNewPlayerRequest.game);
+            // The current game's details follow its players, as the waiting room lists them.
+            if (Persistence.CurrentGameDetails != null && lobbyNewPlayerRequest.game.game_id == Persistence.CurrentGameDetails.game_id)
+            {
+                Persistence.CurrentGameDetails = lobbyNewPlayerRequest.game;
+            }
             if (LobbyNewPlayerEvent != null)
             {
                 RentaBex.Common.Plugin.Manager.Event.EventManager.Instance.QueueEvent<LobbyNewPlayerRequest>(LobbyNewPlayerEvent, lobbyNewPlayerRequest);

@@ -344,7 +344,10 @@ namespace com.garrarel.coltexpress
 			com.zenmerix.Player tAnsweredPlayer = obj.invitee;
 
 			// make green check appear on player who accepted invitation
-			m_Players[tAnsweredPlayer.w_w_w_id].Prefab = MatchMaking_Player_Item.PrefabType.PlayerNotYou_GreenCheck;
+			if (obj.accept)
+			{
+				m_Players[tAnsweredPlayer.w_w_w_id].Prefab = MatchMaking_Player_Item.PrefabType.PlayerNotYou_GreenCheck;
+			}
 
 			UpdatePlayers();
 		}
