@@ -78,7 +78,9 @@ namespace Tests
 			Host.Program.Boot();
 			Do("wait 5s", "click Buttons/Online");
 			Register("bob", "bob@example.org", "secret1");
-			Assert.Contains("P_GenericPopupScreen(Clone)/Text \"Your account is created: you can now log in.\"", Do("wait 1s"));
+			string lCreated = Do("wait 1s");
+			Assert.Contains("P_GenericPopupScreen(Clone)/Title \"Success!\"", lCreated);
+			Assert.Contains("P_GenericPopupScreen(Clone)/Text \"Your account is created: you can now log in.\"", lCreated);
 			Assert.DoesNotContain("P_RegisterPopup", Do("click P_GenericPopupScreen/Buttons/Ok", "wait 1s"));
 
 			Do("type Login bob", "type P_LoginPopup/Password secret1", "click P_LoginPopup/Buttons/Ok");

@@ -171,15 +171,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AStepWaitingForACardRefusesAnother()
+		public void AStepWaitingForACardRefusesAnotherAndADraw()
 		{
 			PlayToTheMoveStep();
 			TutorialStep lStep = CurrentStep;
 			int lInHand = HudTests.Human.Hand.CardCount;
 			HudTests.Do("drag " + HudTests.Human.Hand.GetCopyOfCards().First(aCard => aCard.ActionType == EActionType.Loot).CardID + " 0 300");
+			HudTests.Do("click Buttons/DrawCards");
+			HudTests.Do("tap " + HudTests.Human.Data.Character + "Deck");
 			EngineLoop.RunSeconds(2f);
 			Assert.Equal(lInHand, HudTests.Human.Hand.CardCount);
 			Assert.Same(lStep, CurrentStep);
+			Assert.True(HudTests.HumanMayPlay);
 
 			HudTests.Do("drag " + HudTests.Human.Hand.GetCopyOfCards().First(aCard => aCard.ActionType == EActionType.Move).CardID + " 0 300");
 			Assert.True(EngineLoop.RunUntil(() => CurrentStep != lStep, 5f), "the Move card did not end the step");

@@ -987,6 +987,11 @@ namespace com.garrarel.coltexpress
 
         public void ClickOnDeck()
         {
+            // During a tutorial lock on another card type, a draw is refused as those cards are.
+            if (tutorialCardBlock != EActionType.None && tutorialCardBlock != EActionType.DrawCards)
+            {
+                return;
+            }
             if (OnDeckClicked != null)
             {
                 OnDeckClicked();
