@@ -7,9 +7,9 @@ namespace Server
 {
 	/// <summary>
 	/// A started game to its end: a seat that lets its turn pass the game's turn_timeout is timed
-	/// out and played by a robot from then on (another seat's client plays it); a player may
-	/// forfeit or come back; a game with no one left is aborted; the game over keeps the ordered
-	/// scores.
+	/// out and played by a robot from then on (another seat's client plays it, asked once for each
+	/// of the robot's turns); a player may forfeit or come back; a game with no one left is
+	/// aborted; the game over keeps the ordered scores.
 	/// </summary>
 	public partial class GameServer
 	{

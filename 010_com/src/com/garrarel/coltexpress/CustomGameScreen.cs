@@ -8,8 +8,8 @@ namespace com.garrarel.coltexpress
 	/// <summary>
 	/// Setup of a classic game: number of players, variants, local or online play, then on to the
 	/// character selection, or online to the waiting room of a game (with a password, only players
-	/// who give it can join; a private game's seats are filled by invited friends). m_VariantToggles holds one toggle per variant, in EGameVariantType
-	/// order from the first variant after None.
+	/// who give it can join; a private game's seats are filled by invited friends). m_VariantToggles
+	/// holds one toggle per variant, in EGameVariantType order from the first variant after None.
 	/// </summary>
 	public class CustomGameScreen : UIScreen
 	{
