@@ -196,13 +196,21 @@ namespace Tests
 			return OnlineConnectionTests.Online.Persistence.CurrentGameDetails.game_id;
 		}
 
+		// Doc answers belle's invitation as the program does: to the server, then to the players.
+		private void DocAnswers(long aGameId, bool aAccept)
+		{
+			if (aAccept)
+				m_Doc.AcceptInvitation(aGameId);
+			else
+				m_Doc.DeclineInvitation(aGameId);
+			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(aGameId, new List<int> { Belle, Doc }, Doc, aAccept);
+		}
+
 		[Fact]
 		public void FriendInvitedToAPrivateGameAcceptsAndTheGameStarts()
 		{
 			long lGame = BelleInvitesDoc();
-			// doc accepts as the program does: the answer, the response to the players, the join.
-			m_Doc.AcceptInvitation(lGame);
-			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(lGame, new List<int> { Belle, Doc }, Doc, true);
+			DocAnswers(lGame, true);
 			Assert.True(Shows("Slot2/Player/Name \"doc\""), "doc not in the waiting room with his check");
 			m_Doc.LobbyJoinGameRequest(lGame, Belle.ToString());
 			Assert.True(Shows("P_CharacterSelectionScreen"), "the game did not start");
@@ -246,8 +254,7 @@ namespace Tests
 		public void InviterIsShownTheDecline()
 		{
 			long lGame = BelleInvitesDoc();
-			m_Doc.DeclineInvitation(lGame);
-			new ChatLogic(m_Doc, new Persistence()).SendInvitationResponseCommand(lGame, new List<int> { Belle, Doc }, Doc, false);
+			DocAnswers(lGame, false);
 			Assert.True(Shows("Text \"doc declined your invitation.\""), "decline not shown");
 			Assert.DoesNotContain("Exception", m_Captured.ToString());
 		}
