@@ -58,7 +58,7 @@ namespace Tests
 		{
 			Host.Program.Boot();
 			Do("wait 5s");
-			RandomUtils.Seed = 4322 + aPlayers;
+			RandomUtils.Seed = 4323 + aPlayers;
 			Game.Instance.Setup.GameMode = EGameMode.Classic;
 			Game.Instance.Setup.IsQuickPlay = true;
 			Game.Instance.Setup.NumberOfPlayers = aPlayers;

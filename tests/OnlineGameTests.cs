@@ -310,10 +310,12 @@ namespace Tests
 			long lGameId = lDoc.Created.game.game_id;
 			int lReceived = m_Captured.ToString().Split("receive a message").Length;
 
-			// doc, first to play, draws and hands the turn on before the program begins his turn.
+			// doc, first to play, draws and hands the turn on before the program begins his turn:
+			// the server's status report already names the program first.
 			List<int> lNext = new List<int> { 2, 1 };
 			lState.Events.Add(new PlayedCard(1, (int)ECharacter.Tuco, new List<int> { (int)EActionType.DrawCards }, lNext));
 			Send(lDoc, lGameId, lState, MessageType.PlayedCard);
+			lDoc.Connection.CommitAction(lGameId, 1, lNext, lState);
 			lState.Events.Add(new NextPlayerTurn(1, (int)TurnType.PlayedCard, "doc", lNext));
 			Send(lDoc, lGameId, lState, MessageType.NextPlayerTurn);
 			Assert.True(OnlineConnectionTests.WaitFor(() => m_Captured.ToString().Split("receive a message").Length == lReceived + 2), "doc's messages not received");
@@ -322,6 +324,30 @@ namespace Tests
 			Assert.True(OnlineConnectionTests.WaitFor(() => HudTests.HumanMayPlay), "no turn of belle");
 			Assert.Equal(9, Game.Instance.Logic.GetPlayerWithId(1).Hand.CardCount);
 			Assert.DoesNotContain("instead of", m_Captured.ToString());
+		}
+
+		/// <summary>
+		/// Every host deals the same hands; the distant player's host plays the very card he dragged,
+		/// this one a card of its type: the hands, and the decks they go back to, stay in one order.
+		/// </summary>
+		[Fact]
+		public void ADistantPlayersHandStaysInTheOrderOfHisOwnHost()
+		{
+			Other lDoc = SignInOther("doc");
+			GameStateBase lState = ToFirstRound(lDoc, 0);
+			Do("tap RoundScreen/Popup");
+			Assert.True(OnlineConnectionTests.WaitFor(() => Game.Instance.Logic.State == States.WaitingPlayerCard && Game.Instance.Logic.CurrentPlayer.PlayerLocalId == 1), "no turn of doc");
+			Hand lTucos = Game.Instance.Logic.GetPlayerWithId(1).Hand;
+			List<ActionData> lCards = new List<ActionData>(lTucos.GetCopyOfCards());
+			EActionType lType = lCards.Find(c => c.ActionType != EActionType.Bullet && lTucos.NumberOfCardsOfType(c.ActionType) > 1).ActionType;
+			Hand lDocs = new Hand();
+			lDocs.AddCard(lCards);
+			lDocs.RemoveCard(lCards.FindLast(c => c.ActionType == lType).CardID);
+
+			lState.Events.Add(new PlayedCard(1, (int)ECharacter.Tuco, new List<int> { (int)lType }, new List<int> { 2, 1 }));
+			Send(lDoc, lDoc.Created.game.game_id, lState, MessageType.PlayedCard);
+			Assert.True(OnlineConnectionTests.WaitFor(() => lTucos.CardCount == lCards.Count - 1), "doc's card not played");
+			Assert.Equal(new List<ActionData>(lDocs.GetCopyOfCards()).ConvertAll(c => c.ActionType), new List<ActionData>(lTucos.GetCopyOfCards()).ConvertAll(c => c.ActionType));
 		}
 
 		[Fact]

@@ -186,14 +186,21 @@ namespace com.garrarel.coltexpress
 			return lRes;
 		}
 
+		/// <summary>
+		/// The hand is kept in type order, so whichever card of a type a host removes (the one
+		/// dragged, or the first of that type for a distant player), every host's hand and the deck
+		/// it goes back to keep the same order.
+		/// </summary>
 		public void AddCard(ActionData card)
 		{
 			m_cards.Add(card);
+			OrderCards();
 			RaiseOnHandChanged();
 		}
 		public void AddCard(List<ActionData> cards)
 		{
 			m_cards.AddRange(cards);
+			OrderCards();
 			RaiseOnHandChanged();
 		}
 

@@ -77,9 +77,13 @@ namespace RentaBex.PlayReal.Plugin.Logic.Gameplay
 			}
 		}
 
+		/// <summary>
+		/// The game's first turn is the step's first player's: the report may already name the
+		/// players after cards that still wait in this client's event queue.
+		/// </summary>
 		public void StartFirstGameTurn(StatusReport aStatusReport)
 		{
-			m_Logic.GameState.NextPlayers = aStatusReport.next_player_ids;
+			m_Logic.GameState.NextPlayers = new List<int>(com.garrarel.coltexpress.Game.Instance.Logic.PlayersPlayingOrder);
 			m_Logic.UpdateNextPlayer();
 		}
 
