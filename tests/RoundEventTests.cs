@@ -119,6 +119,36 @@ namespace Tests
 				ERoundEvent.MarshalRevenge }, lEvents);
 		}
 
+		/// <summary>
+		/// The round popup's title and the HUD's round card show the round template's roundName
+		/// through the InGame texts: every round template has one, in every language the game ships.
+		/// </summary>
+		[Fact]
+		public void EveryRoundTemplateNameHasAnInGameTextInEnglishAndFrench()
+		{
+			Host.Program.Boot();
+			Assert.True(EngineLoop.RunUntil(() => MonoSingleton<TemplateManager>.Instance.IsTemplatesLoaded, 30f));
+			List<TRound> lRounds = MonoSingleton<TemplateManager>.Instance.GetTemplateList<TRound>();
+			Assert.NotEmpty(lRounds);
+
+			List<string> lMissing = new List<string>();
+			try
+			{
+				foreach (ELanguage lLanguage in new[] { ELanguage.English, ELanguage.French })
+				{
+					LocalizationUtil.SetActiveCultureInfo(lLanguage);
+					Assert.Equal(lLanguage.ToShortCode(), frima.common.patterns.Singleton<frima.localization.driver.LocalizationDriver>.Instance.Language);
+					lMissing.AddRange(lRounds.Where(aRound => string.IsNullOrEmpty(aRound.roundName) || LocalizationUtil.LocalizeString(ELocalizationSection.InGame, aRound.roundName) == aRound.roundName)
+						.Select(aRound => lLanguage + ": " + aRound.Id + " (" + aRound.roundName + ")"));
+				}
+			}
+			finally
+			{
+				LocalizationUtil.SetActiveCultureInfo(ELanguage.English);
+			}
+			Assert.Empty(lMissing);
+		}
+
 		[Fact]
 		public void TheCustomGameVariantsAndUnlockedWagonsSetUpTheTrainAndTheRounds()
 		{
