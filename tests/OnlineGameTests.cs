@@ -67,7 +67,7 @@ namespace Tests
 			Console.SetOut(m_Output);
 			if (Environment.GetEnvironmentVariable("ONLINE_LOG") != null)
 			{
-				File.WriteAllText(Environment.GetEnvironmentVariable("ONLINE_LOG"), m_Captured.ToString());
+				File.AppendAllText(Environment.GetEnvironmentVariable("ONLINE_LOG"), "=====TEST=====\n" + m_Captured.ToString());
 			}
 			EngineLoop.Reset();
 			if (Directory.Exists(m_Folder))
@@ -184,7 +184,8 @@ namespace Tests
 			Assert.Equal(2, lListed.configuration.max_players);
 			Assert.False(lListed.configuration.@private);
 			Assert.True(Shown(EScreen.MatchMakingScreen));
-			Assert.Contains("Slot1/You/Name \"belle\"", UIDump.Dump());
+			// doc may see the game listed a few frames before the program has the server's answer.
+			Assert.True(OnlineConnectionTests.WaitFor(() => UIDump.Dump().Contains("Slot1/You/Name \"belle\"")), "belle not in her seat");
 			Assert.Equal(MatchMakingManager.EMatchMakingState.WaitPublicGame, Game.Instance.MatchMaking.m_State);
 
 			lDoc.Connection.LobbyJoinGameRequest(lListed.game_id, string.Empty);
@@ -373,6 +374,9 @@ namespace Tests
 			Assert.True(OnlineConnectionTests.WaitFor(() => m_Captured.ToString().Contains("Server: game 1 over")), "no game over");
 			Assert.DoesNotContain("instead of", m_Captured.ToString());
 			Assert.DoesNotContain("Exception", m_Captured.ToString());
+			// Told once, the program plays the robot's turns unasked: a later ask could come after
+			// the turn's commit, and the program would commit it a second time.
+			Assert.Single(m_Captured.ToString().Split('\n'), aLine => aLine.Contains("PlayerTimeOutRequest Offender"));
 		}
 
 		[Fact]

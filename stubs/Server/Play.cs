@@ -6,10 +6,11 @@ using com.zenmerix.@async;
 namespace Server
 {
 	/// <summary>
-	/// A started game to its end: a seat that lets its turn pass the game's turn_timeout is timed
-	/// out and played by a robot from then on (another seat's client plays it, asked once for each
-	/// of the robot's turns); a player may forfeit or come back; a game with no one left is
-	/// aborted; the game over keeps the ordered scores.
+	/// A started game to its end: a seat that lets its turn pass the game's turn_timeout, or whose
+	/// player is gone, is timed out and played by a robot from then on (the other seat's client
+	/// told plays its turns, and is asked again only when a robot's turn passes the turn_timeout);
+	/// a player may forfeit or come back; a game with no one left is aborted; the game over keeps
+	/// the ordered scores.
 	/// </summary>
 	public partial class GameServer
 	{
@@ -34,7 +35,10 @@ namespace Server
 						continue;
 					}
 					int lSeat = lGame.NextPlayerIds[0];
-					if (!lGame.TurnAsked && (lGame.Robots.Contains(lSeat) || SeatConnection(lGame, lSeat) == null || (DateTime.UtcNow - lGame.ActionRequiredAt).TotalSeconds >= lGame.Configuration.turn_timeout))
+					// A robot's player plays its turns unasked: an ask on a robot's turn that it has
+					// already committed would reach it late, with the order before that turn.
+					bool lGone = !lGame.Robots.Contains(lSeat) && SeatConnection(lGame, lSeat) == null;
+					if (!lGame.TurnAsked && (lGone || (DateTime.UtcNow - lGame.ActionRequiredAt).TotalSeconds >= lGame.Configuration.turn_timeout))
 					{
 						lGame.TurnAsked = true;
 						TimeOut(lGame, lSeat, PlayerTimeoutRequest.PlayerStatus.TimedOut);
