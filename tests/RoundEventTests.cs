@@ -149,6 +149,26 @@ namespace Tests
 			Assert.Empty(lMissing);
 		}
 
+		/// <summary>
+		/// A key that one language's section holds and the other's lacks is shown as the key itself.
+		/// </summary>
+		[Fact]
+		public void EveryLocalizationSectionHoldsTheSameKeysInEnglishAndFrench()
+		{
+			List<string> lUnmatched = new List<string>();
+			foreach (ELocalizationSection lSection in Enum.GetValues(typeof(ELocalizationSection)))
+			{
+				HashSet<string>[] lKeys = new[] { ELanguage.English, ELanguage.French }
+					.Select(aLanguage => Resources.Load<frima.localization.driver.LocalizationTable>(LocalizationUtil.LOCALIZATION_RESSOURCES + "/" + aLanguage.ToShortCode() + "/" + lSection.ToSectionString()))
+					.Select(aTable => new HashSet<string>(aTable.Entries.Select(aEntry => aEntry.m_Key)))
+					.ToArray();
+				Assert.NotEmpty(lKeys[0]);
+				lUnmatched.AddRange(lKeys[0].Except(lKeys[1]).Select(aKey => "French lacks " + lSection + "/" + aKey));
+				lUnmatched.AddRange(lKeys[1].Except(lKeys[0]).Select(aKey => "English lacks " + lSection + "/" + aKey));
+			}
+			Assert.Empty(lUnmatched);
+		}
+
 		[Fact]
 		public void TheCustomGameVariantsAndUnlockedWagonsSetUpTheTrainAndTheRounds()
 		{
