@@ -1,9 +1,9 @@
-// Stand-in for Unity's UnityEngine.Random (engine not rebuilt): seeded pseudo-random numbers.
+// Stand-in for Unity's UnityEngine.Random (engine not rebuilt): pseudo-random numbers, seeded afresh at each start.
 namespace UnityEngine
 {
 	public static class Random
 	{
-		private static System.Random s_Random = new System.Random(0);
+		private static System.Random s_Random = new System.Random();
 
 		public static float value
 		{
