@@ -78,9 +78,8 @@ namespace BelmeZa
             }
             else if (m_Text != null)
             {
-                // This shifts every non-digit character, letters or not, by the 'a'-'A' offset
-                // when the keyboard is lower case.
-                m_Text.text = m_Keyboard.IsUpper ? m_Char.ToString() : ((Char)(m_Char + 'a' - 'A')).ToString();
+                // Only letters are shifted by the 'a'-'A' offset when the keyboard is lower case.
+                m_Text.text = IsLetter && !m_Keyboard.IsUpper ? ((Char)(m_Char + 'a' - 'A')).ToString() : m_Char.ToString();
             }
         }
 
