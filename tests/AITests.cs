@@ -288,6 +288,27 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A loot prediction from the running game's state gives the loot to the executor in the new
+		/// state only.
+		/// </summary>
+		[Fact]
+		public void LootPredictionGivesTheLootInTheNewStateOnly()
+		{
+			GameRulesTests.RunAIGame(3, 77, () => Logic != null && Logic.IsRunning, 120f);
+			AIGameState lState = new AIGameState();
+			lState.CopyActualGameState(ME);
+			lState.CharacterPositions[ME] = new CharacterPosition(1, EWagonHeightLayer.Inside, EWagonDepthLayer.Back);
+			lState.LootsPositionOnTrain[1].Add(new AIGameState.LootAndLayer(ELootType.Gem, EWagonHeightLayer.Inside));
+			List<ELootType> lBefore = new List<ELootType>(lState.LootsByCharacters[ME]);
+
+			List<AIGameState> lNext = ActionEvaluator.CreatePredicateForMove(ME, lState, EActionType.Loot);
+
+			Assert.All(lNext, s => Assert.Equal(lBefore.Count + 1, s.LootsByCharacters[ME].Count));
+			Assert.Equal(lBefore, lState.LootsByCharacters[ME]);
+			EngineLoop.Reset();
+		}
+
+		/// <summary>
 		/// Whole classic games of 3 and 6 players with the plain, easy and medium levels seated
 		/// together (GameRulesTests plays the hard level), each seat's agent swapped in once the game
 		/// has created its players.

@@ -48,7 +48,7 @@ public class AIGameState
 		CombinedProbability = state.CombinedProbability;
 
 		LootsPositionOnTrain = CloneDic(state.LootsPositionOnTrain);
-		LootsByCharacters = new Dictionary<ECharacter, List<ELootType>>(state.LootsByCharacters);
+		LootsByCharacters = state.LootsByCharacters.ToDictionary(kv => kv.Key, kv => kv.Value == null ? null : new List<ELootType>(kv.Value));
 		CharacterPositions = CloneDic(state.CharacterPositions);
 		BulletShotByCharacter = new Dictionary<ECharacter, int>(state.BulletShotByCharacter);
 
