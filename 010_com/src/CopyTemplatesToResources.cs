@@ -64,7 +64,7 @@ public static class CopyTemplatesToResources
 
         File.Copy(censusFileFromCache, censusFileFromResourcesDirectory, true);
         // The census entry is always the first line of templates.txt.
-        templateLines.Add(CensusFileName + ':' + version + LineSeparator);
+        templateLines.Add(pathInCensus + ':' + version + LineSeparator);
 
         foreach (var template in templates)
         {
