@@ -66,8 +66,8 @@ public class HorseController : MonoBehaviour
 
 
         // Elapsed time is clamped so the last frame lands exactly on the end point. A duration of
-        // 0 divides 0 by 0 here.
-        transform.position = Vector3.Lerp(m_StartMovePos, m_EndMovePos, Mathf.Clamp(m_MoveTimeElapsed, 0f, m_MoveDuration) / m_MoveDuration);
+        // 0 moves straight to the end point.
+        transform.position = Vector3.Lerp(m_StartMovePos, m_EndMovePos, m_MoveDuration > 0f ? Mathf.Clamp(m_MoveTimeElapsed, 0f, m_MoveDuration) / m_MoveDuration : 1f);
 
         // The callback fires once: on the next frame, elapsed is already past the duration and
         // Update returns early.
