@@ -94,6 +94,8 @@ public class LeaderboardScreenController : UIScreen
 
     private void OnDestroy()
     {
+        MonoSingleton<DoWAccountManager>.Instance.OnGetScoreOnLeaderboard -= OnGetScoreOnLeaderboard;
+
         if (m_Profile != null)
         {
             m_Profile.AddToFavoriteListEvent -= AddFavorite;
