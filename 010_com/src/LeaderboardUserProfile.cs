@@ -70,6 +70,8 @@ public class LeaderboardUserProfile : MonoBehaviour
         {
             // This relies on ELeaderboardMedal values being consecutive, so Medal + 1 is the next
             // tier. Gold takes the other branch.
+            m_NextMedal.gameObject.SetActive( true );
+            m_NextMedalScore.gameObject.SetActive( true );
             m_NextMedal.Init( aInfos.Medal + 1 );
             // Points still needed are one more than the gap to NextMedalScore. For example,
             // NextMedalScore 500 and score 420 display 81.
