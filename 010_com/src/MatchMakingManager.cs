@@ -209,7 +209,12 @@ public class MatchMakingManager : MonoBehaviour {
         Debug.Log("MatchMakingManager::SetupCustomMatchMaking " + aGameId);
         if (aGameId > 0)
         {
-            MonoSingleton<DoWOnlineManager>.Instance.Persistence.CurrentGameDetails = FindGameById(aGameId);
+            // A game missing from the lobby list keeps the invitation's own details.
+            GameDetails invitedGame = FindGameById(aGameId);
+            if (invitedGame != null)
+            {
+                MonoSingleton<DoWOnlineManager>.Instance.Persistence.CurrentGameDetails = invitedGame;
+            }
             SetupInvitationMatchMaking(null);
         }
         else
