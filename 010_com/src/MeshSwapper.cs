@@ -12,6 +12,8 @@ public class MeshSwapper : MonoBehaviour
 	public List<EAnimationMeshType> AnimationMeshTypes = new List<EAnimationMeshType>();
 	public List<GameObject> AnimationComponents = new List<GameObject>();
 
+	private bool m_MeshesApplied = false;
+
 	void Start()
 	{
 		CurrentMeshType = DefaultMeshType;
@@ -20,10 +22,11 @@ public class MeshSwapper : MonoBehaviour
 
 	public void SwapMesh(EAnimationMeshType aMeshType)
 	{
-		// Requesting the current type does nothing. AnimationComponents needs at least as many
-		// entries as AnimationMeshTypes.
-		if(CurrentMeshType != aMeshType)
+		// Requesting the current type does nothing once Start has applied it.
+		// AnimationComponents needs at least as many entries as AnimationMeshTypes.
+		if(CurrentMeshType != aMeshType || !m_MeshesApplied)
 		{
+			m_MeshesApplied = true;
 			CurrentMeshType = aMeshType;
 			int meshTypeCount = AnimationMeshTypes.Count;
 			for(int meshTypeIndex = 0; meshTypeIndex < meshTypeCount; meshTypeIndex++)
