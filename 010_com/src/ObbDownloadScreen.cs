@@ -20,8 +20,8 @@ public class ObbDownloadScreen : MonoBehaviour
             }
             else
             {
-                // Android will no longer prompt, so the user is told and the app closes after.
-                PermissionPlugin.ShowRationale("missing_storage_permission",CloseApplication);
+                // No rationale is needed, so ask directly; a permanent refusal is handled in ProcessResult.
+                RequestPermission();
             }
         }
     }
