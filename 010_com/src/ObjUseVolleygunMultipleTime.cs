@@ -136,13 +136,13 @@ public class ObjUseVolleygunMultipleTime : com.garrarel.coltexpress.StoryObjecti
             com.garrarel.coltexpress.DesperadoController player_as_Desperado = (com.garrarel.coltexpress.DesperadoController)player.Controller;
             foreach (var loot in player_as_Desperado.GetAllLoots())
             {
-                if (loot.LootData.LootType == ELootType.VolleyGun)
+                if (loot.LootData.LootType == ELootType.VolleyGun && !m_ObjectiveMarkersDic.ContainsKey(player.Controller))
                 {
                     m_ObjectiveMarker = com.garrarel.coltexpress.ObjectiveMarkerCreator.GetObjectiveMarker(com.garrarel.coltexpress.ObjectiveMarkerCreator.GetObjectiveMarkerTypeByLootType(ELootType.VolleyGun));
                     m_ObjectiveMarker.transform.SetParent(player.Controller.ObjectiveMarkerContainer.transform, true);
                     m_ObjectiveMarker.transform.localScale = Vector3.one;
                     m_ObjectiveMarker.transform.localPosition = Vector3.zero;
-                    // One marker per opponent; Add throws if an opponent carries two volley guns.
+                    // One marker per opponent; a second volley gun on the same opponent adds none.
                     m_ObjectiveMarkersDic.Add(player.Controller,m_ObjectiveMarker);
                 }
             }
