@@ -66,8 +66,9 @@ public class OnlineVersionChecker : MonoBehaviour
 			Debug.LogError(www.error);
 			m_dataAcquired = false;
 		} else {
-			Hashtable json = (Hashtable)JSON.JsonDecode(www.bytes);
-			DecriptJson(json);
+			Hashtable json = JSON.JsonDecode(www.bytes) as Hashtable;
+			if (json != null)
+				DecriptJson(json);
 		}
 		
 		if (callback != null)
