@@ -173,6 +173,7 @@ namespace allalor.coltexpress.Tutorial
             if (CurrentTutorial != null && CurrentTutorial.TutorialIsOngoing)
                 return;
 
+            bool lStarted = false;
             for(int i = 0; i < m_QueuedTutorials.Count; i++)
             {
                 if (AreAllDependenciesSatisfied(m_QueuedTutorials[i].StartTutorialDependencies))
@@ -182,13 +183,14 @@ namespace allalor.coltexpress.Tutorial
                     for (int j = 0; j < m_QueuedTutorials[i].StartTutorialDependencies.Count; j++)
                         m_QueuedTutorials[i].StartTutorialDependencies[j].Cease();
                     CurrentTutorial = m_QueuedTutorials[i];
+                    lStarted = true;
                     CurrentTutorial.StartTutorial(0);
                     break;
                 }
             }
             // Only one copy of the started tutorial leaves the queue; a duplicate queued entry
             // stays behind.
-            if (m_QueuedTutorials.Contains(CurrentTutorial))
+            if (lStarted && m_QueuedTutorials.Contains(CurrentTutorial))
                 m_QueuedTutorials.Remove(CurrentTutorial);
         }
 
