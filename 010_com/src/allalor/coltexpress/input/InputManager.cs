@@ -635,19 +635,20 @@ namespace allalor.coltexpress.input
 
         private bool GetIsDown(TouchInfo touchInfo)
         {
-            // m_TouchID is used as an index into Input touches here, and the method returns false
-            // when there are not that many touches.
-            if (Input.touchCount > touchInfo.m_TouchID)
-                return Input.GetTouch(touchInfo.m_TouchID).phase == TouchPhase.Began;
+            // m_TouchID is matched against the finger ids of Input touches here, and the method
+            // returns false when no touch has that finger id.
+            Touch touch;
+            if (TryGetTouchByFingerId(touchInfo.m_TouchID, out touch))
+                return touch.phase == TouchPhase.Began;
 
             return false;
         }
 
         private bool GetIsHeldDown(TouchInfo touchInfo)
         {
-            if (Input.touchCount > touchInfo.m_TouchID)
+            Touch touch;
+            if (TryGetTouchByFingerId(touchInfo.m_TouchID, out touch))
             {
-                Touch touch = Input.GetTouch(touchInfo.m_TouchID);
                 // For example, a touch that has lasted 0.6 s and traveled 40 units counts as held.
                 // One that has traveled 95 units does not.
                 return (touch.phase == TouchPhase.Stationary || touch.phase == TouchPhase.Moved) && touchInfo.m_TimeTouch > HeldTouchDetectionDelay && touchInfo.m_ScreenDistanceTraveled < 90;
@@ -658,17 +659,35 @@ namespace allalor.coltexpress.input
 
         private bool GetIsUp(TouchInfo touchInfo)
         {
-            if (Input.touchCount > touchInfo.m_TouchID)
-                return Input.GetTouch(touchInfo.m_TouchID).phase == TouchPhase.Ended;
+            Touch touch;
+            if (TryGetTouchByFingerId(touchInfo.m_TouchID, out touch))
+                return touch.phase == TouchPhase.Ended;
 
             return false;
         }
 
         private bool GetIsMove(TouchInfo touchInfo)
         {
-            if (Input.touchCount > touchInfo.m_TouchID)
-                return Input.GetTouch(touchInfo.m_TouchID).phase == TouchPhase.Moved && touchInfo.m_ScreenPosDelta != Vector3.zero;
+            Touch touch;
+            if (TryGetTouchByFingerId(touchInfo.m_TouchID, out touch))
+                return touch.phase == TouchPhase.Moved && touchInfo.m_ScreenPosDelta != Vector3.zero;
 
+            return false;
+        }
+
+        private bool TryGetTouchByFingerId(int aFingerId, out Touch aTouch)
+        {
+            for (int i = 0; i < Input.touchCount; ++i)
+            {
+                Touch candidate = Input.GetTouch(i);
+                if (candidate.fingerId == aFingerId)
+                {
+                    aTouch = candidate;
+                    return true;
+                }
+            }
+
+            aTouch = default(Touch);
             return false;
         }
 
