@@ -168,6 +168,8 @@ namespace com.garrarel.coltexpress
 		
 		public void OnSuccess(string aAchievement)
 		{
+            if(aAchievement != m_Achievement.ToString())
+                return;
             DoWAccountManager.Instance.OnAchievementUnlocked -= OnSuccess;
             DoWAccountManager.Instance.OnAchievementUnlockFail -= OnFail;
             
