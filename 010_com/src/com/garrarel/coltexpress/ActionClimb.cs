@@ -93,9 +93,10 @@ namespace com.garrarel.coltexpress
 
 				actionSequence.Append(m_controller.GetChangeDepthAction(EWagonDepthLayer.Back));
 
-				// This branch executes the sequence here and again after the if/else chain, so the
-				// sequence gets Execute called twice.
+				// This branch executes the sequence here and returns before the if/else chain ends,
+				// so the sequence gets Execute called once.
 				actionSequence.Execute();
+				return;
 			}
 			else if(m_controller.AttributeSystem.HasAttribute(ECharacterAttribute.Cover) 
 				&& (Data.TargetPosition.Floor == EWagonHeightLayer.Under))
