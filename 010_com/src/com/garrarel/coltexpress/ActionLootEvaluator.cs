@@ -106,9 +106,11 @@ namespace com.garrarel.coltexpress
         public override void SetupActionWithBestMove(AIGameState currentGameState, AICondition[][] conditions, ActionData data)
         {
             CharacterPosition charPos = currentGameState.CharacterPositions[data.Owner];
-            // Indexes LootsPositionOnTrain directly, unlike prediction, which first checks the
-            // key.
-            List<ELootType> possibleLoots = ActionLoot.GetPossibleLoots(currentGameState.LootsPositionOnTrain[charPos.WagonIndex], charPos, data.Owner);
+            // Checks LootsPositionOnTrain for the key first, like prediction; a wagon without a
+            // loot entry yields no loot choices.
+            List<ELootType> possibleLoots = currentGameState.LootsPositionOnTrain.ContainsKey(charPos.WagonIndex)
+                ? ActionLoot.GetPossibleLoots(currentGameState.LootsPositionOnTrain[charPos.WagonIndex], charPos, data.Owner)
+                : new List<ELootType>();
             PlayerEntity player = Game.Instance.Logic.GetPlayerWithCharacter(data.Owner, false);
             if (possibleLoots.Count == 0)
             {
