@@ -154,9 +154,9 @@ namespace com.garrarel.coltexpress
                     charSeqAction.Append(m_controller.GetRotationCharacterAction(ECharacterTransformationType.RotateRight));
                 }
 
-                // EndActionExecute is passed here and is also the sequence's completion callback,
-                // so it can run twice on this path.
-                charSeqAction.Append(m_controller.GetShowConfusedFXAction(EndActionExecute));
+                // EndActionExecute is the sequence's completion callback, so the effect takes no
+                // callback of its own.
+                charSeqAction.Append(m_controller.GetShowConfusedFXAction());
                 charSeqAction.Join(m_controller.GetAnimationAction(EAnimation.Alert, false));
                 charSeqAction.Append(new WaitCharacterAction(0.5f, null, true));
                 charSeqAction.Execute();
