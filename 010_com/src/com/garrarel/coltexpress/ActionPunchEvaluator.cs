@@ -40,22 +40,28 @@ namespace com.garrarel.coltexpress
 				// branch has already changed it.
 				List<ELootType> possibleLootByTarget = ActionPunch.GetPossiblesLoot(possibleTargetsByPosition[i].Character, predicate.LootsByCharacters[possibleTargetsByPosition[i].Character]);
 				float[] processedAllLootProbability = ProcessTargets(possibleLootByTarget, executor, newState, conditions[1], false, ref log);
+				if (possibleLootByTarget.Count == 0)
+				{
+					returnedStates.Add(newState);
+				}
 				for (int j = 0; j < possibleLootByTarget.Count; j++)
 				{
-					// newState is reassigned each time, so the loot and wagon states chain into
-					// one path. Only the last state, with its combined probability, is added for
-					// this target.
-					newState = CreateLootState(newState, executor, possibleTargetsByPosition[i].Character, possibleLootByTarget[j], processedAllLootProbability[j]);
+					// Each loot choice branches from the target state, and each landing wagon
+					// branches from that loot state; every resulting state is added.
+					AIGameState lootState = CreateLootState(newState, executor, possibleTargetsByPosition[i].Character, possibleLootByTarget[j], processedAllLootProbability[j]);
 					// The landing wagons depend only on the executor's and the target's positions,
 					// so the list is the same for every loot choice.
 					List<CharacterPosition> possibleWagonsForExcutor = ActionPunch.GetPossibleWagons(predicate.CharacterPositions[executor], possibleTargetsByPosition[i]);
-					float[] processedAllWagonsProb = ProcessTargets(possibleWagonsForExcutor, executor, newState, conditions[2], false, ref log);
+					float[] processedAllWagonsProb = ProcessTargets(possibleWagonsForExcutor, executor, lootState, conditions[2], false, ref log);
+					if (possibleWagonsForExcutor.Count == 0)
+					{
+						returnedStates.Add(lootState);
+					}
 					for (int h = 0; h < possibleWagonsForExcutor.Count; h++)
 					{
-						newState = CreateMovementState(newState, possibleTargetsByPosition[i], possibleWagonsForExcutor[h], processedAllWagonsProb[h]);
+						returnedStates.Add(CreateMovementState(lootState, possibleTargetsByPosition[i], possibleWagonsForExcutor[h], processedAllWagonsProb[h]));
 					}
 				}
-				returnedStates.Add(newState);
 			}
 			return returnedStates;
 		}
