@@ -25,8 +25,8 @@ namespace com.garrarel.coltexpress
 			foreach (var c in characters)
 				targets.Add (Game.Instance.Logic.Desperados [c.Key]);
 			// Only the single next wagon's interior is reachable, and only when it has no roof;
-			// characters in it may also be on its roof and be added twice.
-			targets.AddRange (GetTargetsInFlatBeds (positions, gatlingGunWagon, gunWagonIndex));
+			// characters in it may also be on its roof, and those already added are skipped.
+			targets.AddRange (GetTargetsInFlatBeds (positions, gatlingGunWagon, gunWagonIndex).Where (t => !targets.Contains (t)).ToList ());
 			return targets;
 		}
 
