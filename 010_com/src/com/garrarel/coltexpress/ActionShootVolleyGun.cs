@@ -41,7 +41,7 @@ namespace com.garrarel.coltexpress
             CharacterPosition shooterPos = aShooter.Position;
             if (aShooter.Position.Floor == EWagonHeightLayer.Under)
             {
-                return aTargets.FindAll(t => t.Position.WagonIndex == aShooter.Position.WagonIndex && t.Position.Floor == EWagonHeightLayer.Inside);
+                return aTargets.FindAll(t => t.Position != null && t.Position.WagonIndex == aShooter.Position.WagonIndex && t.Position.Floor == EWagonHeightLayer.Inside);
             }
             // Characters under the train, with no position, or the shooter itself can never be
             // picked from above.
