@@ -95,6 +95,10 @@ namespace com.garrarel.coltexpress
 					MonoSingleton<Game>.Instance.Logic.Train.Wagons [0].m_PunchPos.position, new List<ECharacterAttribute>(), () => {
 						OnPunchBrakes();
 					});
+				if (targets.Count == 0) {
+					m_currentAction = action;
+					return;
+				}
 			} else if (targets.Count == 0 || m_player.Controller.AttributeSystem.HasAttribute(ECharacterAttribute.NoPunch)) {
 				OnlineMessage.PushNoParam();
 				OnlineMessage.SendAction();
@@ -156,7 +160,7 @@ namespace com.garrarel.coltexpress
 					showPos, possibilities, () => {
 						OnPunchTargetSelected(target.Character);
 					});
-				button.ShowIcon(target.Character);
+				button.ShowIcon(targets [i].Character);
 				button.Character = targets [i].Character;
 				showPos += vector3;
 			}
@@ -179,7 +183,7 @@ namespace com.garrarel.coltexpress
 			// type gets one button however many the target holds.
 			foreach (LootData loot in target.Data.Loots) {
 				if (loot.LootType != ELootType.Gem && loot.LootType != ELootType.Pouch && loot.LootType != ELootType.DocStoryBriefcase
-				    && loot.LootType != ELootType.None && loot.LootType != ELootType.VolleyGun && loot.LootType != ELootType.Amulet) {
+				    && loot.LootType != ELootType.Briefcase && loot.LootType != ELootType.VolleyGun && loot.LootType != ELootType.Amulet) {
 					continue;
 				}
 				if (!possiblesLoots.Contains(loot.LootType)) {
