@@ -111,6 +111,9 @@ namespace com.garrarel.coltexpress
             {
                 // Stop monitoring network, we don't need anymore. Try again later
                 MonoSingleton<NetworkChecker>.Instance.DetachPingLoopListener(OnNetworkCheckLoop);
+                MonoSingleton<DoWOnlineManager>.Instance.Menu.AuthenticatedEvent -= OnUserAuthenticationSuccess;
+                MonoSingleton<DoWOnlineManager>.Instance.Menu.AuthenticationFailedEvent -= OnUserAuthenticationFailed;
+                MonoSingleton<DoWAccountManager>.Instance.OnUserAuthenticated -= OnRestAPIUserAuthenticated;
                 StartCoroutine(WaitAndPingCoroutine());
             }
         }
