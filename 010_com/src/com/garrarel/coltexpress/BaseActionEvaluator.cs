@@ -59,11 +59,14 @@ namespace com.garrarel.coltexpress
 				if (value > 0) totalValue += value;
 				behaviorWeights[i] = value;
 			}
-			// Weights below percent × maximum are zeroed after the total is computed, so the
-			// remaining probabilities can sum to less than 1. For example, weights 10, 40 and 50
-			// at 0.5 become 0, 0.4 and 0.5.
+			// Weights below percent × maximum are zeroed and the total is then recomputed, so the
+			// remaining probabilities sum to 1. For example, weights 10, 40 and 50
+			// at 0.5 become 0, about 0.44 and about 0.56.
 			if (agentParams != null)
 				EliminateSmallerWeight(behaviorWeights, agentParams.RandomizerSelectionPercent); //based on higher weight elemenet
+			totalValue = 0;
+			foreach (float w in behaviorWeights)
+				if (w > 0f) totalValue += (int)w;
 			//If total == 0, all probs = 0, else, set probability as value/total
 			float inverseTotal = totalValue == 0 ? 0f : 1f / totalValue;
 			for (int i = 0; i < behaviorWeights.Length; i++)
