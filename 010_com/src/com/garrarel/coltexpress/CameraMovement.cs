@@ -702,7 +702,10 @@ namespace com.garrarel.coltexpress
       var distance = lFinger1.DistanceFromStartPos + lFinger2.DistanceFromStartPos;
 
       if(Mathf.Abs(distance) < ZoomCameraThreshold)
+      {
+        m_ZoomType = ECameraZoomType.Default;
         return;
+      }
 
       if (!m_TUTORIAL_BlockCameraZoom)
       {
