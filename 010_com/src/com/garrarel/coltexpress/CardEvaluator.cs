@@ -289,8 +289,8 @@ namespace com.garrarel.coltexpress
 			// The agent's base weight is the starting value for every card before conditions add
 			// or subtract.
 			int _randomFactor = _params.BaseActionWeight;
-			// Sum of all positive weights before trimming; the random pick divides by this, so
-			// trimmed cards still count in the total.
+			// Sum of all positive weights; recomputed after trimming so the random pick divides
+			// by the kept weights only.
 			int _totalWeight = 0;
 			for (int i = 0; i < availableCards.Count; i++)
 			{
@@ -327,6 +327,11 @@ namespace com.garrarel.coltexpress
 
 			// Trim list according to the AI settings
 			TrimList(_actionsWeight, _params.RandomizerSelectionPercent);
+			_totalWeight = 0;
+			for (int i = 0; i < _actionsWeight.Count; i++)
+			{
+				_totalWeight += (int) _actionsWeight[i].Value;
+			}
 
 			// Check if draw action is better than the best available action
 			if (_actionsWeight[_actionsWeight.Count - 1].Value <= _params.DrawThreshold && _isDrawCardsPossible)
@@ -343,8 +348,7 @@ namespace com.garrarel.coltexpress
 			}
 			else
 			{
-				// Because _totalWeight includes trimmed cards, the kept weights can sum to less
-				// than 1 of the range; a roll past them returns DrawCards from GetBestCardRandom.
+				// _totalWeight covers only the kept cards, so their shares span the whole range.
 				_result = GetBestCardRandom(_actionsWeight, _totalWeight, ref _bestCardLog);
 			}
 			
@@ -443,8 +447,8 @@ namespace com.garrarel.coltexpress
 				}
 			}
 
-			// Reached only when the roll exceeds the summed shares, which happens when trimmed
-			// entries still count in totalWeight.
+			// Reached only when the roll exceeds the summed shares, which happens when totalWeight
+			// exceeds the sum of the listed weights.
 			return _result;
 		}
 
