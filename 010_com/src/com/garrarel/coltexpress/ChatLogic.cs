@@ -334,7 +334,7 @@ namespace com.garrarel.coltexpress
         {
 
             
-            ChatCommandMessage message = (ChatCommandMessage)(int)data[HASH_MESSAGE];
+            ChatCommandMessage message = (ChatCommandMessage)Convert.ToInt32(data[HASH_MESSAGE]);
             switch (message)
             {
                 default:
@@ -355,8 +355,8 @@ namespace com.garrarel.coltexpress
 
                         ChatSendCommandEvent commandEvent = new ChatSendCommandEvent();
                         commandEvent.gameId = long.Parse((string)data[HASH_GAMEID]);
-                        commandEvent.host = (int)data[HASH_HOST];
-                        List<int> players = ((List<object>)data[HASH_PLAYERS]).Cast<int>().ToList();
+                        commandEvent.host = Convert.ToInt32(data[HASH_HOST]);
+                        List<int> players = ((List<object>)data[HASH_PLAYERS]).Select(o => Convert.ToInt32(o)).ToList();
                         commandEvent.players = new Dictionary<int, IPlayer>(players.Count);
                         foreach (int player in players)
                         {
@@ -370,11 +370,11 @@ namespace com.garrarel.coltexpress
                     {
                         ChatResponseCommandEvent commandEvent = new ChatResponseCommandEvent();
                         commandEvent.gameId = long.Parse((string)data[HASH_GAMEID]);
-                        commandEvent.host = (int)data[HASH_HOST];
-                        commandEvent.player = (int)data[HASH_INVITEE];
+                        commandEvent.host = Convert.ToInt32(data[HASH_HOST]);
+                        commandEvent.player = Convert.ToInt32(data[HASH_INVITEE]);
                         commandEvent.Accepted = (bool)data[HASH_RESPONSE];
 
-                        List<int> players = ((List<object>)data[HASH_PLAYERS]).Cast<int>().ToList();
+                        List<int> players = ((List<object>)data[HASH_PLAYERS]).Select(o => Convert.ToInt32(o)).ToList();
                         commandEvent.players = new Dictionary<int, IPlayer>(players.Count);
                         foreach (int player in players)
                         {
@@ -388,10 +388,10 @@ namespace com.garrarel.coltexpress
                     {
                         ChatInviteLeaveLobbyCommandEvent commandEvent = new ChatInviteLeaveLobbyCommandEvent();
                         commandEvent.gameId = long.Parse((string)data[HASH_GAMEID]);
-                        commandEvent.host = (int)data[HASH_HOST];
-                        commandEvent.player = (int)data[HASH_INVITEE];
+                        commandEvent.host = Convert.ToInt32(data[HASH_HOST]);
+                        commandEvent.player = Convert.ToInt32(data[HASH_INVITEE]);
 
-                        List<int> players = ((List<object>)data[HASH_PLAYERS]).Cast<int>().ToList();
+                        List<int> players = ((List<object>)data[HASH_PLAYERS]).Select(o => Convert.ToInt32(o)).ToList();
                         commandEvent.players = new Dictionary<int, IPlayer>(players.Count);
                         foreach (int player in players)
                         {
