@@ -190,12 +190,13 @@ namespace com.garrarel.coltexpress
 		public override int Evaluate(AIGameState state, ECharacter executioner)
 		{
 			// A negative or past-the-end index is replaced by the executioner's current wagon. The
-			// replacement is written back to the field.
-			if (m_wagonIndex < 0 || m_wagonIndex > MonoSingleton<Game>.Instance.Logic.Train.LastWagonIndex)
+			// replacement is used for this evaluation only.
+			int wagonIndex = m_wagonIndex;
+			if (wagonIndex < 0 || wagonIndex > MonoSingleton<Game>.Instance.Logic.Train.LastWagonIndex)
 			{
-				m_wagonIndex = state.CharacterPositions[executioner].WagonIndex;
+				wagonIndex = state.CharacterPositions[executioner].WagonIndex;
 			}
-			List<AIGameState.LootAndLayer> list = state.LootsPositionOnTrain[m_wagonIndex];
+			List<AIGameState.LootAndLayer> list = state.LootsPositionOnTrain[wagonIndex];
 			for (int i = 0; i < list.Count; i++)
 			{
 				if (list[i].Loot == m_LootType)
@@ -242,11 +243,12 @@ namespace com.garrarel.coltexpress
 		{
 			// Only negative indices are redirected here. An index past the end simply matches
 			// nobody.
-			if (m_wagonIndex < 0)
+			int wagonIndex = m_wagonIndex;
+			if (wagonIndex < 0)
 			{
-				m_wagonIndex = state.CharacterPositions[executioner].WagonIndex;
+				wagonIndex = state.CharacterPositions[executioner].WagonIndex;
 			}
-			// The executioner is not excluded, so its own position can satisfy the check on its
+			// The executioner is excluded, so its own position cannot satisfy the check on its
 			// wagon.
 			foreach (KeyValuePair<ECharacter, CharacterPosition> characterPosition in state.CharacterPositions)
 			{
@@ -254,7 +256,11 @@ namespace com.garrarel.coltexpress
 				{
 					continue;
 				}
-				if (characterPosition.Value.WagonIndex == m_wagonIndex)
+				if (characterPosition.Key == executioner)
+				{
+					continue;
+				}
+				if (characterPosition.Value.WagonIndex == wagonIndex)
 				{
 					// A default floor accepts a character on either floor.
 					if (m_floor == default(EWagonHeightLayer) || m_floor == characterPosition.Value.Floor)
@@ -572,8 +578,11 @@ namespace com.garrarel.coltexpress
 
 		public override int Evaluate(AIGameState state, ECharacter executioner)
 		{
-			// Unlike its siblings, this does not test the position for null before reading
-			// WagonIndex.
+			// Like its siblings, this tests the position for null before reading WagonIndex.
+			if (state.CharacterPositions[executioner] == null)
+			{
+				return 0;
+			}
 			if (state.WagonOnFire.Contains(state.CharacterPositions[executioner].WagonIndex))
 			{
 				return Weight;
@@ -592,7 +601,7 @@ namespace com.garrarel.coltexpress
 		}
 
 		/// <summary>
-		/// Filters by floor before the fire test. The base class does not test for null itself.
+		/// Filters by floor before the fire test. The base class also tests for null itself.
 		/// </summary>
 		public override int Evaluate(AIGameState state, ECharacter executioner)
 		{
