@@ -219,7 +219,7 @@ namespace com.garrarel.coltexpress
 
                 Vector3 lJumpTargetPos = new Vector3( lKnockDirection, aController.transform.position.y + 10f, aController.transform.position.z );
 
-                lSequence = new CharacterActionSequence()
+                lSequence = new CharacterActionSequence( aCallback )
                              .Append( aController.GetTranslationCharacterAction( lJumpTargetPos, 3f, null ) )
                              .Join( aController.GetAnimationAction( aAnimation, true, () =>
                              {
@@ -275,7 +275,7 @@ namespace com.garrarel.coltexpress
                 Wagon lTargetWagon = MonoSingleton<Game>.Instance.Logic.Train.Wagons[aToWagonIndex];
 
                 // This x is worked out before the detached check below. If the target then falls
-                // back to the start wagon, the x still comes from the clamped target wagon.
+                // back to the start wagon, the x is worked out again from the start wagon.
                 float lPositionX = lKnockToLeft ? lTargetWagon.WagonClimbRight.position.x : lTargetWagon.WagonClimbLeft.position.x;
 
                 if ( aToWagonIndex == aFromWagonIndex )
@@ -290,6 +290,7 @@ namespace com.garrarel.coltexpress
                 {
                     lTargetWagon = lStartWagon;
                     aToWagonIndex = aFromWagonIndex;
+                    lPositionX = lKnockToLeft ? lTargetWagon.WagonClimbLeft.position.x : lTargetWagon.WagonClimbRight.position.x;
                 }
 
                 // Officers are looked up on the wagon and floor after the clamp and the detached
