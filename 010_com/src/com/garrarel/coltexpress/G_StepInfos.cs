@@ -444,7 +444,7 @@ namespace com.garrarel.coltexpress
             if(player != m_Player)
             {
                 Debug.LogWarning("OnCardSelected: Trying to remove callback from a wrong player! " + character + " vs " + m_Player.Controller.Character);
-                m_Player.OnCardSelected -= OnCardSelected;
+                player.OnCardSelected -= OnCardSelected;
 
                 return;
             }
