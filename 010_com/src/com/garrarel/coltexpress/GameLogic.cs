@@ -1265,7 +1265,7 @@ namespace com.garrarel.coltexpress
 
 			HUDManager = null;
 			Debug.Log("Destroy the train");
-			Destroy(Train);
+			Destroy(Train.gameObject);
 
 			Debug.Log("Unregister camera");
 			Camera gameplayCamera = CameraUtils.GetCamera(ECameraCategoryType.Gameplay);
