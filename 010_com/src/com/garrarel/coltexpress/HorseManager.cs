@@ -51,6 +51,7 @@ namespace com.garrarel.coltexpress
         {
             HorseZAxisSpots = null;
             GameObject.Destroy(HorseContainer);
+            HorsePool.Clear();
             m_HorseAnimationBundle = null;
         }
 
