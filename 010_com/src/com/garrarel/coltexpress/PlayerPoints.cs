@@ -24,9 +24,9 @@ namespace com.garrarel.coltexpress
 		{
 			if (!MonoSingleton<Game>.Instance.Setup.IsOnline)
 			{
-				// Offline, completion is reported at once, but the object is still reactivated and
-				// its animation is started just after.
+				// Offline, completion is reported at once and the animation is not played.
 				OnAnimationCompletedHandler();
+				return;
 			}
 			base.gameObject.SetActive(true);
 			base.GetComponent<Animator>().SetTrigger("Show");
