@@ -408,7 +408,10 @@ namespace com.garrarel.coltexpress
             {
                 FaceMood = 4;
             }
-            KarmaIcons[FaceMood].SetActive(true);
+            for (int i = 0; i < KarmaIcons.Length; i++)
+            {
+                KarmaIcons[i].SetActive(i == FaceMood);
+            }
         }
 
         public void OnAddToFavoriteClick()
