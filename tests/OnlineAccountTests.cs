@@ -107,6 +107,10 @@ namespace Tests
 			Register("bob", "bob2@example.org", "secret2");
 			Assert.Contains("Text \"This name is already taken.\"", Do("wait 1s"));
 			Do("click P_GenericPopupScreen/Buttons/Ok", "wait 1s");
+			// A password changed after its confirmation no longer matches it.
+			Do("type Name alan", "type Mail alan@example.org", "type P_RegisterPopup/Password secret3", "type ConfirmPassword secret3", "type P_RegisterPopup/Password secret4");
+			Assert.Contains("Text \"The two passwords are not the same.\"", Do("click P_RegisterPopup/Buttons/Ok", "wait 1s"));
+			Do("click P_GenericPopupScreen/Buttons/Ok", "wait 1s");
 
 			// The popup lets no empty field or bad mail through: the account service refuses them too.
 			DoWAccountManager.Instance.CreateAccount("", "secret3", "al@example.org");

@@ -284,6 +284,7 @@ namespace com.garrarel.coltexpress
 			// The password is checked with the login rule, not a rule of its own.
 			m_PasswordOk = CheckInputText(m_InputPassword, aString);
 			m_Password = aString;
+			m_PasswordsSame = !string.IsNullOrEmpty(aString) && aString.Equals(m_ConfirmPassword);
 		}
 
 		public void OnEndEditConfirmPassword(string aString)
