@@ -80,10 +80,10 @@ namespace com.garrarel.coltexpress
 					PlayerEntity player = MonoSingleton<Game>.Instance.Logic.GetPlayerWithCharacter(e.Owner, false );
 
 					// The as-cast gives null for an agent that is not AgentReplay, and the call
-					// below would then throw.
-					AgentReplay agent = player.Agent as AgentReplay;
+					// below is then skipped.
+					AgentReplay agent = player ? player.Agent as AgentReplay : null;
 
-					if( player )
+					if( agent != null )
 					{
 						agent.OnPlayedCard(e);
 					}
