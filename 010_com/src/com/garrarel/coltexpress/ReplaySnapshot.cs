@@ -300,7 +300,7 @@ namespace com.garrarel.coltexpress
 
 			for (int i = tLoots.Count - 1; i >= 0; i--)
 			{
-				UnityEngine.Object.Destroy(tLoots[i]);
+				UnityEngine.Object.Destroy(tLoots[i].gameObject);
 			}
 
 			GameLogic.HUDManager.Refresh();
