@@ -20,7 +20,15 @@ namespace com.garrarel.coltexpress
 		{
 			// A missing round or an empty event key maps to None; otherwise the type comes from
 			// the event template.
-			get { return m_data == null || m_data.endOfRoundEvent == string.Empty ? ERoundEvent.None : (ERoundEvent) MonoSingleton< TemplateManager >.Instance.GetTemplate< TRoundEvent >( m_data.endOfRoundEvent ).endOfRoundType; }
+			get
+			{
+				if( m_data == null || m_data.endOfRoundEvent == string.Empty )
+				{
+					return ERoundEvent.None;
+				}
+				TRoundEvent template = MonoSingleton< TemplateManager >.Instance.GetTemplate< TRoundEvent >( m_data.endOfRoundEvent );
+				return template == null ? ERoundEvent.None : (ERoundEvent) template.endOfRoundType;
+			}
 		}
 
 		public TRound RoundData
