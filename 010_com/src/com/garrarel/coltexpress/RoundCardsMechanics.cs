@@ -73,6 +73,10 @@ namespace com.garrarel.coltexpress
 	                return MonoSingleton<TemplateManager>.Instance.GetTemplate<TRound>(t);
 	            }).ToList();
 
+	            m_RoundPlayers_End.Clear();
+	            m_RoundPlayers_56.Clear();
+	            m_RoundPlayers_234.Clear();
+
 	            int templatesCount = templates.Count;
 	            for (int i = 0; i < templatesCount; i++)
 	            {
