@@ -3,6 +3,7 @@ using System.Text;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using OptimizedSerialization;
 using BelmeZa;
 
@@ -81,7 +82,7 @@ namespace com.garrarel.coltexpress
 
             foreach (DictionaryEntry entry in lGameData)
             {
-                // Entries that don't split into exactly three ';' parts are asked to be removed
+                // Entries that have fewer than three ';' parts are asked to be removed
                 // from the server rather than loaded.
                 if (CheckValiePairKeyValue(entry))
                 {
@@ -225,7 +226,7 @@ namespace com.garrarel.coltexpress
                 {
                     Debug.LogError("SaveData::PostData - Key " + saved.Key + " is too long");
                 }
-                lFields.AppendFormat("\"{0}\":\"{1}\"", saved.Key, ConvertDataToString(saved.Value));
+                lFields.AppendFormat("\"{0}\":\"{1}\"", saved.Key, ConvertDataToString(saved.Value).Replace("\\", "\\\\").Replace("\"", "\\\""));
                 lFields.Append(",");
             }
             // Drops the trailing comma; an empty result gives "{}".
@@ -237,14 +238,13 @@ namespace com.garrarel.coltexpress
 
         private bool CheckValiePairKeyValue(DictionaryEntry aEntry)
         {
-            string[] pairs = aEntry.Value.ToString().Split(';');
+            string[] pairs = aEntry.Value.ToString().Split(new char[] { ';' }, 3);
 
             return pairs.Length == 3;
         }
 
         /// <summary>
-        /// A string value holding ';' yields more than three parts and is later rejected by the
-        /// three-part check.
+        /// A string value holding ';' is read back whole, as splitting stops at the third part.
         /// </summary>
         private string ConvertDataToString(SavedObject obj)
         {
@@ -258,7 +258,7 @@ namespace com.garrarel.coltexpress
         /// </summary>
         private SavedObject ConvertStringToData(string s)
         {
-            string[] split = s.Split(new char[] { ';' });
+            string[] split = s.Split(new char[] { ';' }, 3);
             if (split.Length != 3)
             {
                 Debug.LogError("SaveData::ConvertStringToData - Cannot convert string to obj");
@@ -277,9 +277,13 @@ namespace com.garrarel.coltexpress
                     lRes.Object = long.Parse(split[2]);
                     break;
                 case ESupportedType.Float:
-                    // float.Parse and ToString use the current culture, so a value written under
-                    // one decimal separator may not parse under another.
-                    lRes.Object = float.Parse(split[2]);
+                    // ToString uses the current culture, so either decimal separator is accepted
+                    // before falling back to the current culture's own format.
+                    float lFloatValue;
+                    if (float.TryParse(split[2].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out lFloatValue))
+                        lRes.Object = lFloatValue;
+                    else
+                        lRes.Object = float.Parse(split[2]);
                     break;
                 case ESupportedType.String:
                     lRes.Object = (split[2]);
