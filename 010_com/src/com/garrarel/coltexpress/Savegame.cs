@@ -496,6 +496,7 @@ namespace com.garrarel.coltexpress
         public void DeleteSetting(string key) {
             if (m_settingData.SavedObjects.ContainsKey(key)) {
                 m_settingData.SavedObjects.Remove(key);
+                m_hasSettingChanged = true;
             }
         }
 
@@ -503,6 +504,7 @@ namespace com.garrarel.coltexpress
             if (m_gameData.SavedObjects.ContainsKey(key)) {
                 m_gameData.SavedObjects.Remove(key);
                 m_deletedKeys.Add(key);
+                m_hasGameDataChanged = true;
             }
         }
 
