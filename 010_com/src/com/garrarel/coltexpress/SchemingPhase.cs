@@ -207,9 +207,10 @@ namespace com.garrarel.coltexpress
             m_Round.CurrentStep.OnPlayerTurn += OnPlayerTurn;
 
             // When standby players must ride in, the step waits for their spawn and runs from the
-            // callback; character tweaks are not applied on that path.
+            // callback; character tweaks are applied there once the spawn ends.
             if( SpawnPlayerIfNeeded( () =>
             {
+                ProcessCharacterTweak();
                 LaunchStepPhase( m_Round.CurrentStepType ); } ) )
             {
                 return;
