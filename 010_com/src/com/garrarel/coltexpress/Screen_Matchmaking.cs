@@ -500,9 +500,8 @@ namespace com.garrarel.coltexpress
 				if (Game.Instance.MatchMaking.m_State == MatchMakingManager.EMatchMakingState.StartPrivateGame ||
 					Game.Instance.MatchMaking.m_State == MatchMakingManager.EMatchMakingState.StartPublicGame)
 				{
-					// The unconditional break at the end of the body means only index 1 is
-					// examined. The start is forced only when the second listed player is human
-					// and is the connected player.
+					// The loop stops at the first human player after index 0. The start is forced
+					// only when that player is the connected player.
 					for (int i = 1; i < DoWOnlineManager.Instance.Persistence.CurrentGameDetails.players.Count; ++i)
 					{
 						if (!DoWOnlineManager.Instance.Persistence.CurrentGameDetails.players[i].is_bot)
@@ -515,8 +514,8 @@ namespace com.garrarel.coltexpress
 
 								break;
 							}
+							break;
 						}
-						break;
 					}
 				}
 			}
@@ -570,11 +569,9 @@ namespace com.garrarel.coltexpress
 			// Check if the player is already in my list
 			if (!m_Players.ContainsKey(player.w_w_w_id))
 			{
-				// The slot is picked by insertion order: the Nth distinct player added takes
-				// PlayerSlot[N-1]. This relies on ClearPlayers running first whenever the list is
-				// rebuilt; otherwise counts and slots drift. More distinct players than
-				// PlayerSlot.Length throws an index exception.
-				m_Players[player.w_w_w_id] = PlayerSlot[m_Players.Count];
+				// The slot is the first PlayerSlot not already held by a listed player. More
+				// distinct players than PlayerSlot.Length throws an index exception.
+				m_Players[player.w_w_w_id] = FindFreeSlot();
 
 				m_Players[player.w_w_w_id].Name = player.name;
 				m_Players[player.w_w_w_id].Player = player;
@@ -604,6 +601,18 @@ namespace com.garrarel.coltexpress
 			}
 		}
         
+        private MatchMaking_Player_Item FindFreeSlot()
+        {
+            for (int i = 0; i < PlayerSlot.Length; ++i)
+            {
+                if (!m_Players.ContainsValue(PlayerSlot[i]))
+                {
+                    return PlayerSlot[i];
+                }
+            }
+            return PlayerSlot[m_Players.Count];
+        }
+
         private void ResetSlots(Int32 startIndex = 0)
         {
 			Debug.Log("Screen_Matchmaking.ResetSlots: from " + startIndex + " to " + Game.Instance.Setup.NumberOfPlayers);
