@@ -16,6 +16,7 @@ namespace com.garrarel.coltexpress {
     public float TrainInstantiationProgress { get; private set; }
 
     private float m_LastDetachDist = 0;
+    private int m_PendingDetachCount = 0;
 
     public int LastWagonIndex {
       get {
@@ -298,6 +299,7 @@ namespace com.garrarel.coltexpress {
 
     public void DetachWagon(int aWagonIndex, float aDistance, System.Action aCallBack = null) {
       m_DetachWagonCallback = aCallBack;
+      m_PendingDetachCount = Wagons.Count - aWagonIndex;
       // The given wagon and every wagon behind it are detached. DetachWagonDone is handed to each
       // of them.
       for (int i = aWagonIndex; i < Wagons.Count; ++i) {
@@ -309,6 +311,9 @@ namespace com.garrarel.coltexpress {
     }
 
     void DetachWagonDone() {
+      if (--m_PendingDetachCount > 0) {
+        return;
+      }
       if (OnDetachWagon != null) { 
         // OnDetachWagon is raised once for every wagon currently flagged as detached.
         for (int i = 0; i < Wagons.Count; ++i) {
