@@ -554,9 +554,9 @@ namespace com.garrarel.coltexpress
 		public Loot RemoveLoot(LootData data)
 		{
 			// Matches by type, floor and value only, so the first loot of equal value is removed;
-			// a miss gives null, and RemoveLoot then dereferences it.
+			// a miss returns null.
 			Loot loot = Loots[data.Location][data.LootType].Find(delegate (Loot x) { return x.LootData.LootValue == data.LootValue; });
-			return RemoveLoot(loot);
+			return loot == null ? null : RemoveLoot(loot);
 		}
 
 		public Loot GetLoot(LootData data)
@@ -607,7 +607,7 @@ namespace com.garrarel.coltexpress
 		{
 			if (aHeight == EWagonHeightLayer.Inside || aHeight == EWagonHeightLayer.Roof)
 			{
-				RemoveDesperadoFromWagon(aCharacterToMove, aHeight, aDepth, aRepositionAllObject);
+				RemoveDesperadoFromWagon(aCharacterToMove, aHeight, aDepth, aSnapAnimation, aRepositionAllObject);
 				mDispositionWorkers[aHeight][aDepth].ForceObjectAtIndex(aCharacterToMove, newPosition, (aSnapAnimation ? 0 : aTime), aCallback);
 			}
 		}
