@@ -167,11 +167,11 @@ namespace Tests
 				return lBuilt;
 			}
 			DirectoryInfo lDir = new DirectoryInfo(AppContext.BaseDirectory);
-			while (!Directory.Exists(Path.Combine(lDir.FullName, "010_com")))
+			while (!Directory.Exists(Path.Combine(lDir.FullName, "StreamingAssets")))
 			{
 				lDir = lDir.Parent;
 			}
-			return Path.Combine(lDir.FullName, "010_com", "StreamingAssets", "SnowstormTemplates", "versionables");
+			return Path.Combine(lDir.FullName, "StreamingAssets", "SnowstormTemplates", "versionables");
 		}
 	}
 

@@ -8,6 +8,39 @@ using Object = UnityEngine.Object;
 
 namespace BelmeZa
 {
+    public class NullFinderResult
+    {
+        public NullFinderResult()
+        {
+        
+        }
+        /// <summary>
+        /// Both counters start at zero.
+        /// </summary>
+        public int m_NullFound;
+        public int m_InjectDone;
+    }
+
+    /// <summary>
+    /// Can mark only fields; any option left unset in the attribute usage stays false.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)] public class SerializableOptions: Attribute
+    {
+        public bool RequireNotNull { get; set; }
+        
+        public bool AutoInjectFromScene { get; set; }
+        public bool AutoInjectFromGameObject { get; set; }
+        public bool AutoInjectFromChildren { get; set; }
+    
+        public bool FindAll { get; set; }
+        public bool ContentsNotNull { get; set; }
+
+        public SerializableOptions()
+        {
+
+        }
+    }
+
     /// <summary>
     /// Goes through the fields marked with SerializableOptions of the behaviours given. An empty
     /// field (null, or an empty array) is filled from the first place its options name that has
