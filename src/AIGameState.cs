@@ -261,9 +261,9 @@ public class AIGameState
 	{
 		Dictionary<TKey, List<TValue>> clone = new Dictionary<TKey, List<TValue>>(dic.Count);
 
-		foreach (var bob in dic)
+		foreach (var pair in dic)
 		{
-			List<TValue> list = dic[bob.Key];
+			List<TValue> list = dic[pair.Key];
 			List<TValue> clonedList = new List<TValue>(list.Count);
 
 			for (int i = 0; i < list.Count; i++)
@@ -273,7 +273,7 @@ public class AIGameState
 				clonedList.Add((TValue)list[i].Clone());
 			}
 
-			clone.Add(bob.Key, clonedList);
+			clone.Add(pair.Key, clonedList);
 		}
 
 		return clone;

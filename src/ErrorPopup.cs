@@ -8,7 +8,7 @@ public class ErrorPopup : GenericPopupScreen
 
     public void SetErrorText(ErrorCode aErrorCode)
     {
-        string _lTxt = string.Empty;
+        string lText = string.Empty;
 
         if (aErrorCode == ErrorCode.SERVEUR_HS ||
             aErrorCode == ErrorCode.DIVERS ||
@@ -26,13 +26,13 @@ public class ErrorPopup : GenericPopupScreen
             aErrorCode == ErrorCode.SERVER_IN_MAINTENANCE)
         {
             // The general message gets the numeric code as its format argument.
-            _lTxt = string.Format(LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, "LABEL_MAIN_POPUP_ERROR_NETWORK_GENERAL"), (int)aErrorCode);
+            lText = string.Format(LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, "LABEL_MAIN_POPUP_ERROR_NETWORK_GENERAL"), (int)aErrorCode);
         }
         else if (aErrorCode == ErrorCode.DUPLICATES_SESSION)
         {
-            _lTxt = LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, "LABEL_MAIN_POPUP_ERROR_DUPLICATE_SESSION");
-            _lTxt += "\n";
-            _lTxt += LocalizationUtil.LocalizeString(ELocalizationSection.Online, "ERROR_DISCONNECT");
+            lText = LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, "LABEL_MAIN_POPUP_ERROR_DUPLICATE_SESSION");
+            lText += "\n";
+            lText += LocalizationUtil.LocalizeString(ELocalizationSection.Online, "ERROR_DISCONNECT");
 
             // Game is told about the duplicate session right away, before the player confirms.
             BelmeZa.MonoSingleton<Game>.Instance.DuplicateSession();
@@ -45,11 +45,11 @@ public class ErrorPopup : GenericPopupScreen
         }
         else
         {
-            // Any other code leaves _lTxt empty, so the popup shows blank text.
+            // Any other code leaves lText empty, so the popup shows blank text.
             Debug.Log("No process " + aErrorCode.ToString());
         }
 
-        Text = _lTxt;
+        Text = lText;
     }
 
     public void SetErrorText(string aDesc)

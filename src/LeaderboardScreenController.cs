@@ -143,13 +143,13 @@ public class LeaderboardScreenController : UIScreen
             // non-zero scores and 10/20/30 percent, gold = (int)(2)+1 = 3, silver = (int)(4+1) = 5
             // and copper = (int)(6+1) = 7, so the limits are 3, 8 and 15. For non-negative values,
             // adding 1 inside or outside the cast gives the same result.
-            int copperRedalSize = (int)(leaderBoardSize * (BelmeZa.MonoSingleton<ApplicationManager>.Instance.Configuration.Leaderboard.m_PercentCopperMedal / 100.0f) + 1);
+            int copperMedalSize = (int)(leaderBoardSize * (BelmeZa.MonoSingleton<ApplicationManager>.Instance.Configuration.Leaderboard.m_PercentCopperMedal / 100.0f) + 1);
             int silverMedalSize = (int)(leaderBoardSize * (BelmeZa.MonoSingleton<ApplicationManager>.Instance.Configuration.Leaderboard.m_PercentSilverMedal / 100.0f) + 1);
             int goldMedalSize = (int)(leaderBoardSize * (BelmeZa.MonoSingleton<ApplicationManager>.Instance.Configuration.Leaderboard.m_PercentGoldMedal / 100.0f)) + 1;
 
             m_MinGoldMedalRank = goldMedalSize;
             m_MinSilverMedalRank = goldMedalSize + silverMedalSize;
-            m_MinCopperMedalRank = goldMedalSize + silverMedalSize + copperRedalSize;
+            m_MinCopperMedalRank = goldMedalSize + silverMedalSize + copperMedalSize;
         }
 
         // Each medal's minimum score is the score held at its limit rank in the full data. Zero

@@ -563,7 +563,7 @@ public class MatchMakingManager : MonoBehaviour {
 
     private List<GameDetails> FindCustomGameToJoin()
     {
-        GameDetails aEach;
+        GameDetails game;
         UnityEngine.Debug.Log("MatchMakingManager::FindCustomGameToJoin");
 
         var connectedPlayer = MonoSingleton<DoWOnlineManager>.Instance.Persistence.ConnectedPlayer;
@@ -576,51 +576,51 @@ public class MatchMakingManager : MonoBehaviour {
         GameConfiguratonData gameData;
         EGameVariantType variant1, variant2;
         var minRank = MonoSingleton<ApplicationManager>.Instance.Configuration.GameOptionRankConfig.Ranks[Game.Instance.Setup.RankCategory];
-        bool aSame = true;
+        bool playersAccepted = true;
 
         for (var i = 0; i < games.Count; i++)
         {
             try
             {
-                aSame = true;
-                aEach = games[i];
-                UnityEngine.Debug.Log("MatchMakingManager::FindCustomGameToJoin GameID: " + aEach.game_id);
+                playersAccepted = true;
+                game = games[i];
+                UnityEngine.Debug.Log("MatchMakingManager::FindCustomGameToJoin GameID: " + game.game_id);
 
-                if (aEach.configuration.max_players > Game.Instance.Setup.NumberOfPlayers || aEach.configuration.min_players < Game.Instance.Setup.NumberOfPlayers)
+                if (game.configuration.max_players > Game.Instance.Setup.NumberOfPlayers || game.configuration.min_players < Game.Instance.Setup.NumberOfPlayers)
                     continue;
                 UnityEngine.Debug.Log("MatchMakingManager::FindCustomGameToJoin Nb Player ok");
 
-                if (MonoSingleton<DoWOnlineManager>.Instance.Persistence.ConnectedPlayer.rank_score < aEach.configuration.min_rankscore)
+                if (MonoSingleton<DoWOnlineManager>.Instance.Persistence.ConnectedPlayer.rank_score < game.configuration.min_rankscore)
                     continue;
                 UnityEngine.Debug.Log("MatchMakingManager::FindCustomGameToJoin rank score ok");
 
-                if (aEach.configuration.min_karma > connectedPlayer.karma)
+                if (game.configuration.min_karma > connectedPlayer.karma)
                     continue;
                 UnityEngine.Debug.Log("Screen_Matchmaking::FindCustomGameToJoin karma ok");
 
-                if (Game.Instance.Setup.MinKarma > aEach.configuration.min_karma)
+                if (Game.Instance.Setup.MinKarma > game.configuration.min_karma)
                     continue;
                 UnityEngine.Debug.Log("Screen_Matchmaking::FindCustomGameToJoin karma min ok");
 
-                for (var j = 0; j < aEach.players.Count; j++)
+                for (var j = 0; j < game.players.Count; j++)
                 {
-                    if (aEach.players[j].rank_score < minRank)
+                    if (game.players[j].rank_score < minRank)
                     {
-                        aSame = false;
+                        playersAccepted = false;
                     }
-                    if (MonoSingleton<DoWOnlineManager>.Instance.Lobby.Players.GetIgnoredPlayers().Find(T => T.w_w_w_id == aEach.players[j].w_w_w_id) != null)
+                    if (MonoSingleton<DoWOnlineManager>.Instance.Lobby.Players.GetIgnoredPlayers().Find(T => T.w_w_w_id == game.players[j].w_w_w_id) != null)
                     {
-                        aSame = false;
+                        playersAccepted = false;
                     }
-                    if (aEach.players[j].karma < Game.Instance.Setup.MinKarma)
+                    if (game.players[j].karma < Game.Instance.Setup.MinKarma)
                     {
-                        aSame = false;
+                        playersAccepted = false;
                     }
                 };
 
-                if (aSame == false)
+                if (playersAccepted == false)
                     continue;
-                gameData = ByteConverter.ByteArrayToObject<GameConfiguratonData>(aEach.configuration.data);
+                gameData = ByteConverter.ByteArrayToObject<GameConfiguratonData>(game.configuration.data);
 
                 if (gameData.variantes.Length > 0)
                 {
@@ -640,7 +640,7 @@ public class MatchMakingManager : MonoBehaviour {
                     variant2 = EGameVariantType.None;
                 }
 
-                if (aEach.configuration.rated != Game.Instance.Setup.OptionIsActive(EGameOption.RankedGame))
+                if (game.configuration.rated != Game.Instance.Setup.OptionIsActive(EGameOption.RankedGame))
                     continue;
                 UnityEngine.Debug.Log("Screen_Matchmaking::FindCustomGameToJoin same option : RankedGame ");
 
@@ -656,7 +656,7 @@ public class MatchMakingManager : MonoBehaviour {
                     continue;
                 UnityEngine.Debug.Log("Screen_Matchmaking::FindCustomGameToJoin same variant: " + variant2.ToString());
 
-                listBestGame.Add(aEach);
+                listBestGame.Add(game);
             }
             catch (Exception x)
             {

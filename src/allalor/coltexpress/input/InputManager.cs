@@ -210,7 +210,7 @@ namespace allalor.coltexpress.input
                 for (int touchIndex = 0; touchIndex < touchCount; ++touchIndex)
                 {
                     int lFingerId = 0;
-                    bool lBField = false;
+                    bool lIsNewTouch = false;
 
                     lFingerId = Input.GetTouch(touchIndex).fingerId;
 
@@ -218,7 +218,7 @@ namespace allalor.coltexpress.input
                     {
                         //It's a new finger - TouchBegan        
                         m_TouchById[lFingerId] = new TouchInfo(lFingerId);
-                        lBField = true;
+                        lIsNewTouch = true;
 
                         // A reused finger id takes over the last down time and the last hit object
                         // from the released touch, so double taps work across separate touches.
@@ -237,10 +237,10 @@ namespace allalor.coltexpress.input
                     // touch, the same as a new finger.
                     if (individualTouchInfo.m_Released)
                     {
-                        lBField = true;
+                        lIsNewTouch = true;
                     }
 
-                    if (lBField)
+                    if (lIsNewTouch)
                     {
                         individualTouchInfo.m_IsOverGUI = false;
 
@@ -319,7 +319,7 @@ namespace allalor.coltexpress.input
 
                         if (overUI)
                         {
-                            if (lBField)
+                            if (lIsNewTouch)
                             {
                                 // m_HasStartedOverGUI is set only on the frame the touch begins
                                 // and is never cleared here.
@@ -370,7 +370,7 @@ namespace allalor.coltexpress.input
                         individualTouchInfo.m_ObjectHit = individualTouchInfo.m_ObjectsHit[0];
                         individualTouchInfo.m_TouchingInteractiveObject = true;
 
-                        if (lBField)
+                        if (lIsNewTouch)
                         {
                             // m_StartedOn is set only on the first frame, so it keeps the object
                             // the touch began on.

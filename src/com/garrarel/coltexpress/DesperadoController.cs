@@ -774,14 +774,14 @@ namespace com.garrarel.coltexpress
                     lSequence.Append( GetOfficerSeq( lPlayer, m_WagonIndex, EWagonHeightLayer.Roof, ref aWagonToShow, false, () =>
                     {
                         var lWagonToShow = new List<int>();
-                        var refLSequence = OfficerShoot( aController, ref lWagonToShow, aKnockBackDir );
+                        var lNextShotSequence = OfficerShoot( aController, ref lWagonToShow, aKnockBackDir );
 
-                        if ( refLSequence == null )
+                        if ( lNextShotSequence == null )
                         {
                             return;
                         }
 
-                        lSequence.Append( refLSequence );
+                        lSequence.Append( lNextShotSequence );
 
                     } ) );
                 }
@@ -796,14 +796,14 @@ namespace com.garrarel.coltexpress
                     lSequence.Append( KnockBack( lPlayer, m_WagonIndex, m_WagonIndex + ( lKnocBackDir == ESide.Left ? 1 : -1 ), lPlayer.Position.Floor, ref aWagonToShow, aCallback: () =>
                     {
                         var lWagonToShow = new List<int>();
-                        var refLSequence = OfficerShoot( aController, ref lWagonToShow, lKnocBackDir );
+                        var lNextShotSequence = OfficerShoot( aController, ref lWagonToShow, lKnocBackDir );
 
-                        if ( refLSequence == null )
+                        if ( lNextShotSequence == null )
                         {
                             return;
                         }
 
-                        lSequence.Append( refLSequence );
+                        lSequence.Append( lNextShotSequence );
 
                     }) );
                 }

@@ -184,15 +184,15 @@ namespace com.garrarel.coltexpress
 				GameState.NextPlayers = request.next_player_ids;
 			}
 
-			string lNextPlayersField = "DistantGameplayLogic::SetNextPlayerReady() Nextplayers = ";
+			string lNextPlayersLog = "DistantGameplayLogic::SetNextPlayerReady() Nextplayers = ";
 			if (GameState.NextPlayers != null)
 			{
 				for (int i = 0; i < GameState.NextPlayers.Count; i++)
 				{
-					lNextPlayersField += GameState.NextPlayers[i] + ", ";
+					lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 				}
 			}
-			Debug.Log(lNextPlayersField);
+			Debug.Log(lNextPlayersLog);
 		}
 
 
@@ -263,16 +263,16 @@ namespace com.garrarel.coltexpress
 			}
 
 			GameState.NextPlayers = request.next_player_ids;
-			var lNextPlayersField = "DistantGameplayLogic::PlayerTimeOutRequest() Nextplayers = ";
+			var lNextPlayersLog = "DistantGameplayLogic::PlayerTimeOutRequest() Nextplayers = ";
 
 			if (GameState.NextPlayers != null)
 			{
 				for (var lNextPlayerIndex = 0; lNextPlayerIndex < GameState.NextPlayers.Count; lNextPlayerIndex++)
 				{
-					lNextPlayersField += GameState.NextPlayers[lNextPlayerIndex] + ", ";
+					lNextPlayersLog += GameState.NextPlayers[lNextPlayerIndex] + ", ";
 				}
 			}
-			Debug.Log(lNextPlayersField);
+			Debug.Log(lNextPlayersLog);
 
 			// This client plays the offender's turns until ActionCommited removes the id.
 			mTimedOutPlayerIdsWeShouldPlayFor.Add(request.offender_id);
@@ -420,15 +420,15 @@ namespace com.garrarel.coltexpress
 		{
 			Debug.Log("DistantGameplayLogic::SendNextPlayerTurnEvent(aTurnType=" + aTurnType + ")");
 
-			string lNextPlayersField = "DistantGamePlayComponent::SendNextPlayerTurnEvent() Nextplayers = ";
+			string lNextPlayersLog = "DistantGamePlayComponent::SendNextPlayerTurnEvent() Nextplayers = ";
 			if (GameState.NextPlayers != null)
 			{
 				for (int i = 0; i < GameState.NextPlayers.Count; i++)
 				{
-					lNextPlayersField += GameState.NextPlayers[i] + ", ";
+					lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 				}
 			}
-			Debug.Log(lNextPlayersField);
+			Debug.Log(lNextPlayersLog);
 
 			NextPlayerTurn nextPlayerTurn = new NextPlayerTurn(DoWOnlineManager.Instance.Persistence.ConnectedPlayer.id, (int)aTurnType, DoWOnlineManager.Instance.Persistence.ConnectedPlayer.name, GameState.NextPlayers);
 			GameState.Events.Add((IEvent)(object)nextPlayerTurn);
@@ -527,15 +527,15 @@ namespace com.garrarel.coltexpress
 			// The incoming state replaces the local one before any check, even for a GameStarted
 			// message that is then ignored.
 			GameState = message.GameState;
-			string lNextPlayersField = "DistantGameplayLogic::MessageReceived GameState.Nextplayers = ";
+			string lNextPlayersLog = "DistantGameplayLogic::MessageReceived GameState.Nextplayers = ";
 			if (GameState.NextPlayers != null)
 			{
 				for (int i = 0; i < GameState.NextPlayers.Count; i++)
 				{
-					lNextPlayersField += GameState.NextPlayers[i] + ", ";
+					lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 				}
 			}
-			Debug.Log(lNextPlayersField);
+			Debug.Log(lNextPlayersLog);
 
 			if (message.MessageType == MessageType.GameInitialized)
 			{
@@ -617,16 +617,16 @@ namespace com.garrarel.coltexpress
 					PlayedCard playedCardEvent = aEvent as PlayedCard;
 					GameState.NextPlayers = playedCardEvent.NextPlayersList;
 
-					string lNextPlayersField = "DistantGameplayLogic::ExecuteEvent OnPlayedCard GameState.Nextplayers = ";
+					string lNextPlayersLog = "DistantGameplayLogic::ExecuteEvent OnPlayedCard GameState.Nextplayers = ";
 
 					if (GameState.NextPlayers != null)
 					{
 						for (int i = 0; i < GameState.NextPlayers.Count; i++)
 						{
-							lNextPlayersField += GameState.NextPlayers[i] + ", ";
+							lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 						}
 					}
-					Debug.Log(lNextPlayersField);
+					Debug.Log(lNextPlayersLog);
 
 					if (playedCardEvent != null)
 					{
@@ -680,16 +680,16 @@ namespace com.garrarel.coltexpress
 					{
 						GameState.NextPlayers = playedActionEvent.NextPlayersList;
 
-						string lNextPlayersField = "DistantGameplayLogic::ExecuteEvent PlayedAction GameState.Nextplayers = ";
+						string lNextPlayersLog = "DistantGameplayLogic::ExecuteEvent PlayedAction GameState.Nextplayers = ";
 
 						if (GameState.NextPlayers != null)
 						{
 							for (int i = 0; i < GameState.NextPlayers.Count; i++)
 							{
-								lNextPlayersField += GameState.NextPlayers[i] + ", ";
+								lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 							}
 						}
-						Debug.Log(lNextPlayersField);
+						Debug.Log(lNextPlayersLog);
 
 						if (mOnlineHackNumberOfActionsISent > 0)
 						{
@@ -813,15 +813,15 @@ namespace com.garrarel.coltexpress
 				Debug.Log("DistantGameplayLogic::ExecuteEvent :: NextPlayerTurn");
 
 				GameState.NextPlayers = nextPlayerTurnEvent.NextPlayersList;
-				string lNextPlayersField = "DistantGameplayLogic::ExecuteEvent NextPlayerTurn GameState.Nextplayers = ";
+				string lNextPlayersLog = "DistantGameplayLogic::ExecuteEvent NextPlayerTurn GameState.Nextplayers = ";
 				if (GameState.NextPlayers != null)
 				{
 					for (int i = 0; i < GameState.NextPlayers.Count; i++)
 					{
-						lNextPlayersField += GameState.NextPlayers[i] + ", ";
+						lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 					}
 				}
-				Debug.Log(lNextPlayersField);
+				Debug.Log(lNextPlayersLog);
 
 				// True when the next player is one whose turns this client took over after a
 				// timeout.
@@ -857,15 +857,15 @@ namespace com.garrarel.coltexpress
 			Game.Instance.StartCoroutine(ContinueQueueExecution());
 
 			GameState.NextPlayers = aNextPlayerTurnEvent.NextPlayersList;
-			string lNextPlayersField = "DistantGameplayLogic::ContinueNextPlayerTurnEvent NextPlayerTurn GameState.Nextplayers = ";
+			string lNextPlayersLog = "DistantGameplayLogic::ContinueNextPlayerTurnEvent NextPlayerTurn GameState.Nextplayers = ";
 			if (GameState.NextPlayers != null)
 			{
 				for (int i = 0; i < GameState.NextPlayers.Count; i++)
 				{
-					lNextPlayersField += GameState.NextPlayers[i] + ", ";
+					lNextPlayersLog += GameState.NextPlayers[i] + ", ";
 				}
 			}
-			Debug.Log(lNextPlayersField);
+			Debug.Log(lNextPlayersLog);
 
 			UpdateNextPlayer(mTimedOutPlayerIdsWeShouldPlayFor.Contains(GameState.NextPlayers[0]));
 		}

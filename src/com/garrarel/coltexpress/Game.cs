@@ -208,10 +208,10 @@ namespace com.garrarel.coltexpress
 
 		private void OnTransitionInDone(RData aTriggeringScreenRData, UIScreen aTriggeringScreen)
 		{
-            RDataAndLayer useless = EScreenMap.Value[EScreen.DefaultTransition];
+            RDataAndLayer defaultTransition = EScreenMap.Value[EScreen.DefaultTransition];
             // The loading screen is shown with priority 20 and no hiding of other screens, so it
             // covers the transition. The menu screens underneath are hidden one by one instead.
-            if ( aTriggeringScreenRData.Equals(useless.m_Screen))
+            if ( aTriggeringScreenRData.Equals(defaultTransition.m_Screen))
 			{
 				// Show the loading screen on top of the transition screen
 				ScreenManager.OnScreenAnimationInDone -= OnTransitionInDone;

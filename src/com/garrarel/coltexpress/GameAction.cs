@@ -213,17 +213,17 @@ namespace com.garrarel.coltexpress
                 MonoSingleton<SoundManager>.Instance.PlaySound("UI_Game_TurnAI", null);
                 if (!(data.ActionType == EActionType.DrawCards || data.ActionType == EActionType.Punch))
                 {
-                    List<int> wagonTocamerahow = new List<int>();
+                    List<int> wagonsToShow = new List<int>();
                     if (m_controller.Position != null)
                     {
-                        wagonTocamerahow.Add(m_controller.Position.WagonIndex);
-                        CameraUtils.GameplayCamera.ShowWagonsOnScreen(wagonTocamerahow, m_controller.Position.IsOnTop, 1);
+                        wagonsToShow.Add(m_controller.Position.WagonIndex);
+                        CameraUtils.GameplayCamera.ShowWagonsOnScreen(wagonsToShow, m_controller.Position.IsOnTop, 1);
                     }
                     else
                     {
                         // A desperado with no position is framed at the last wagon.
-                        wagonTocamerahow.Add(MonoSingleton<Game>.Instance.Logic.Train.LastWagonIndex);
-                        CameraUtils.GameplayCamera.ShowWagonsOnScreen(wagonTocamerahow, false, 1);
+                        wagonsToShow.Add(MonoSingleton<Game>.Instance.Logic.Train.LastWagonIndex);
+                        CameraUtils.GameplayCamera.ShowWagonsOnScreen(wagonsToShow, false, 1);
                     }
                 }
             }

@@ -223,16 +223,16 @@ namespace com.garrarel.coltexpress
 		public void ToggleOptions(EGameOption option)
 		{
 			Debug.Log("GameSetup::ToggleOptions" + option.ToString());
-			bool lAddList = false;
-			bool lRemoveList = false;
+			bool lAddOption = false;
+			bool lRemoveOption = false;
 			if (option == EGameOption.MinimumKarma) // if option is karma
 			{
 				// Each press raises MinKarma by 20 until the next step would pass the player's
 				// limit, then it wraps to 0. With limit 50: 0, 20, 40, 0.
 				int karmaLimit = BelmeZa.MonoSingleton<ApplicationManager>.Instance.Configuration.GameOptionKarmaConfig.GetMinKarmaByPlayer(BelmeZa.MonoSingleton<DoWOnlineManager>.Instance.Persistence.ConnectedPlayer.karma);
 				MinKarma = MinKarma + 20 > karmaLimit ? 0 : MinKarma + 20;
-				lAddList = MinKarma > 0 && !Options.Contains(option);
-				lRemoveList = MinKarma == 0 && Options.Contains(option);
+				lAddOption = MinKarma > 0 && !Options.Contains(option);
+				lRemoveOption = MinKarma == 0 && Options.Contains(option);
 			}
 
 			else if (option == EGameOption.MinimumRank) // if option is rank
@@ -241,26 +241,26 @@ namespace com.garrarel.coltexpress
 				// ranked games.
 				RankCategory = BelmeZa.MonoSingleton<DoWOnlineManager>.Instance.PlayerHasEnoughRankedGame ? RankCategory + 1 : 0;
 				RankCategory = RankCategory > 4 ? 0 : RankCategory;
-				lAddList = RankCategory > 0 && !Options.Contains(option);
-				lRemoveList = RankCategory == 0 && Options.Contains(option);
+				lAddOption = RankCategory > 0 && !Options.Contains(option);
+				lRemoveOption = RankCategory == 0 && Options.Contains(option);
 			}
 			else
 			{
-				lAddList = !Options.Contains(option);
+				lAddOption = !Options.Contains(option);
 				// For plain options exactly one of add or remove happens; karma and rank may do
 				// neither, and then empty lists are still broadcast.
-				lRemoveList = !lAddList;
+				lRemoveOption = !lAddOption;
 			}
 
 			List<EGameOption> lAdd = new List<EGameOption>();
 			List<EGameOption> lRemove = new List<EGameOption>();
 
-			if (lAddList)
+			if (lAddOption)
 			{
 				Options.Add(option);
 				lAdd.Add(option);
 			}
-			else if (lRemoveList)
+			else if (lRemoveOption)
 			{
 				Options.Remove(option);
 				lRemove.Add(option);

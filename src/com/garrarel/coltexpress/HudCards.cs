@@ -663,8 +663,8 @@ namespace com.garrarel.coltexpress
 
             // Among the hit objects, the one with the lowest z is taken, which is the card nearest
             // the camera given the layering above.
-            GameObject avantDerniereCarte = info.HighestSelectionOrderObjects.OrderBy(x => x.transform.position.z).ElementAt(0);
-            ActionCard aCard = CardManager.Instance.GetCard(avantDerniereCarte);
+            GameObject nearestCardObject = info.HighestSelectionOrderObjects.OrderBy(x => x.transform.position.z).ElementAt(0);
+            ActionCard aCard = CardManager.Instance.GetCard(nearestCardObject);
 
             // During a tutorial lock, only cards of the locked type respond.
             if (aCard != null && tutorialCardBlock != EActionType.None && tutorialCardBlock != aCard.ActionData.ActionType)

@@ -83,18 +83,18 @@ namespace com.garrarel.coltexpress {
             Vector3 p_startingPos = this.PlayerSlots[playerIndex].Player.transform.position;
             Vector3 p_endingPos = this.PlayerSlots[newPosIndex].Player.transform.position;
 
-            ResultPlayerRect p_p = this.PlayerSlots[playerIndex].RemovePlayer();
-            p_p.UpdateToIndex(newPosIndex);
+            ResultPlayerRect p_movedRect = this.PlayerSlots[playerIndex].RemovePlayer();
+            p_movedRect.UpdateToIndex(newPosIndex);
 
-            Sequence p_sequence = AnimateToPosition(p_p, newPosIndex, p_endingPos, this.TimeToMoveOneSlot, true);
+            Sequence p_sequence = AnimateToPosition(p_movedRect, newPosIndex, p_endingPos, this.TimeToMoveOneSlot, true);
             p_sequence.AppendCallback(delegate() {
-                OnAnimFinish(p_p, newPosIndex);
+                OnAnimFinish(p_movedRect, newPosIndex);
             });
 
             // Only a player moving into first place gets the trail effect. OnAnimFinish switches
             // it off.
             if (newPosIndex == 0) {
-                p_p.FXTrail.SetActive(true);
+                p_movedRect.FXTrail.SetActive(true);
             }
 
             // Every player between the new slot and the old one shifts down by one slot. Each of
@@ -117,7 +117,7 @@ namespace com.garrarel.coltexpress {
             p_sequence.OnComplete(OnMoveToNewPos);
             
             // Drawing the moving rect last keeps it on top of the rects it passes over.
-            p_p.transform.SetAsLastSibling();
+            p_movedRect.transform.SetAsLastSibling();
         }
 
 

@@ -745,11 +745,11 @@ namespace com.garrarel.coltexpress
 
 		private void OnTransitionInDone(RData aTriggeringScreenRData, UIScreen aTriggeringScreen)
 		{
-			RDataAndLayer rdal = EScreenMap.Value[EScreen.DefaultTransition];
+			RDataAndLayer defaultTransition = EScreenMap.Value[EScreen.DefaultTransition];
 
 			// The handler can fire for any screen, so it acts only on the default transition and
 			// then unsubscribes itself.
-			if (aTriggeringScreenRData.Equals(rdal.m_Screen))
+			if (aTriggeringScreenRData.Equals(defaultTransition.m_Screen))
 			{
 				BelmeZa.ScreenManager.OnScreenAnimationInDone -= OnTransitionInDone;
 
