@@ -48,8 +48,7 @@ public class ConditionActionTargetWagonHasLootTypeAndOpponentInRange : AIActionC
 		{
 			var ll = lootsandlayer[i];
 			if (ll.Floor != m_lootFloor && m_lootFloor != EWagonHeightLayer.Both) continue;
-			var ll2 = lootsandlayer[i];
-			if (ll2.Loot != m_lootType) continue;
+			if (ll.Loot != m_lootType) continue;
 
 			contains = true;
 			break;
@@ -58,19 +57,19 @@ public class ConditionActionTargetWagonHasLootTypeAndOpponentInRange : AIActionC
 		if (!contains)
 			return 0;
 
-		foreach (var chpos in state.CharacterPositions)
+		foreach (var characterPosition in state.CharacterPositions)
 		{
 			// The executor never counts as its own opponent; null positions are characters not on
 			// the train.
-			if (chpos.Key == executor) continue;
-			if (chpos.Value == null) continue;
+			if (characterPosition.Key == executor) continue;
+			if (characterPosition.Value == null) continue;
 
-			if (chpos.Value.WagonIndex == target.WagonIndex)
+			if (characterPosition.Value.WagonIndex == target.WagonIndex)
 				return Weight;
 
 			// Neighbouring wagons count only on the exact loot floor; with m_lootFloor set to Both
 			// no neighbour ever matches, while same-wagon opponents match on any floor.
-			if (Mathf.Abs(chpos.Value.WagonIndex - target.WagonIndex) == 1 && chpos.Value.Floor == m_lootFloor)
+			if (Mathf.Abs(characterPosition.Value.WagonIndex - target.WagonIndex) == 1 && characterPosition.Value.Floor == m_lootFloor)
 				return Weight;
         }
 
@@ -249,10 +248,10 @@ public class ConditionActionInsideAndTargetWagonHasMarshal : AIActionCondition<C
 			return Weight;
         }
 
-		var objs = BelmeZa.MonoSingleton<Game>.Instance.Logic.Deputies;
-		foreach (var marshal in objs)
+		var deputies = BelmeZa.MonoSingleton<Game>.Instance.Logic.Deputies;
+		foreach (var deputy in deputies)
 		{
-			if (marshal.Position.WagonIndex == target.WagonIndex && marshal.Position.Floor == target.Floor)
+			if (deputy.Position.WagonIndex == target.WagonIndex && deputy.Position.Floor == target.Floor)
 				return Weight;
 		}
 
@@ -333,13 +332,13 @@ public class ConditionActionHasAttributeAndWagonHasTwoOrMoreOpponent : AIActionC
 
 		int count = 0;
 		var floor = pos.Floor;
-		foreach (var tmp in state.CharacterPositions)
+		foreach (var characterPosition in state.CharacterPositions)
 		{
-			if (tmp.Value == null) continue;
+			if (characterPosition.Value == null) continue;
 
 			// The count includes the executor when it stands on the target wagon, and uses the
 			// executor's floor, not the target's.
-			if (tmp.Value.Floor == floor && tmp.Value.WagonIndex == target.WagonIndex)
+			if (characterPosition.Value.Floor == floor && characterPosition.Value.WagonIndex == target.WagonIndex)
 			{
 				++count;
 			}
@@ -361,13 +360,13 @@ public class ConditionActionMoveTargetHasOpponentWithLootType : AIActionConditio
 
 	public override int Evaluate(AIGameState state, ECharacter executor, CharacterPosition target)
 	{
-		foreach (var tmp in state.CharacterPositions)
+		foreach (var characterPosition in state.CharacterPositions)
 		{
-			if (tmp.Value == null) continue;
+			if (characterPosition.Value == null) continue;
 
-			if (tmp.Value.WagonIndex == target.WagonIndex
-				&& tmp.Value.Floor == target.Floor
-				&& state.LootsByCharacters[tmp.Key].Contains(m_lootType))
+			if (characterPosition.Value.WagonIndex == target.WagonIndex
+				&& characterPosition.Value.Floor == target.Floor
+				&& state.LootsByCharacters[characterPosition.Key].Contains(m_lootType))
 			{
 				return Weight;
 			}
@@ -650,12 +649,12 @@ public class ConditionActionIsLeaderAndTargetWagonHasNoOpponent : AIActionCondit
 		if (!state.GetLeadingCharacters().Contains(executor))
 			return 0;
 
-		foreach (var chamtgpos in state.CharacterPositions)
+		foreach (var characterPosition in state.CharacterPositions)
 		{
-			if (chamtgpos.Value == null) continue;
-			if (chamtgpos.Key == executor) continue;
+			if (characterPosition.Value == null) continue;
+			if (characterPosition.Key == executor) continue;
 			// Only the wagon index is compared, so an opponent on either floor blocks the score.
-			if (chamtgpos.Value.WagonIndex == target.WagonIndex)
+			if (characterPosition.Value.WagonIndex == target.WagonIndex)
 				return 0;
         }
 

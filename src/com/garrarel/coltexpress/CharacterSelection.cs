@@ -306,11 +306,11 @@ namespace com.garrarel.coltexpress
             // Retries until a free slot is hit; if every slot is disabled this loop never ends.
             do
             {
-                int lIndice = UnityRandom.Value.NextInt( m_CharacterSelectionSlot.Count );
+                int lSlotIndex = UnityRandom.Value.NextInt( m_CharacterSelectionSlot.Count );
 
-                if( m_CharacterSelectionSlot[ lIndice ].IsNotUsedByOtherPlayer )
+                if( m_CharacterSelectionSlot[ lSlotIndex ].IsNotUsedByOtherPlayer )
                 {
-                    m_SelectedCard = m_CharacterSelectionSlot[ lIndice ].m_Charater;
+                    m_SelectedCard = m_CharacterSelectionSlot[ lSlotIndex ].m_Charater;
                 }
             }
             while( m_SelectedCard == ECharacter.None );
@@ -461,10 +461,10 @@ namespace com.garrarel.coltexpress
                 // can have fewer players than requested.
                 while ( m_CharacterSelectionInfo.Count != lRequiredNbAiPlayers && lCharacterList.Count > 0 )
                 {
-                    int lAleat = UnityRandom.Value.NextInt( lCharacterList.Count );
+                    int lRandomIndex = UnityRandom.Value.NextInt( lCharacterList.Count );
 
-                    m_CharacterSelectionInfo.Add( new CharacterSelectionInfo( lCharacterList[ lAleat ], GameLogic.GetRandomAILevel(), m_CharacterSelectionInfo.Count + 1 ) );
-                    lCharacterList.RemoveAt( lAleat );
+                    m_CharacterSelectionInfo.Add( new CharacterSelectionInfo( lCharacterList[ lRandomIndex ], GameLogic.GetRandomAILevel(), m_CharacterSelectionInfo.Count + 1 ) );
+                    lCharacterList.RemoveAt( lRandomIndex );
                 }
 
                 StartCoroutine( DisplayAIInfoCoroutine( m_CharacterSelectionInfo ) );

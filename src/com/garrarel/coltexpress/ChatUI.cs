@@ -76,14 +76,14 @@ namespace com.garrarel.coltexpress
 				// The refresh runs first, then five seconds pass before the icons are applied, so
 				// the icons use stats requested on the previous pass.
 				yield return new WaitForSeconds(5f);
-				int num = 0;
+				int rowIndex = 0;
 				// Each pass reads Profiles[PlayerId] with the indexer, so every listed row's
 				// player id must already be a key in Profiles or this throws and ends the refresh
 				// loop.
-				while (num < this.m_ChatMessageScrollList.Items.Count)
+				while (rowIndex < this.m_ChatMessageScrollList.Items.Count)
 				{
-					this.m_ChatMessageScrollList.Items[num].GetComponent<ChatMessageScrollListElement>().SetIcon(MonoSingleton<DoWOnlineManager>.Instance.Lobby.Profiles[this.m_ChatMessageScrollList.Items[num].GetComponent<ChatMessageScrollListElement>().m_MessageInfo.PlayerId]);
-					num++;
+					this.m_ChatMessageScrollList.Items[rowIndex].GetComponent<ChatMessageScrollListElement>().SetIcon(MonoSingleton<DoWOnlineManager>.Instance.Lobby.Profiles[this.m_ChatMessageScrollList.Items[rowIndex].GetComponent<ChatMessageScrollListElement>().m_MessageInfo.PlayerId]);
+					rowIndex++;
 				}
 			}
 		}
@@ -157,11 +157,11 @@ namespace com.garrarel.coltexpress
 			if (this.m_Panel == ELobbyPanel.Favorites)
 			{
 				List<IPlayer> friendsPlayers = MonoSingleton<DoWOnlineManager>.Instance.Lobby.Players.GetFriendsPlayers();
-				int num = friendsPlayers.FindIndex((IPlayer x) => x.w_w_w_id == aPlayer.w_w_w_id);
+				int index = friendsPlayers.FindIndex((IPlayer x) => x.w_w_w_id == aPlayer.w_w_w_id);
 				// If the id is not found, FindIndex returns -1 and the list is redrawn unchanged.
-				if (num >= 0)
+				if (index >= 0)
 				{
-					friendsPlayers.RemoveAt(num);
+					friendsPlayers.RemoveAt(index);
 				}
 				this.UpdateScrollList(friendsPlayers);
 			}
@@ -172,10 +172,10 @@ namespace com.garrarel.coltexpress
 			if (this.m_Panel == ELobbyPanel.Ignore)
 			{
 				List<IPlayer> ignoredPlayers = MonoSingleton<DoWOnlineManager>.Instance.Lobby.Players.GetIgnoredPlayers();
-				int num = ignoredPlayers.FindIndex((IPlayer x) => x.w_w_w_id == aPlayer.w_w_w_id);
-				if (num >= 0)
+				int index = ignoredPlayers.FindIndex((IPlayer x) => x.w_w_w_id == aPlayer.w_w_w_id);
+				if (index >= 0)
 				{
-					ignoredPlayers.RemoveAt(num);
+					ignoredPlayers.RemoveAt(index);
 				}
 				this.UpdateScrollList(ignoredPlayers);
 			}
@@ -254,14 +254,14 @@ namespace com.garrarel.coltexpress
 			case ELobbyPanel.Ignore:
 			{
 				this.m_ChatMessageScrollList.ClearList();
-				List<IPlayer> list2 = this.AlphaSortList(MonoSingleton<DoWOnlineManager>.Instance.Lobby.Players.GetIgnoredPlayers());
-				for (int j = 0; j < list2.Count; j++)
+				List<IPlayer> ignoredPlayers = this.AlphaSortList(MonoSingleton<DoWOnlineManager>.Instance.Lobby.Players.GetIgnoredPlayers());
+				for (int j = 0; j < ignoredPlayers.Count; j++)
 				{
-					if (list2[j].name.ToLower().Contains(text.ToLower()))
+					if (ignoredPlayers[j].name.ToLower().Contains(text.ToLower()))
 					{
-						ChatMessageScrollListElement chatMessageScrollListElement2 = this.AddMessageToScrollList();
-						chatMessageScrollListElement2.SetElement(list2[j], MonoSingleton<DoWOnlineManager>.Instance.Lobby.ChatMessageList.Count);
-						MonoSingleton<DoWOnlineManager>.Instance.Lobby.AskPlayerInfo(chatMessageScrollListElement2, list2[j].w_w_w_id, list2[j].name);
+						ChatMessageScrollListElement element = this.AddMessageToScrollList();
+						element.SetElement(ignoredPlayers[j], MonoSingleton<DoWOnlineManager>.Instance.Lobby.ChatMessageList.Count);
+						MonoSingleton<DoWOnlineManager>.Instance.Lobby.AskPlayerInfo(element, ignoredPlayers[j].w_w_w_id, ignoredPlayers[j].name);
 					}
 				}
 				break;

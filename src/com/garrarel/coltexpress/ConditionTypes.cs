@@ -34,8 +34,8 @@ namespace com.garrarel.coltexpress
 			List<ECharacter> leadingCharacters = state.GetLeadingCharacters();
 			for (int i = 0; i < leadingCharacters.Count; i++)
 			{
-				CharacterPosition characterPosition2 = state.CharacterPositions[leadingCharacters[i]];
-				if (characterPosition2 != null && characterPosition2.WagonIndex == wagonIndex && characterPosition2.Floor == eWagonHeightLayer)
+				CharacterPosition leaderPosition = state.CharacterPositions[leadingCharacters[i]];
+				if (leaderPosition != null && leaderPosition.WagonIndex == wagonIndex && leaderPosition.Floor == eWagonHeightLayer)
 				{
 					return Weight;
 				}
@@ -70,17 +70,17 @@ namespace com.garrarel.coltexpress
 			{
 				return 0;
 			}
-			foreach (KeyValuePair<ECharacter, CharacterPosition> characterPosition2 in state.CharacterPositions)
+			foreach (KeyValuePair<ECharacter, CharacterPosition> other in state.CharacterPositions)
 			{
-				if (characterPosition2.Value == null)
+				if (other.Value == null)
 				{
 					continue;
 				}
-				if (characterPosition2.Key == executioner)
+				if (other.Key == executioner)
 				{
 					continue;
 				}
-				if (characterPosition2.Value.WagonIndex == wagonIndex && characterPosition2.Value.Floor == eWagonHeightLayer)
+				if (other.Value.WagonIndex == wagonIndex && other.Value.Floor == eWagonHeightLayer)
 				{
 					return Weight;
 				}
@@ -106,14 +106,14 @@ namespace com.garrarel.coltexpress
 			{
 				return 0;
 			}
-			foreach (KeyValuePair<ECharacter, CharacterPosition> characterPosition2 in state.CharacterPositions)
+			foreach (KeyValuePair<ECharacter, CharacterPosition> other in state.CharacterPositions)
 			{
-				if (characterPosition2.Value == null)
+				if (other.Value == null)
 				{
 					continue;
 				}
 				// The executioner shares its own floor, so it never triggers this veto.
-				if (characterPosition2.Value.Floor != characterPosition.Floor && characterPosition2.Value.WagonIndex == characterPosition.WagonIndex)
+				if (other.Value.Floor != characterPosition.Floor && other.Value.WagonIndex == characterPosition.WagonIndex)
 				{
 					return 0;
 				}
@@ -146,11 +146,11 @@ namespace com.garrarel.coltexpress
 			Hand hand = MonoSingleton<Game>.Instance.Logic.GetPlayerWithCharacter(executioner, false).Hand;
 			// Bullet cards are excluded because they cannot be played as actions. For example, a
 			// hand of 6 with 2 Bullets gives 4 playable cards.
-			int num = hand.CardCount - hand.NumberOfCardsOfType(EActionType.Bullet);
+			int playableCardCount = hand.CardCount - hand.NumberOfCardsOfType(EActionType.Bullet);
 			// Steps still to play in this round. For example, 5 steps at index 2 leaves 3, so with
 			// 4 playable cards this returns 0.
-			int num2 = MonoSingleton<Game>.Instance.Logic.CurrentRound.RoundCard.RoundData.steps.Count - MonoSingleton<Game>.Instance.Logic.CurrentStepIndex;
-			return (num2 <= num) ? 0 : Weight;
+			int stepsLeft = MonoSingleton<Game>.Instance.Logic.CurrentRound.RoundCard.RoundData.steps.Count - MonoSingleton<Game>.Instance.Logic.CurrentStepIndex;
+			return (stepsLeft <= playableCardCount) ? 0 : Weight;
 		}
 	}
 
@@ -163,8 +163,8 @@ namespace com.garrarel.coltexpress
 		public override int Evaluate(AIGameState state, ECharacter executioner)
 		{
 			// Exactly one step remaining means the current step is the last one of the round.
-			int num = MonoSingleton<Game>.Instance.Logic.CurrentRound.RoundCard.RoundData.steps.Count - MonoSingleton<Game>.Instance.Logic.CurrentStepIndex;
-			return (num != 1) ? 0 : Weight;
+			int stepsLeft = MonoSingleton<Game>.Instance.Logic.CurrentRound.RoundCard.RoundData.steps.Count - MonoSingleton<Game>.Instance.Logic.CurrentStepIndex;
+			return (stepsLeft != 1) ? 0 : Weight;
 		}
 	}
 
@@ -298,14 +298,14 @@ namespace com.garrarel.coltexpress
 		public override int Evaluate(AIGameState state, ECharacter executioner)
 		{
 			// Turns left counts the current step. For example, StepCount 4 at index 3 leaves 1.
-			int num = MonoSingleton<Game>.Instance.Logic.CurrentRound.StepCount - MonoSingleton<Game>.Instance.Logic.CurrentStepIndex;
-			if (num == m_turnLeft)
+			int turnsLeft = MonoSingleton<Game>.Instance.Logic.CurrentRound.StepCount - MonoSingleton<Game>.Instance.Logic.CurrentStepIndex;
+			if (turnsLeft == m_turnLeft)
 			{
 				return Weight;
 			}
 			// With m_useEqualOrLess set, the rule also scores when fewer turns remain than
 			// requested, not only exactly that many.
-			if (m_useEqualOrLess && num < m_turnLeft)
+			if (m_useEqualOrLess && turnsLeft < m_turnLeft)
 			{
 				return Weight;
 			}
@@ -331,25 +331,25 @@ namespace com.garrarel.coltexpress
 			}
 			// The wagon on the higher index is checked first. The lower one is consulted only if
 			// the first lacks the loot. ContainsKey guards both ends of the train.
-			int num = characterPosition.WagonIndex + 1;
-			bool flag = false;
-			if (state.LootsPositionOnTrain.ContainsKey(num))
+			int nextWagonIndex = characterPosition.WagonIndex + 1;
+			bool lootFound = false;
+			if (state.LootsPositionOnTrain.ContainsKey(nextWagonIndex))
 			{
-				List<AIGameState.LootAndLayer> loots = state.LootsPositionOnTrain[num];
+				List<AIGameState.LootAndLayer> loots = state.LootsPositionOnTrain[nextWagonIndex];
 				if (ContainLootType(loots, m_loot))
 				{
-					flag = true;
+					lootFound = true;
 				}
 			}
-			if (!flag)
+			if (!lootFound)
 			{
-				int num2 = characterPosition.WagonIndex - 1;
-				if (!state.LootsPositionOnTrain.ContainsKey(num2))
+				int previousWagonIndex = characterPosition.WagonIndex - 1;
+				if (!state.LootsPositionOnTrain.ContainsKey(previousWagonIndex))
 				{
 					return 0;
 				}
-				List<AIGameState.LootAndLayer> loots2 = state.LootsPositionOnTrain[num2];
-				if (!ContainLootType(loots2, m_loot))
+				List<AIGameState.LootAndLayer> previousWagonLoots = state.LootsPositionOnTrain[previousWagonIndex];
+				if (!ContainLootType(previousWagonLoots, m_loot))
 				{
 					return 0;
 				}
@@ -410,22 +410,22 @@ namespace com.garrarel.coltexpress
 			{
 				return 0;
 			}
-			bool flag = false;
-			foreach (KeyValuePair<ECharacter, CharacterPosition> characterPosition2 in state.CharacterPositions)
+			bool neighbourFound = false;
+			foreach (KeyValuePair<ECharacter, CharacterPosition> other in state.CharacterPositions)
 			{
-				if (characterPosition2.Value == null)
+				if (other.Value == null)
 				{
 					continue;
 				}
 				// Any character exactly one wagon away counts, on either floor. The executioner
 				// itself is at distance 0, so it is never counted.
-				if (Mathf.Abs(characterPosition2.Value.WagonIndex - characterPosition.WagonIndex) == 1)
+				if (Mathf.Abs(other.Value.WagonIndex - characterPosition.WagonIndex) == 1)
 				{
-					flag = true;
+					neighbourFound = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!neighbourFound)
 			{
 				return 0;
 			}
@@ -752,8 +752,8 @@ namespace com.garrarel.coltexpress
 			// Inverts ConditionNoLoot for Looter players. The result is Weight when loot is
 			// present on the executioner's floor. It is also Weight when the base returned 0
 			// because the position was null or off the train.
-			int num = base.Evaluate(state, executioner);
-			if (num == 0)
+			int baseScore = base.Evaluate(state, executioner);
+			if (baseScore == 0)
 			{
 				return Weight;
 			}
@@ -883,34 +883,34 @@ namespace com.garrarel.coltexpress
 			}
 			// Counts the characters other than the executioner per wagon, only on the
 			// executioner's floor. Positions past the wagon list are ignored.
-			int[] array = new int[MonoSingleton<Game>.Instance.Logic.Train.Wagons.Count];
-			foreach (KeyValuePair<ECharacter, CharacterPosition> characterPosition2 in state.CharacterPositions)
+			int[] othersPerWagon = new int[MonoSingleton<Game>.Instance.Logic.Train.Wagons.Count];
+			foreach (KeyValuePair<ECharacter, CharacterPosition> other in state.CharacterPositions)
 			{
-				if (characterPosition2.Key == executioner)
+				if (other.Key == executioner)
 				{
 					continue;
 				}
-				if (characterPosition2.Value == null)
+				if (other.Value == null)
 				{
 					continue;
 				}
-				if (characterPosition2.Value.Floor != characterPosition.Floor)
+				if (other.Value.Floor != characterPosition.Floor)
 				{
 					continue;
 				}
-				if (characterPosition2.Value.WagonIndex >= array.Length)
+				if (other.Value.WagonIndex >= othersPerWagon.Length)
 				{
 					continue;
 				}
-				array[characterPosition2.Value.WagonIndex]++;
+				othersPerWagon[other.Value.WagonIndex]++;
 			}
-			if (characterPosition.WagonIndex >= array.Length)
+			if (characterPosition.WagonIndex >= othersPerWagon.Length)
 			{
 				return 0;
 			}
 			// If the executioner already shares its wagon with two or more on this floor, moving
 			// is not favoured.
-			if (array[characterPosition.WagonIndex] > 1)
+			if (othersPerWagon[characterPosition.WagonIndex] > 1)
 			{
 				return 0;
 			}
@@ -919,13 +919,13 @@ namespace com.garrarel.coltexpress
 			List<CharacterPosition> possiblePositions = ActionMove.GetPossiblePositions(characterPosition);
 			for (int i = 0; i < possiblePositions.Count; i++)
 			{
-				if (possiblePositions[i].WagonIndex >= array.Length)
+				if (possiblePositions[i].WagonIndex >= othersPerWagon.Length)
 				{
 					continue;
 				}
 				// The count is indexed by wagon only, so it reflects the executioner's floor, not
 				// the target position's floor.
-				if (array[possiblePositions[i].WagonIndex] >= 2)
+				if (othersPerWagon[possiblePositions[i].WagonIndex] >= 2)
 				{
 					return Weight;
 				}
@@ -1130,11 +1130,11 @@ namespace com.garrarel.coltexpress
 			}
 			// One beyond movement range. For example, range 1 at wagon 3 checks wagons 1 and 5 for
 			// the marshal, and no wagon in between.
-			int num = ActionMove.GetMovementRange(characterPosition);
-			num++;
-			int num2 = characterPosition.WagonIndex - num;
-			int num3 = characterPosition.WagonIndex + num;
-			if (num3 == state.MarshallPos.WagonIndex || num2 == state.MarshallPos.WagonIndex)
+			int checkRange = ActionMove.GetMovementRange(characterPosition);
+			checkRange++;
+			int lowerWagonIndex = characterPosition.WagonIndex - checkRange;
+			int higherWagonIndex = characterPosition.WagonIndex + checkRange;
+			if (higherWagonIndex == state.MarshallPos.WagonIndex || lowerWagonIndex == state.MarshallPos.WagonIndex)
 			{
 				return Weight;
 			}
@@ -1210,11 +1210,11 @@ namespace com.garrarel.coltexpress
 			List<CharacterPosition> possiblePositions = ActionMove.GetPossiblePositions(characterPosition);
 			for (int i = 0; i < possiblePositions.Count; i++)
 			{
-				foreach (KeyValuePair<ECharacter, CharacterPosition> characterPosition2 in state.CharacterPositions)
+				foreach (KeyValuePair<ECharacter, CharacterPosition> other in state.CharacterPositions)
 				{
 					// A match needs the same position instance as one from GetPossiblePositions,
 					// not just equal coordinates.
-					if (characterPosition2.Value != null && ReferenceEquals(characterPosition2.Value, possiblePositions[i]) && state.LootsByCharacters[characterPosition2.Key].Contains(m_loot))
+					if (other.Value != null && ReferenceEquals(other.Value, possiblePositions[i]) && state.LootsByCharacters[other.Key].Contains(m_loot))
 					{
 						return Weight;
 					}

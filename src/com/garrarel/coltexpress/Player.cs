@@ -419,8 +419,8 @@ namespace com.garrarel.coltexpress
                     }
                     break;
                 default:
-                    int num = Data.MaxCardInHand - Hand.CardCount;
-                    DrawCards(num);
+                    int missingCards = Data.MaxCardInHand - Hand.CardCount;
+                    DrawCards(missingCards);
                     break;
             }
 

@@ -198,17 +198,17 @@ namespace com.garrarel.coltexpress
 			{
 				int i = (int)item;
 				string text = m_TitleImageDeselected;
-				bool flag = false;
+				bool isSelected = false;
 				if (aPanel == item)
 				{
 					text = m_TitleImageSelected;
-					flag = true;
+					isSelected = true;
 				}
 				CanvasGroup component = m_Panels[i].Panel.GetComponent<CanvasGroup>();
-				component.alpha = (flag ? 1 : 0);
-				component.blocksRaycasts = flag;
-				component.interactable = flag;
-				m_Panels[i].Tab.enabled = flag;
+				component.alpha = (isSelected ? 1 : 0);
+				component.blocksRaycasts = isSelected;
+				component.interactable = isSelected;
+				m_Panels[i].Tab.enabled = isSelected;
 			}
 		}
 

@@ -335,22 +335,22 @@ namespace com.garrarel.coltexpress
 
 		private bool CheckInputText(TMP_InputField aInput, string aString)
 		{
-			bool flag = StringUtil.IsValidLogin(aString);
-			if (!flag)
+			bool isValid = StringUtil.IsValidLogin(aString);
+			if (!isValid)
 			{
 				aInput.textComponent.color = Color.red;
 			}
-			return flag;
+			return isValid;
 		}
 
 		private bool CheckInputMail(TMP_InputField aInput, string aString)
 		{
-			bool flag = StringUtil.IsValidMail(aString);
-			if (!flag)
+			bool isValid = StringUtil.IsValidMail(aString);
+			if (!isValid)
 			{
 				aInput.textComponent.color = Color.red;
 			}
-			return flag;
+			return isValid;
 		}
 
 		private void UserIsAlreadyExist()
