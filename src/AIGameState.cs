@@ -263,7 +263,7 @@ public class AIGameState
 
 		foreach (var pair in dic)
 		{
-			List<TValue> list = dic[pair.Key];
+			List<TValue> list = pair.Value;
 			List<TValue> clonedList = new List<TValue>(list.Count);
 
 			for (int i = 0; i < list.Count; i++)

@@ -18,7 +18,7 @@ public class CharacterActionBundle : CharacterAction
         // Duplicates are ignored, so each action is waited on only once.
         if (!mActionBundle.Contains(aActionToAdd))
         {
-            mActionBundle.Add((CharacterAction)aActionToAdd);
+            mActionBundle.Add(aActionToAdd);
         }
         return this;
     }

@@ -29,9 +29,8 @@ public class HostageTakingOfTheConductorEndOfRoundEvent : GameAction
         Debug.Log("Round event HostageTakingOfTheConductor: " + winners.Count + " desperado(s) in wagon " + wagonIndex + " get a ransom");
         CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
         sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(new List<int>() { wagonIndex }, false)));
-        foreach (DesperadoController winner in winners)
+        foreach (DesperadoController desperado in winners)
         {
-            DesperadoController desperado = winner;
             sequence.Join(desperado.GetAnimationAction(EAnimation.LootStart, false, () =>
             {
                 RoundEventHelper.GiveLoot(desperado, RoundEventHelper.CreateLowestLoot(lootType, desperado.Position.Floor));

@@ -38,9 +38,8 @@ public class MarshalRevengeEndOfRoundEvent : GameAction
         CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
         sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(new List<int>() { wagonIndex }, true)));
         sequence.Append(marshal.GetAnimationAction(EAnimation.Alert));
-        foreach (DesperadoController victim in victims)
+        foreach (DesperadoController desperado in victims)
         {
-            DesperadoController desperado = victim;
             sequence.Join(desperado.GetAnimationAction(EAnimation.Hit, false, () =>
             {
                 LootData cheapest = desperado.Player.GetLootData(lootType).OrderBy(l => l.LootValue).FirstOrDefault();

@@ -39,9 +39,8 @@ public class PickpocketingEndOfRoundEvent : GameAction
         Debug.Log("Round event Pickpocketing: " + pickpockets.Count + " desperado(s) alone with a " + lootType + " pick it up");
         CharacterActionSequence sequence = new CharacterActionSequence(RaiseExecuteComplete);
         sequence.Append(new WaitCharacterAction(RoundEventHelper.ShowWagons(pickpockets.ConvertAll(d => d.Position.WagonIndex), false)));
-        foreach (DesperadoController pickpocket in pickpockets)
+        foreach (DesperadoController desperado in pickpockets)
         {
-            DesperadoController desperado = pickpocket;
             sequence.Join(desperado.GetAnimationAction(EAnimation.LootStart, false, () =>
             {
                 Wagon wagon = train.Wagons[desperado.Position.WagonIndex];

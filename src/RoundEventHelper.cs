@@ -202,9 +202,8 @@ public static class RoundEventHelper
 		}
 		CharacterActionSequence lSequence = new CharacterActionSequence(aDone);
 		lSequence.Append(new WaitCharacterAction(ShowWagons(aTargets.Select(d => d.Position.WagonIndex), false)));
-		foreach (DesperadoController lTarget in aTargets)
+		foreach (DesperadoController lDesperado in aTargets)
 		{
-			DesperadoController lDesperado = lTarget;
 			lSequence.Join(lDesperado.GetAlertAction(() =>
 			{
 				if (aCharm)

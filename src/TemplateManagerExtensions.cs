@@ -72,10 +72,7 @@ public static class TemplateManagerExtensions
             return lTemplates[0];
         }
         
-        // Declared as a typed local so the method can return null for T, which the Template
-        // constraint allows as a reference type.
-        T lVoid = null;
-        return lVoid;
+        return null;
     }
 
 	#endregion

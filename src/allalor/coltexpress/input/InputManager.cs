@@ -346,7 +346,7 @@ namespace allalor.coltexpress.input
                         {
                             lNewRay = gameHUDCamera.ScreenPointToRay(individualTouchInfo.m_ScreenPosCur);
                             lNewRay.origin += m_RaycastOffset;
-                            RaycastHit[] hits = new RaycastHit[32];
+                            RaycastHit[] hits = new RaycastHit[TouchInfo.MAX_HIT_COUNT];
                             int hitCount = Physics.RaycastNonAlloc(lNewRay, hits, 10000, m_InteractiveObjectLayer);
 
                             if (hitCount > 0)

@@ -139,7 +139,7 @@ public static class ActionButtonCreator
             bool lSetInteractable = (ActionButtonsToBlockMask & lTestMask) != lTestMask;
 
 
-            if ((int)lb.Value == (int)EActionButtonType.MoveDown ||
+            if (lb.Value == EActionButtonType.MoveDown ||
                 lb.Value == EActionButtonType.MoveRight ||
                 lb.Value == EActionButtonType.MoveTopLeft ||
                 lb.Value == EActionButtonType.MoveTopRight)

@@ -202,11 +202,11 @@ namespace com.garrarel.coltexpress
                 {
                     if(m_controller.Position.WagonIndex < train.LastWagonIndex)
                     {
-                        wagonIds.Add(m_controller.Position.WagonIndex + 1);
+                        wagonIds.Add(m_controller.Position.WagonIndex + MOVEMENT_RANGE_INSIDE);
                     }
                     if(m_controller.Position.WagonIndex > 0)
                     {
-                        wagonIds.Add(m_controller.Position.WagonIndex - 1);
+                        wagonIds.Add(m_controller.Position.WagonIndex - MOVEMENT_RANGE_INSIDE);
                     }
                 }
 

@@ -219,7 +219,7 @@ namespace com.garrarel.coltexpress
                 bool targettedCharacterOnTopWagon = m_controller.Position.IsOnTop;
                 if (m_controller.AttributeSystem.HasAttribute(ECharacterAttribute.ShootUpDown))
                 {
-                    var topPossibleTargets = possibleTargets.FindAll(x => { var isOnTop = true; return (x.Position.IsOnTop == isOnTop); });
+                    var topPossibleTargets = possibleTargets.FindAll(x => x.Position.IsOnTop);
                     //Character shuoting on top ? then we show the top of the wagon if we can
                     if (topPossibleTargets.Count > 0 && wagonsInvolved.Count < 4)
                     {

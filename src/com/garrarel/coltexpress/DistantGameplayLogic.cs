@@ -198,21 +198,19 @@ namespace com.garrarel.coltexpress
 
 		private List<int> GetPlayingOrder(List<int> aCurrentOrder)
 		{
-			var  lPlayingOrder   = aCurrentOrder;
-
 			// Rotates the list in place until the starting player leads, so the caller's list
 			// changes too. For [2, 3, 4, 1] with starting player 4 the result is [4, 1, 2, 3]. The
 			// starting id must be in the list, otherwise the loop never ends; an empty list
 			// throws.
-			while (lPlayingOrder[0] != Game.Instance.Setup.OnlineStartingPlayerId)
+			while (aCurrentOrder[0] != Game.Instance.Setup.OnlineStartingPlayerId)
 			{
-				var lFirstPlayerId = lPlayingOrder.First();
+				var lFirstPlayerId = aCurrentOrder.First();
 
-				lPlayingOrder.RemoveAt(0);
-				lPlayingOrder.Add(lFirstPlayerId);
+				aCurrentOrder.RemoveAt(0);
+				aCurrentOrder.Add(lFirstPlayerId);
 			}
 
-			return lPlayingOrder;
+			return aCurrentOrder;
 		}
 
 

@@ -104,7 +104,7 @@ namespace com.garrarel.coltexpress
             // The horse starts 5 units left of the last wagon's bottom-left edge, with depth set
             // by its spot. For example, spot 3 gives z = -1 - 0.1 * 3 = -1.3, so horses riding at
             // the same time never share a depth.
-            horse.transform.position = new Vector3(zeroX - 5f, 0, -1 - ((float)Z_AXIS_GAP * zAxisSpotIndex));
+            horse.transform.position = new Vector3(zeroX - 5f, 0, -1 - (Z_AXIS_GAP * zAxisSpotIndex));
 
             Vector3 startingHorsePosition = horse.transform.position;
 
