@@ -78,7 +78,7 @@ namespace com.garrarel.coltexpress
             // the game-created notification comes back.
             DoWOnlineManager.Instance.Lobby.OnGameCreated += OnLobbyCreated;
 
-			// Change for bug Ticket 29061 First player doesn't recive first invitation
+			// So that the first player receives the first invitation.
 			m_invitedPlayersID = DoWIds;
 			// The id is inserted into the list the caller passed in, since m_invitedPlayersID now
 			// refers to it. DoWIds [12, 34] from a player whose w_w_w_id is 500 becomes [500, 12,
@@ -94,7 +94,6 @@ namespace com.garrarel.coltexpress
             _lobbyState = LobbyState.WaitingGame;
         }
 
-        // Change for bug Ticket 29061 First player doesn't recive first invitation
         void OnLobbyCreated(GameDetails details)
         {
             // The handler detaches itself first, so each CreateInvitationGame call sends invites
