@@ -28,7 +28,6 @@ namespace com.garrarel.coltexpress
 		/// </summary>
 		protected float[] ProcessTargets<T>(List<T> targets, ECharacter executor, AIGameState state, AICondition[] conditions, bool aLogResult, ref string aLog)
 		{
-			int totalValue = 0;
 			float[] behaviorWeights = new float[targets.Count];
 			PlayerEntity player = Game.Instance.Logic.GetPlayerWithCharacter(state.Owner, false);
 			if (player == null)
@@ -54,17 +53,16 @@ namespace com.garrarel.coltexpress
 					int val = condition.Evaluate(state, executor, targets[i]);
 					value += val;
 				}
-				// Negative weights are left out of the total, but they stay in the array, so they
-				// become negative probabilities, which the random draw skips.
-				if (value > 0) totalValue += value;
 				behaviorWeights[i] = value;
 			}
-			// Weights below percent × maximum are zeroed and the total is then recomputed, so the
+			// Weights below percent × maximum are zeroed before the total is taken, so the
 			// remaining probabilities sum to 1. For example, weights 10, 40 and 50
 			// at 0.5 become 0, about 0.44 and about 0.56.
 			if (agentParams != null)
 				EliminateSmallerWeight(behaviorWeights, agentParams.RandomizerSelectionPercent); //based on higher weight elemenet
-			totalValue = 0;
+			// Negative weights are left out of the total, but they stay in the array, so they
+			// become negative probabilities, which the random draw skips.
+			int totalValue = 0;
 			foreach (float w in behaviorWeights)
 				if (w > 0f) totalValue += (int)w;
 			//If total == 0, all probs = 0, else, set probability as value/total

@@ -289,9 +289,6 @@ namespace com.garrarel.coltexpress
 			// The agent's base weight is the starting value for every card before conditions add
 			// or subtract.
 			int _randomFactor = _params.BaseActionWeight;
-			// Sum of all positive weights; recomputed after trimming so the random pick divides
-			// by the kept weights only.
-			int _totalWeight = 0;
 			for (int i = 0; i < availableCards.Count; i++)
 			{
 				int _weight = GetWeightForAction(executioner, predicate, availableCards[i], _randomFactor, ref _weightLog);
@@ -300,7 +297,6 @@ namespace com.garrarel.coltexpress
 				if (_weight > 0)
 				{
 					_actionsWeight.Add(new KeyValuePair<EActionType, float>(availableCards[i], _weight));
-					_totalWeight += _weight;
 				}
 			}
 
@@ -327,7 +323,8 @@ namespace com.garrarel.coltexpress
 
 			// Trim list according to the AI settings
 			TrimList(_actionsWeight, _params.RandomizerSelectionPercent);
-			_totalWeight = 0;
+			// Sum of the kept weights, all positive, so the random pick divides by them only.
+			int _totalWeight = 0;
 			for (int i = 0; i < _actionsWeight.Count; i++)
 			{
 				_totalWeight += (int) _actionsWeight[i].Value;
