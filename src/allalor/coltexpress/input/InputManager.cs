@@ -717,15 +717,8 @@ namespace allalor.coltexpress.input
 
         public bool IsTouchingScreen(int aTouchID)
         {
-            for (int i = 0; i < Input.touchCount; ++i)
-            {
-                if (Input.GetTouch(i).fingerId == aTouchID)
-                {
-                    return true;
-                }
-            }
-            
-            return false;
+            Touch touch;
+            return TryGetTouchByFingerId(aTouchID, out touch);
         }
         
         public bool IsTouchingScreen()
