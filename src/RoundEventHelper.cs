@@ -230,31 +230,13 @@ public static class RoundEventHelper
 	{
 		Train lTrain = Logic.Train;
 		List<int> lStaying = lTrain.Wagons.Select((w, i) => i).Where(i => i >= aWagonIndex && lTrain.Wagons[i].IsDetached == false).ToList();
-		Action lDone = Once(aDone);
 		CharacterActionSequence lSequence = new CharacterActionSequence(() =>
 		{
-			lTrain.DetachWagon(aWagonIndex, lTrain.m_UnhookDist, lDone);
+			lTrain.DetachWagon(aWagonIndex, lTrain.m_UnhookDist, aDone);
 			string lLeft = string.Join(", ", DesperadosOnTrain().FindAll(d => lStaying.Contains(d.Position.WagonIndex)).Select(d => d.Character.ToString()).ToArray());
 			Debug.Log("Round event " + aEventName + ": wagon " + aWagonIndex + " is unhooked" + (lLeft.Length > 0 ? " with " + lLeft + " aboard" : ""));
 		});
 		lSequence.Append(new WaitCharacterAction(ShowWagons(new List<int>() { aWagonIndex - 1, aWagonIndex }, false)));
 		lSequence.Execute();
-	}
-
-	/// <summary>
-	/// Completes the event once, whatever number of callbacks come back.
-	/// </summary>
-	public static Action Once(Action aAction)
-	{
-		bool lDone = false;
-		return () =>
-		{
-			if (lDone)
-			{
-				return;
-			}
-			lDone = true;
-			aAction();
-		};
 	}
 }
