@@ -143,6 +143,27 @@ namespace Tests
 			Assert.Empty(lFailed);
 		}
 
+		/// <summary>
+		/// A chapter objective that failed stays unmet when another one is then completed: the
+		/// chapter is not won.
+		/// </summary>
+		[Fact]
+		public void AFailedChapterObjectiveKeepsTheChapterFromBeingWon()
+		{
+			Objective lShot = new Objective { descriptionID = string.Empty, failedTextID = string.Empty, objectiveType = (int)EStoryObjective.GetShotLessThan, targetCharacter = (int)ECharacter.Belle, groupIndex = -1, intTargets = new List<int> { 1 } };
+			Objective lGain = new Objective { descriptionID = string.Empty, failedTextID = string.Empty, objectiveType = (int)EStoryObjective.CharacterGetLootAmount, targetCharacter = (int)ECharacter.Belle, groupIndex = -1, intTargets = new List<int> { 1 } };
+			bool lWon = false;
+			MonoSingleton<StoryObjectiveManager>.Instance.OnAllObjectiveSucceed += () => lWon = true;
+			MonoSingleton<StoryObjectiveManager>.Instance.SetChapterObjectives(new List<Objective> { lShot, lGain });
+
+			Shoot(ECharacter.Belle, ECharacter.Django);
+			Bandit(ECharacter.Belle).AddLoot(new LootData(ELootType.Pouch, 250, EWagonHeightLayer.Inside));
+			Assert.False(lWon);
+			List<StoryObjective> lFailed;
+			Assert.False(MonoSingleton<StoryObjectiveManager>.Instance.ValidateChapterObjective(out lFailed));
+			Assert.Equal(EObjectiveStatus.Failed, Assert.Single(lFailed).Status);
+		}
+
 		[Fact]
 		public void AGroupFailsWithItsFirstFailingMemberAndTheManagerShowsTheGameOver()
 		{

@@ -508,7 +508,7 @@ namespace com.garrarel.coltexpress
             }
 
             // Checked after each completion, so OnAllObjectiveSucceed can fire more than once
-            // while chapter objectives remain that are not Incomplete.
+            // while no chapter objective is left unmet.
             if (CheckAllObjectiveCompleted())
             {
                 RaiseOnAllObjectiveSucceed();
@@ -517,9 +517,9 @@ namespace com.garrarel.coltexpress
 
         bool CheckAllObjectiveCompleted()
         {
-            // Only Incomplete objectives block success; any other status counts as done, and those
+            // Any objective not succeeded (Incomplete or Failed) blocks success; succeeded ones
             // left in the list are moved to completed below.
-            int cnt = m_chapterObjectives.Count( x=> x.Status == EObjectiveStatus.Incomplete);
+            int cnt = m_chapterObjectives.Count( x=> x.Status != EObjectiveStatus.Success);
             if (cnt > 0)
             {
                 return false;
