@@ -263,6 +263,12 @@ namespace Tests
 				Assert.True(lLoots.Contains(lLoot.Data.TargetLoot), lWhat + "loot " + lLoot.Data.TargetLoot);
 				Assert.True(In(lSheriff.GetPossiblesPositions(), lSheriff.Data.TargetPosition), lWhat + "marshal");
 			}
+
+			// From under the train only those inside the wagon above are targets; a bandit knocked
+			// off the train has no position and is none.
+			Logic.Desperados[ECharacter.Tuco].Position = null;
+			Logic.Desperados[ME].Position.Floor = EWagonHeightLayer.Under;
+			Assert.Equal(new[] { ECharacter.Belle }, Action<ActionShootHandGun>(EActionType.Shoot).GetPossibleTargets().Select(c => c.Character));
 			EngineLoop.Reset();
 		}
 

@@ -65,7 +65,7 @@ namespace com.garrarel.coltexpress
             // distance rules below do not apply.
             if (aShooter.Position.Floor == EWagonHeightLayer.Under)
             {
-                return aTargets.FindAll(t => t.Position.WagonIndex == aShooter.Position.WagonIndex && t.Position.Floor == EWagonHeightLayer.Inside);
+                return aTargets.FindAll(t => t.Position != null && t.Position.WagonIndex == aShooter.Position.WagonIndex && t.Position.Floor == EWagonHeightLayer.Inside);
             }
             else
             {
