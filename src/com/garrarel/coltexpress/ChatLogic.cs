@@ -161,7 +161,7 @@ namespace com.garrarel.coltexpress
                         ProcessChatText(clientChatRequest);
                     }
                 }
-                catch (Exception)
+                catch (FormatException)
                 {
                     ProcessChatText(clientChatRequest);
                 }
