@@ -176,7 +176,6 @@ public class InviteManager
         infos.Title = LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, "LABEL_MAIN_POPUP_LOGIN_OOPS");
         infos.Desc = string.Format(LocalizationUtil.LocalizeString(ELocalizationSection.MainMenuPopUps, lTextLabelKey), aPlayer.name);
         infos.DisplayCamcelBtn = false;
-        Game.Instance.ShowScreen(EScreen.GenericPopupScreen, infos);
 
         // remove invitations from this list
         for (int lIndex = m_Invitations.Count - 1; lIndex >= 0; --lIndex)
@@ -197,6 +196,9 @@ public class InviteManager
 
             ShowInvitation();
         }
+
+        // Shown after ShowInvitation, which hides any generic popup first.
+        Game.Instance.ShowScreen(EScreen.GenericPopupScreen, infos);
 
         UIScreen matchMakingScreen = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.MatchMakingScreen].m_Screen);
 

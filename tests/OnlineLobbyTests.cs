@@ -251,6 +251,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnInvitationWhoseInviterLeavesCloses()
+		{
+			long lGame = DocCreatesAGame();
+			DocInvitesBelle(lGame);
+			new ChatLogic(m_Doc, new Persistence()).SendInvitationLeaveLobbyCommand(lGame, new List<int> { Doc, Belle }, Doc);
+			Assert.True(Shows("Text \"The invitation's game lobby is closed.\""), "closed lobby not shown");
+			EngineLoop.RunSeconds(2f);
+			Assert.Contains("Text \"The invitation's game lobby is closed.\"", EngineLoop.DumpUI());
+			Assert.DoesNotContain("P_InvitationPopup", EngineLoop.DumpUI());
+		}
+
+		[Fact]
 		public void InviterIsShownTheDecline()
 		{
 			long lGame = BelleInvitesDoc();
