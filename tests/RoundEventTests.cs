@@ -292,6 +292,13 @@ namespace Tests
 			Assert.True(EngineLoop.RunUntil(() => lDone, 60f), aType + " never ended");
 		}
 
+		private static void Turn(BaseController aCharacter, ECharacterTransformationType aSide)
+		{
+			bool lDone = false;
+			aCharacter.GetRotationCharacterAction(aSide, () => lDone = true).Execute();
+			Assert.True(EngineLoop.RunUntil(() => lDone, 10f), aSide + " never ended");
+		}
+
 		private static string Where(BaseController aCharacter)
 		{
 			return aCharacter.Position.WagonIndex + " " + aCharacter.Position.Floor;
@@ -348,6 +355,14 @@ namespace Tests
 			lShots = d.Select(Shots).ToArray();
 			RunEvent(ERoundEvent.PassengerRebellion);
 			Assert.Equal(new[] { lShots[0] + 1, lShots[1] + 1, lShots[2] }, d.Select(Shots));
+			// The marshal walking in on a bandit who faces left sends him up to the roof, turned to
+			// face right; a turn to the left then turns him back.
+			Place(lMarshal, 1, In); Place(d[0], 2, In);
+			Turn(d[0], ECharacterTransformationType.RotateLeft);
+			RunEvent(ERoundEvent.AngryMarshal);
+			Assert.Equal("2 Roof", Where(d[0]));
+			Turn(d[0], ECharacterTransformationType.RotateLeft);
+			Assert.Equal(180f, d[0].CharacterVisual.transform.eulerAngles.y, 1);
 
 			// Take it all: a strongbox more in the marshal's wagon.
 			int lBriefcases = LootsIn(2, In, ELootType.Briefcase);

@@ -367,13 +367,14 @@ namespace com.garrarel.coltexpress
             }
             sequence.AppendCallback(delegate
             {
-                // Only Floor is written back to the controller; the cloned position with Back
-                // depth and Right rotation is discarded.
+                // Only Floor and Rotation are written back to the controller: the visual now faces
+                // right. The cloned position with Back depth is discarded.
                 CharacterPosition position = this.m_Controller.Position.Clone() as CharacterPosition;
                 position.Floor = EWagonHeightLayer.Roof;
                 position.Depth = EWagonDepthLayer.Back;
                 position.Rotation = ESide.Right;
                 this.m_Controller.Position.Floor = EWagonHeightLayer.Roof;
+                this.m_Controller.Position.Rotation = ESide.Right;
             });
             sequence.AppendCallback(delegate
             {
