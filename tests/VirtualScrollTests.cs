@@ -154,6 +154,11 @@ namespace Tests
 			AssertSlowsDown(lPositions);
 			VirtualScrollItem lRow = lList.m_Content.GetComponentsInChildren<VirtualScrollItem>().First(aItem => aItem.MetaData.Index == 4);
 			Assert.Equal(-100f, lList.LocalPosition.y + lRow.transform.localPosition.y, 3);
+
+			// Released with Row 2 centred (at 25) and too little momentum to reach another row, the
+			// list has nothing to animate and stops at once.
+			lList.ScrollTo(Vector3.zero);
+			Assert.Equal(new[] { 25f }, Drag(lList, 5f));
 		}
 	}
 }

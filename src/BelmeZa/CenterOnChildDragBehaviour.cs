@@ -12,8 +12,8 @@ namespace BelmeZa
 		#region Protected methods
 
 		/// <summary>
-		/// Does not call the base OnEndDrag, so momentum is kept, IsMoving is not reset when no
-		/// animation starts, and DragEnd is dispatched directly.
+		/// Does not call the base OnEndDrag, so momentum is kept, and DragEnd is dispatched
+		/// directly.
 		/// </summary>
 		protected override void OnEndDrag(PointerEventData aEventData)
 		{
@@ -23,6 +23,12 @@ namespace BelmeZa
 			// Create a DampVector2 object that will be updated LateUpdate to move the list to its target position smoothly.
 			m_PositionDamping 					= DampVector2.Start(m_Momentum, decels, Time.time, 
 				m_ItemContainer.LocalPosition, ClampOnChild );
+
+			// A null damping means nothing is left to animate, so movement ends right away.
+			if (m_PositionDamping == null)
+			{
+				SetIsMoving_Internal(false);
+			}
 			
 			IsDragging 		= false;
 
