@@ -242,6 +242,7 @@ namespace Tests
 			DocInvitesBelle(lGame);
 			HudTests.Do("click P_InvitationPopup/Buttons/Cancel");
 			Assert.True(DocIsTold(lGame, false), "doc not told of the decline");
+			Assert.True(OnlineConnectionTests.WaitFor(() => !EngineLoop.DumpUI().Contains("P_InvitationPopup")), "the declined invitation stays");
 
 			lGame = DocCreatesAGame();
 			DocInvitesBelle(lGame);
